@@ -1,0 +1,138 @@
+using UnityEngine;
+
+#pragma warning disable 649
+
+/// <summary>
+/// Shown between rounds and at match end. An incomplete run offers the next round, or a forfeit on
+/// back. A complete run settles the match.
+/// </summary>
+public class CompetitiveRoundEndState : AbstractStateWithData<CompetitiveRoundEndState.StateData>
+{
+	[SerializeField, AssetDropdown("Audio/SFX/UI/Animation/Popups", typeof(AudioSource))]
+	private AudioSource forfeitPopupSound;
+
+	private int previousTotalStars;
+
+
+	protected override void OnActivate()
+	{
+		// Best times are updated before the screen reads the run data.
+		stateData.RunData.UpdateBestTimes();
+
+		TopBarScreen.Instance.Hide();
+		CompetitiveRoundEndScreen.Instance.Initialize(stateData.RunData);
+		CompetitiveRoundEndScreen.Instance.Show(Analytics.ScreenCategory.COMPETITIVE, Analytics.ScreenName.ROUND_END);
+		CompetitiveRoundEndScreen.Instance.OnContinue += OnScreenContinue;
+
+		MissionSlot.ProcessAll(LevelRunData.Instance);
+
+		if (stateData.RunData.IsComplete)
+		{
+			// This fills previousTotalStars, which the promotion screen compares with the new
+			// total. It must run before ContinueToPromotion.
+			Competitive.ProcessMatchEnd(stateData.RunData, out previousTotalStars);
+			Competitive.Service.SubmitRun(stateData.RunData);
+			Analytics.Service.DispatchMatchEnded(stateData.RunData);
+
+			MissionSlot.ProcessAll(stateData.RunData);
+		}
+		else
+		{
+			// The next round of the same match costs no fuel, hence the price of 0.
+			RunStartScreen.Instance.Initialize(0);
+			RunStartScreen.Instance.Show();
+			RunStartScreen.Instance.OnStart += OnScreenStart;
+
+			BackScreen.Instance.AddListener(OnScreenBack);
+		}
+	}
+
+
+	protected override void OnDeactivate()
+	{
+		CompetitiveRoundEndScreen.Instance.Hide();
+		CompetitiveRoundEndScreen.Instance.OnContinue -= OnScreenContinue;
+
+		RunStartScreen.Instance.Hide();
+		RunStartScreen.Instance.OnStart -= OnScreenStart;
+
+		BackScreen.Instance.RemoveListener(OnScreenBack);
+	}
+
+
+	protected override void OnActiveUpdate()
+	{
+	}
+
+
+	private void OnScreenStart(PlaneSkin selectedSkin)
+	{
+		RunStartParameters runStartParameters = new RunStartParameters()
+		{
+			FuelPrice = 0,
+			SelectedSkin = selectedSkin,
+
+			OutOfFuelScreenCategory = Analytics.ScreenCategory.COMPETITIVE,
+			ShopClickOrigin = Analytics.ScreenName.OUT_OF_FUEL_LEVEL_INFO,
+			ShopTransition = true,
+
+			GotoStateAfterSuccess = () =>
+			{
+				// The round index moves forward only after the run start succeeded, so a cancelled
+				// start leaves the same round pending.
+				stateData.RunData.CurrentRoundIndex = stateData.RunData.CurrentRoundIndex + 1;
+				fsm.GotoState<CompetitiveGameplayState, CompetitiveGameplayState.StateData>(new CompetitiveGameplayState.StateData(stateData.RunData, false), true);
+			},
+
+			QueueStateAfterPlaneSelect = () => fsm.GotoState<CompetitiveRoundEndState, CompetitiveRoundEndState.StateData>(new CompetitiveRoundEndState.StateData(stateData.RunData), true, QueueMode.After),
+			QueueStateAfterShop = () => fsm.GotoState<CompetitiveRoundEndState, CompetitiveRoundEndState.StateData>(new CompetitiveRoundEndState.StateData(stateData.RunData), true, QueueMode.After)
+		};
+
+		StateHelper.TryRunStart(this, runStartParameters);
+	}
+
+
+	private void OnScreenContinue()
+	{
+		ContinueToPromotion();
+	}
+
+
+	private void OnScreenBack()
+	{
+		System.Action removeBackListener = () => BackScreen.Instance.AddListener(OnScreenBack);
+
+		Audio.PlaySound(forfeitPopupSound);
+		AlertScreen.Show(Analytics.ScreenCategory.COMPETITIVE, Analytics.ScreenName.FORFEIT,
+			"Forfeit?",
+			"Leaving will result in a loss!",
+			"alert", null, null,
+			"Stay",
+			removeBackListener, removeBackListener,
+			"Forfeit", () =>
+			{
+				// A forfeit settles the match as ended and fills previousTotalStars before going
+				// on to promotion.
+				Competitive.ProcessMatchEnd(stateData.RunData, out previousTotalStars, true);
+				Analytics.Service.DispatchMatchForfeit(stateData.RunData);
+				ContinueToPromotion();
+			});
+	}
+
+
+	private void ContinueToPromotion()
+	{
+		fsm.GotoState<CompetitivePromotionState, CompetitivePromotionState.StateData>(new CompetitivePromotionState.StateData(previousTotalStars));
+	}
+
+
+	public class StateData : AbstractStateData
+	{
+		public readonly CompetitiveRunData RunData;
+
+		public StateData(CompetitiveRunData runData)
+		{
+			RunData = runData;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+public enum QueueMode
+{
+  None,
+  Before,
+  After
+}
+
+/// <summary>
+/// Down is 0, so an unset KeyState reads as Down.
+/// </summary>
+public enum KeyState
+{
+  Down,
+  Up,
+  Hold
+}

@@ -1,0 +1,14 @@
+public class GameFSM : AbstractFSM {
+    public void StartupGame() {
+        Transition.Instance.Play(null, true);
+
+        // Players who have not finished the introduction start straight in its gameplay state,
+        // skipping the title screen.
+        if (Persistence.IsQuestCompleted(Quest.CompleteIntroduction)) {
+            LoadingScreen.Instance.Hide(false);
+            GotoState<EnterState>();
+        } else {
+            GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(queued: false, replay: false));
+        }
+    }
+}

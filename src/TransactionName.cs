@@ -1,0 +1,34 @@
+/// <summary>
+/// Values run from 0 in declaration order. Inserting a name renumbers every later one, so new names
+/// go at the end.
+/// </summary>
+public enum TransactionName {
+  PLAY_LEVEL,
+  PLAY_SURVIVAL,
+  FINISH_MISSION,
+  DOUBLER_AD,
+  DOUBLER_BOOST,
+  BUY_STARTER_PACK,
+  BUY_DOUBLE_COINS,
+  BUY_COINS_10,
+  BUY_COINS_50,
+  BUY_COINS_500,
+  BUY_PLANE,
+  BUY_SKIN,
+  CONSTRUCT_PACK,
+  BUYOUT_PACK,
+  BUY_UPGRADE,
+  BUY_REVIVE,
+  REPORT,
+  SHOP_ADWATCH_COINS,
+  SHOP_VISIT_FACEBOOK,
+  ALL_STARS_PACK,
+  ALL_MEDALS_PACK,
+  BUY_UNLIMITED_FUEL_SUBSCRIPTION,
+  CUSTOMER_SERVICE_GIFT,
+  PROFILE_AVATAR,
+  PROFILE_TITLE,
+  WIN_COMPETITIVE_MATCH,
+	BUY_UNLIMITED_FUEL,
+	BUY_FIRST_REVIVE_FREE
+}
