@@ -1,10 +1,3 @@
-public enum QueueMode
-{
-  None,
-  Before,
-  After
-}
-
 /// <summary>
 /// Down is 0, so an unset KeyState reads as Down.
 /// </summary>
