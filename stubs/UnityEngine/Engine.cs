@@ -33,6 +33,10 @@ namespace UnityEngine
         /// <summary>Called every frame after Update and the coroutines (tweens and other library loops).</summary>
         public static event Action FrameUpdated;
 
+        /// <summary>Called at the end of Reset, so the other parts of the stand-in (scenes, input,
+        /// physics answers) drop what they hold.</summary>
+        internal static event Action WorldReset;
+
         /// <summary>Runs the given number of frames, each of the given length in real seconds.</summary>
         public static void RunFrames(int count, float frameSeconds)
         {
@@ -56,6 +60,7 @@ namespace UnityEngine
             sceneObjects.Clear();
             fixedAccumulator = 0f;
             Time.ResetClock();
+            WorldReset?.Invoke();
         }
 
         static void Step(float dt)

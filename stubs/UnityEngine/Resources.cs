@@ -1,0 +1,159 @@
+// Stand-in for UnityEngine.Resources and TextAsset. It reads the game's own data from the
+// Resources folder at the repository root (beside src/), or from Resources.rootPath when the
+// player program or a test sets it. The files there, by a path P given without extension:
+//   P.asset  a ScriptableObject: a JSON object of its serialized fields (Unity's field rules, as
+//            JsonUtility), with "m_Script" naming its C# class (optional when Load<T> asks for that
+//            class itself). A field that refers to another asset holds that asset's Resources path.
+//   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.
+// Prefabs, sprites, textures, sounds and any path with nothing there answer as the engine does:
+// Load gives null and LoadAll an empty array. A loaded asset stays loaded (Load gives the same
+// object again) until UnloadAsset or Engine.Reset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            this.text = text;
+        }
+
+        public string text { get; }
+
+        public override string ToString() => text;
+    }
+
+    public static class Resources
+    {
+        static readonly string[] TextExtensions = { ".txt", ".json", ".xml", ".csv", ".bytes", ".html", ".htm", ".yaml", ".fnt" };
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Type> scripts = new Dictionary<string, Type>();
+        static string root;
+
+        static Resources()
+        {
+            Engine.WorldReset += loaded.Clear;
+        }
+
+        /// <summary>The folder the assets are read from.</summary>
+        public static string rootPath
+        {
+            get { return root ?? (root = FindRoot()); }
+            set
+            {
+                root = value;
+                loaded.Clear();
+            }
+        }
+
+        static string FindRoot()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                if (Directory.Exists(Path.Combine(dir.FullName, "src")) && Directory.Exists(Path.Combine(dir.FullName, "stubs")))
+                    return Path.Combine(dir.FullName, "Resources");
+            return Path.Combine(AppContext.BaseDirectory, "Resources");
+        }
+
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string full = Path.Combine(rootPath, path ?? "");
+            string folder = Path.GetDirectoryName(full);
+            if (!Directory.Exists(folder))
+                return null;
+            string name = Path.GetFileName(full);
+            foreach (var file in Directory.GetFiles(folder, name + ".*").OrderBy(f => f, StringComparer.Ordinal))
+                if (Path.GetFileNameWithoutExtension(file) == name && LoadFile(file, systemTypeInstance) is Object asset)
+                    return asset;
+            return null;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string full = Path.Combine(rootPath, path ?? "");
+            var files = new List<string>();
+            if (Directory.Exists(full))
+                files.AddRange(Directory.GetFiles(full, "*", SearchOption.AllDirectories));
+            string folder = Path.GetDirectoryName(full);
+            if (!string.IsNullOrEmpty(path) && Directory.Exists(folder))
+                files.AddRange(Directory.GetFiles(folder, Path.GetFileName(full) + ".*")
+                    .Where(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full)));
+            return files.OrderBy(f => f, StringComparer.Ordinal).Select(f => LoadFile(f, typeof(T))).OfType<T>().ToArray();
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            foreach (var key in loaded.Where(p => ReferenceEquals(p.Value, assetToUnload)).Select(p => p.Key).ToList())
+                loaded.Remove(key);
+        }
+
+        // What the game still refers to stays loaded, and an asset loaded again reads the same
+        // files, so nothing needs to be dropped here.
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var operation = new AsyncOperation();
+            operation.Complete();
+            return operation;
+        }
+
+        static Object LoadFile(string file, Type wanted)
+        {
+            if (loaded.TryGetValue(file, out var cached) && cached)
+                return wanted.IsInstanceOfType(cached) ? cached : null;
+            string extension = Path.GetExtension(file).ToLowerInvariant();
+            string name = Path.GetFileNameWithoutExtension(file);
+            Object asset = null;
+            if (TextExtensions.Contains(extension))
+            {
+                if (wanted.IsAssignableFrom(typeof(TextAsset)))
+                    asset = new TextAsset(File.ReadAllText(file)) { name = name };
+            }
+            else if (extension == ".asset")
+            {
+                string json = File.ReadAllText(file);
+                var type = ScriptType((string)JObject.Parse(json)["m_Script"]);
+                if (type == null && typeof(ScriptableObject).IsAssignableFrom(wanted) && !wanted.IsAbstract)
+                    type = wanted;
+                if (type == null || !wanted.IsAssignableFrom(type) || !typeof(ScriptableObject).IsAssignableFrom(type))
+                    return null;
+                var so = (ScriptableObject)UnitySerialization.New(type);
+                so.name = name;
+                // Registered before its fields are read, so assets that refer to each other resolve.
+                loaded[file] = so;
+                UnitySerialization.Populate(json, so, true);
+                Engine.SendMessage(so, "Awake");
+                Engine.SendMessage(so, "OnEnable");
+                return so;
+            }
+            if (asset != null)
+                loaded[file] = asset;
+            return asset;
+        }
+
+        static Type ScriptType(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+            if (!scripts.TryGetValue(name, out var type))
+            {
+                type = AppDomain.CurrentDomain.GetAssemblies()
+                    .Select(a => a.GetType(name, false))
+                    .FirstOrDefault(t => t != null);
+                scripts[name] = type;
+            }
+            return type;
+        }
+    }
+}

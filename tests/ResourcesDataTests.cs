@@ -1,0 +1,57 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game's data read from a Resources folder of the test's own.</summary>
+public class ResourcesDataTests : EngineTest, System.IDisposable
+{
+    readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+    void Write(string path, string text)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, path)));
+        File.WriteAllText(Path.Combine(root, path), text);
+        Resources.rootPath = root;
+    }
+
+    public new void Dispose()
+    {
+        Resources.rootPath = null;
+        Directory.Delete(root, true);
+        base.Dispose();
+    }
+
+    [Fact]
+    public void WaterCurveAssetLoadsAndItsCurvesInterpolate()
+    {
+        Write("Creation/Other/WaterCurves/Standard.asset",
+            "{\"m_Script\":\"WaterCurve\",\"EdgeWaterCurve\":{\"m_Curve\":[{\"time\":0,\"value\":0},{\"time\":2,\"value\":1}]}}");
+
+        var curves = WaterCurve.GetDefault();
+
+        Assert.Same(curves, WaterCurve.GetDefault());
+        Assert.Equal("Standard", curves.name);
+        // Flat tangents: the Hermite curve is at half height halfway and eases in and out.
+        Assert.Equal(0.5f, curves.EdgeWaterCurve.Evaluate(1f), 4);
+        Assert.Equal(0.15625f, curves.EdgeWaterCurve.Evaluate(0.5f), 4);
+        Assert.Equal(1f, curves.EdgeWaterCurve.Evaluate(5f));
+    }
+
+    [Fact]
+    public void LocalizationFollowsTheSystemLanguageColumn()
+    {
+        Write("Generated/Localization.txt", "2\nEnglish\nDutch\nmission-progress\n{progress} of {target}\n{progress} van {target}\n");
+        Application.systemLanguage = SystemLanguage.Dutch;
+        try
+        {
+            Localization.Load();
+
+            Assert.Equal("Dutch", Localization.CurrentLanguage);
+            Assert.Equal("3 van 10", Localization.GetTranslation("mission-progress", "progress", 3, "target", 10));
+        }
+        finally
+        {
+            Application.systemLanguage = SystemLanguage.English;
+        }
+    }
+}
