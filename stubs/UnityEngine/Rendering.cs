@@ -104,6 +104,7 @@ namespace UnityEngine
         public bool HasProperty(string name) => properties.ContainsKey(name);
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public Color GetColor(string name) => properties.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
+        public Vector4 GetVector(string name) => properties.TryGetValue(name, out var v) && v is Vector4 w ? w : Vector4.zero;
         public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? v as Texture : null;
     }
 
