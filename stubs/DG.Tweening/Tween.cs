@@ -13,12 +13,12 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Linear = 1,
+        Linear,
         InSine,
         OutSine,
         InOutSine,
-        OutQuad = 6,
-        OutBack = 27
+        OutQuad,
+        OutBack
     }
 
     public enum UpdateType

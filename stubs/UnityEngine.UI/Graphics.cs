@@ -17,10 +17,6 @@ namespace UnityEngine.UI
         }
 
         public RectTransform rectTransform => transform as RectTransform;
-
-        public virtual void SetNativeSize()
-        {
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -30,19 +26,14 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-
-        public override void SetNativeSize()
-        {
-            if (sprite != null)
-                rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
-        }
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
 
-        public override void SetNativeSize()
+        // The size of the texture in pixels.
+        public void SetNativeSize()
         {
             if (texture != null)
                 rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
