@@ -1,7 +1,8 @@
 // Stand-in for DOTween (DG.Tweening): tweens, their settings and callbacks, and the runner that
 // plays them in the engine's frames (hooked on Engine.FrameUpdated). A tween waits its delay,
 // then takes its value from where it is at that moment to its end value over its duration,
-// shaped by its ease, calling OnStart, OnUpdate each frame, then OnComplete.
+// shaped by its ease, calling OnStart, OnUpdate each frame, then OnComplete. SetUpdate(true) runs
+// it on unscaled time. A Late tween runs with the others: the engine stand-in has no hook after LateUpdate.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
