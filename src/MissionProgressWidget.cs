@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Extensions;
 using TMPro;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Logic;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "PriteTix/Plane Bundle Library", order = 200)]

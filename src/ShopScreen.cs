@@ -5,7 +5,6 @@ using Analytics;
 using DG.Tweening;
 using Monetization;
 using TMPro;
-using UI.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;

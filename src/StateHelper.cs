@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using DG.Tweening;
-using SampleClassLibrary;
 using Analytics;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PelneVo.Attributes;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

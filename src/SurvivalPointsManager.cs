@@ -1,5 +1,4 @@
 using System;
-using PelneVo.Attributes;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+// Needs Object.DontDestroyOnLoad from the engine's scene stand-in.
+public static partial class CoroutineHelper
+{
+    static partial void KeepAcrossScenes(GameObject hostObject)
+    {
+        Object.DontDestroyOnLoad(hostObject);
+    }
+}
