@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public class ImageColorAnimation : MonoBehaviour
 {
     [Header("References")]
+    [Tooltip("The image on this object when not set.")]
     [SerializeField] private Image image;
 
     [Header("Settings")]
@@ -33,6 +34,11 @@ public class ImageColorAnimation : MonoBehaviour
         if (gradient == null)
         {
             return;
+        }
+
+        if (image == null)
+        {
+            image = GetComponent<Image>();
         }
 
         float time = cycleDuration > 0f ? Mathf.PingPong(Time.unscaledTime * 2f / cycleDuration, 1f) : 0f;

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public class TweeningPageDot : MonoBehaviour
 {
     [Header("References")]
+    [Tooltip("Optional; without it the dot only scales.")]
     [SerializeField] private Image image;
 
     [Header("Settings")]
@@ -27,12 +28,21 @@ public class TweeningPageDot : MonoBehaviour
         if (instant)
         {
             transform.localScale = scale;
-            image.color = color;
+
+            if (image != null)
+            {
+                image.color = color;
+            }
+
             return;
         }
 
         transform.DOScale(scale, tweenDuration).SetEase(Ease.OutBack).SetUpdate(true).SetTarget(this);
-        image.DOColor(color, tweenDuration).SetUpdate(true).SetTarget(this);
+
+        if (image != null)
+        {
+            image.DOColor(color, tweenDuration).SetUpdate(true).SetTarget(this);
+        }
     }
 
     private void OnDestroy()
