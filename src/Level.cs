@@ -202,7 +202,7 @@ public class Level : AbstractLevel, ITimeChallenge, ILevelDesigner
 			}
 		}
 
-		return new LevelScoreInfo(flushCount, isRecentHighscore, fireCount, starCount, isAllStars, isTimed, duration, isRecentHighTime, coinReward);
+		return new LevelScoreInfo(flushCount, isRecentHighscore, fireCount, starCount, isAllStars, isTimed, duration, isRecentHighTime, coinReward, this);
 	}
 
 	public int GetIndexInPack()

@@ -491,6 +491,17 @@ public static class Persistence
 		return service.GetFloat("Level Competitive Score: " + key, -1000);
 	}
 
+	public static void SetLevelRunRecording(string key, string recording)
+	{
+		service.SetString("Level Run Recording: " + key, recording);
+	}
+
+	public static string GetLevelRunRecording(string key)
+	{
+		// With no stored run, null is returned.
+		return service.GetString("Level Run Recording: " + key, null);
+	}
+
 	public static int GetLevelTimedFlushCount(string key)
 	{
 		return service.GetInt("Level " + key + " Timed Flush Count", 0);

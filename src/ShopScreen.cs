@@ -72,7 +72,7 @@ public class ShopScreen : AbstractScreen<ShopScreen>
 	public event Action OnBuyUnlimitedFuel;
 	public event Action OnBuyFirstReviveFree;
 	public event Action OnSubscribe;
-	public event Action<ShopCoinAmount, Transform> OnBuyCoins;
+	public event Action<Monetization.ShopCoinAmount, Transform> OnBuyCoins;
 	public event Action<Transform> OnFreeCoins;
 	public event Action OnFreeRefuel;
 	public event Action<Transform> OnVisitFacebook;
@@ -186,17 +186,17 @@ public class ShopScreen : AbstractScreen<ShopScreen>
 
 		// Page 4
 
-		ShopCoinAmount baseAmount = Monetization.Monetization.Instance.ShopCoinAmounts[0];
+		Monetization.ShopCoinAmount baseAmount = Monetization.Monetization.Instance.ShopCoinAmounts[0];
 		float basePrice = InAppPurchases.GetPrice(baseAmount.ProductID);
 		float baseValue = (basePrice != 0f) ? baseAmount.Coins/basePrice : 0f;
 
-		List<ShopCoinAmount> coinAmounts = Monetization.Monetization.Instance.ShopCoinAmounts;
+		List<Monetization.ShopCoinAmount> coinAmounts = Monetization.Monetization.Instance.ShopCoinAmounts;
 
 		if(Service.IsShopCoinsOrderDecending)
 		{
 			// The list is copied before reversing so the shared Monetization list keeps its order
 			// and index 0 stays the base bundle.
-			coinAmounts = new List<ShopCoinAmount>(Monetization.Monetization.Instance.ShopCoinAmounts);
+			coinAmounts = new List<Monetization.ShopCoinAmount>(Monetization.Monetization.Instance.ShopCoinAmounts);
 			coinAmounts.Reverse();
 		}
 
