@@ -8,9 +8,10 @@ using UnityEngine;
 public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 {
 	/// <summary>
-	/// ShowLoadingScreen is false when the player starts from a screen of the level flow (level
-	/// info, crashed), which already covers the switch: the level is then built behind a plain black
-	/// screen instead of the full loading screen.
+	/// ShowLoadingScreen is false when the player starts from the level info or the crashed screen,
+	/// right after paying the fuel: the run follows at once, so the level is built behind a plain
+	/// black screen instead of the full loading screen. Other entries (pause retry, debug) load
+	/// with the full screen.
 	/// </summary>
 	public class StateData : AbstractStateData
 	{
@@ -308,7 +309,10 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 			planeRunRecorder = PlaneRunRecorder.StartRecording();
 			planeRunRecorder.Pause();
 
-			// Resetting the level removed the previous ghost with the other level elements.
+			if (timeGhost != null)
+			{
+				Destroy(timeGhost.gameObject);
+			}
 			timeGhost = null;
 			if (Persistence.GhostsEnabled)
 			{
@@ -340,6 +344,11 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 			// medals count.
 			AbstractScreen<TimerScreen>.Instance.Initialize(stateData.LevelPrefab, stateData.LevelPrefab.IsTimeTrialsUnlocked());
 			AbstractScreen<TimerScreen>.Instance.Show();
+			// A timed run shows the medal times until the first throttle press.
+			if (stateData.LevelPrefab.IsTimeTrialsUnlocked())
+			{
+				AbstractScreen<TimerScreen>.Instance.ShowOverview(false);
+			}
 
 			Analytics.Service.DispatchUIScreenOpened(Analytics.ScreenCategory.LEVELS, Analytics.ScreenName.GAMEPLAY);
 			Analytics.Service.DispatchLevelRunStarted(stateData.LevelPrefab);
