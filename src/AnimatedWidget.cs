@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
+using DG.Tweening.Core;
 using UnityEngine;
 
 /// <summary>

@@ -7,7 +7,7 @@ using UnityEngine;
 /// sound effect is not played while its setting is off, and a loop or music track keeps running
 /// silently so it is heard again as soon as the setting is switched back on.
 /// </summary>
-public static partial class Audio
+public static class Audio
 {
     /// <summary>
     /// Seconds a music track takes to fade out when stopped with a fade.
@@ -226,14 +226,10 @@ public static partial class Audio
         if (host == null)
         {
             host = new GameObject("Audio");
-            KeepAcrossScenes(host);
+            Object.DontDestroyOnLoad(host);
         }
 
         return host;
     }
 
-    /// <summary>
-    /// Implemented where the engine's DontDestroyOnLoad is available.
-    /// </summary>
-    static partial void KeepAcrossScenes(GameObject hostObject);
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 /// object may be switched off before the action is due. Everything runs on one hidden host object
 /// that is created on first use and kept across scene loads.
 /// </summary>
-public static partial class CoroutineHelper
+public static class CoroutineHelper
 {
     private static Host host;
 
@@ -53,17 +53,13 @@ public static partial class CoroutineHelper
         if (host == null)
         {
             var hostObject = new GameObject("CoroutineHelper");
-            KeepAcrossScenes(hostObject);
+            UnityEngine.Object.DontDestroyOnLoad(hostObject);
             host = hostObject.AddComponent<Host>();
         }
 
         return host;
     }
 
-    /// <summary>
-    /// Implemented where the engine's DontDestroyOnLoad is available.
-    /// </summary>
-    static partial void KeepAcrossScenes(GameObject hostObject);
 
     private static IEnumerator DelayOverTime(float seconds, Action action, bool real, bool pauseWithApplication)
     {

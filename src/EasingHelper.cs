@@ -4,7 +4,7 @@ using UnityEngine;
 /// Easing curves mapping a progress t of 0..1 to an eased 0..1; the sine ones also work as float
 /// extensions, e.g. factor.EaseInOutSine().
 /// </summary>
-public static partial class EasingHelper
+public static class EasingHelper
 {
     public static float Ease(EasingType type, float t)
     {
@@ -46,5 +46,18 @@ public static partial class EasingHelper
     public static float EaseInOutSine(this float t)
     {
         return 0.5f * (1f - Mathf.Cos(t * Mathf.PI));
+    }
+
+    /// <summary>
+    /// Eases t along a designer-made curve; without one t is returned as it is.
+    /// </summary>
+    public static float EaseCustom(CustomEase ease, float t)
+    {
+        if (ease == null || ease.Curve == null)
+        {
+            return t;
+        }
+
+        return ease.Curve.Evaluate(t);
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Needs UnityEngine.Input, KeyCode and Touch from the engine stand-in.
 /// <summary>
 /// Keyboard and touch queries.
 /// </summary>

@@ -56,7 +56,7 @@ public class LevelChunkThumbnailMaker : MonoBehaviour
 			}
 			foreach (Surface.Water water in surface.Waters)
 			{
-				Vector2[] points = water.Points;
+				Vector2[] points = water.Points.ToArray();
 				foreach (Vector2 localPosition in points)
 				{
 					Vector3 waterWorldPosition = surface.transform.TransformPoint(localPosition);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Analytics;
 
 /// <summary>
 /// Reports a screen-opened analytics event each time the leaderboard widget finishes loading,

@@ -1,9 +1,10 @@
+using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
 /// List extensions.
 /// </summary>
-public static partial class ListHelper
+public static class ListHelper
 {
     /// <summary>
     /// The last item, or the default value for an empty list.
@@ -69,5 +70,13 @@ public static partial class ListHelper
         {
             list.AddDistinct(item);
         }
+    }
+
+    /// <summary>
+    /// A random item, or the default value for an empty list.
+    /// </summary>
+    public static T GetRandom<T>(this List<T> list)
+    {
+        return list.Count > 0 ? list[Random.Range(0, list.Count)] : default(T);
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Geometry and number helpers, and the Vector3 SetX/SetY/SetZ extensions.
 /// </summary>
-public static partial class MathHelper
+public static class MathHelper
 {
     /// <summary>
     /// Where the line through a1 and a2 crosses the line through b1 and b2; both lines run on past
@@ -61,5 +61,13 @@ public static partial class MathHelper
     {
         vector.z = z;
         return vector;
+    }
+
+    /// <summary>
+    /// 1 or -1 with even chances.
+    /// </summary>
+    public static float OneOrMinusOne()
+    {
+        return Random.value < 0.5f ? -1f : 1f;
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// appends its vertices to the mesh and its triangles to one submesh, so several calls build one
 /// mesh with a submesh per material.
 /// </summary>
-public static partial class MeshGenerationHelper
+public static class MeshGenerationHelper
 {
     /// <summary>
     /// A strip of quads joining ring a to ring b point by point: quad i spans a[i], a[i+1], b[i+1]
@@ -166,10 +166,14 @@ public static partial class MeshGenerationHelper
     }
 
     /// <summary>
-    /// Appends the new vertices' colors to the mesh's; implemented where the engine's Mesh.colors
-    /// is available.
+    /// Appends the new vertices' colors to the mesh's.
     /// </summary>
-    static partial void AppendColors(Mesh mesh, List<Color> colors);
+    private static void AppendColors(Mesh mesh, List<Color> colors)
+    {
+        var all = new List<Color>(mesh.colors);
+        all.AddRange(colors);
+        mesh.colors = all.ToArray();
+    }
 
     /// <summary>
     /// Ear clipping in the x/y plane. Returns indices into points, three per triangle, each

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Plays one music track at a time, as an AudioLoop, and keeps what was stopped so it can be
 /// continued. Loudness is an extra volume factor that can be eased over time.
 /// </summary>
-public partial class MusicPlayer : MonoBehaviour
+public class MusicPlayer : MonoBehaviour
 {
     private const string LOUDNESS_MODIFIER = "loudness";
 
@@ -28,7 +28,7 @@ public partial class MusicPlayer : MonoBehaviour
             if (instance == null)
             {
                 var hostObject = new GameObject("MusicPlayer");
-                KeepAcrossScenes(hostObject);
+                Object.DontDestroyOnLoad(hostObject);
                 instance = hostObject.AddComponent<MusicPlayer>();
             }
 
@@ -36,10 +36,6 @@ public partial class MusicPlayer : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Implemented where the engine's DontDestroyOnLoad is available.
-    /// </summary>
-    static partial void KeepAcrossScenes(GameObject hostObject);
 
     /// <summary>
     /// Plays the named track. The track already playing goes on undisturbed; another one fades

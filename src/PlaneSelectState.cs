@@ -1,5 +1,5 @@
 using System;
-using Analytics;
+using static Analytics;
 
 /// <summary>
 /// Plane and skin browser. It returns to the queued caller if there is one, otherwise to the menu.

@@ -1,4 +1,4 @@
-using Analytics;
+using static Analytics;
 using UnityEngine;
 
 /// <summary>

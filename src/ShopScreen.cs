@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using ABTesting;
-using Analytics;
+using static ABTesting;
+using ScreenCategory = Analytics.ScreenCategory;
 using DG.Tweening;
-using Monetization;
+using static Monetization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -185,17 +185,17 @@ public class ShopScreen : AbstractScreen<ShopScreen>
 
 		// Page 4
 
-		Monetization.ShopCoinAmount baseAmount = Monetization.Monetization.Instance.ShopCoinAmounts[0];
+		Monetization.ShopCoinAmount baseAmount = Monetization.Instance.ShopCoinAmounts[0];
 		float basePrice = InAppPurchases.GetPrice(baseAmount.ProductID);
 		float baseValue = (basePrice != 0f) ? baseAmount.Coins/basePrice : 0f;
 
-		List<Monetization.ShopCoinAmount> coinAmounts = Monetization.Monetization.Instance.ShopCoinAmounts;
+		List<Monetization.ShopCoinAmount> coinAmounts = Monetization.Instance.ShopCoinAmounts;
 
 		if(Service.IsShopCoinsOrderDecending)
 		{
 			// The list is copied before reversing so the shared Monetization list keeps its order
 			// and index 0 stays the base bundle.
-			coinAmounts = new List<Monetization.ShopCoinAmount>(Monetization.Monetization.Instance.ShopCoinAmounts);
+			coinAmounts = new List<Monetization.ShopCoinAmount>(Monetization.Instance.ShopCoinAmounts);
 			coinAmounts.Reverse();
 		}
 
@@ -236,7 +236,7 @@ public class ShopScreen : AbstractScreen<ShopScreen>
 		ShopButton adwatchCoinsButton = AddButton(page5, buttonPrefabSmall);
 		adwatchCoinsButton.Initialize(adwatchCoinsIcon, "shop-free-coins-title", string.Empty, string.Empty, Quest.None, ShopButton.ButtonType.Adwatch, () => { if(OnFreeCoins != null) OnFreeCoins(adwatchCoinsButton.CoinRewardLocator); });
 		adwatchCoinsButton.GetInfoText().LocalizedText.SetDynamicTranslation(() => {
-			string coinsString = StringHelper.AbbreviateInt(Monetization.Monetization.Instance.ShopAdwatchCoinReward, 4);
+			string coinsString = StringHelper.AbbreviateInt(Monetization.Instance.ShopAdwatchCoinReward, 4);
 			return Localization.GetTranslation("product-coins-info", "coins", coinsString);
 		});
 
@@ -258,7 +258,7 @@ public class ShopScreen : AbstractScreen<ShopScreen>
 			}
 			else
 			{
-				string coinsString = StringHelper.AbbreviateInt(Monetization.Monetization.Instance.ShopVisitFacebookCoinReward, 4);
+				string coinsString = StringHelper.AbbreviateInt(Monetization.Instance.ShopVisitFacebookCoinReward, 4);
 				return Localization.GetTranslation("product-coins-info", "coins", coinsString);
 			}
 		});

@@ -1,4 +1,3 @@
-using Monetization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;

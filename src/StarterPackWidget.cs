@@ -1,4 +1,4 @@
-using Monetization;
+using static Monetization;
 using TMPro;
 using UnityEngine;
 
@@ -15,8 +15,8 @@ public class StarterPackWidget : MonoBehaviour
 
 	void OnEnable()
 	{
-		string coinsString = StringHelper.AbbreviateInt(Monetization.Monetization.Instance.ShopStarterPackCoinReward, 4);
-		string fuelString = Monetization.Monetization.Instance.ShopStarterPackFuelMaxReward.ToString();
+		string coinsString = StringHelper.AbbreviateInt(Monetization.Instance.ShopStarterPackCoinReward, 4);
+		string fuelString = Monetization.Instance.ShopStarterPackFuelMaxReward.ToString();
 
 		TextMeshProHelper.SetLocalizedText(coinsText, Localization.GetTranslation("starter-pack-screen-coins", "amount", coinsString));
 		TextMeshProHelper.SetLocalizedText(fuelText, Localization.GetTranslation("starter-pack-screen-fuel", "amount", fuelString));

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using DG.Tweening;
-using Analytics;
+using static Analytics;
 
 /// <summary>
 /// Extension helpers for AbstractState that start runs, take fuel or coin payments and send the

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using TMPro;
 
-// Needs TextMeshPro (TMPro).
 /// <summary>
 /// Writes already translated text into TextMeshPro labels in a font that has the current
 /// language's letters.

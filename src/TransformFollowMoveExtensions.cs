@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 
-// Needs DOTween (DG.Tweening).
 public static class TransformFollowMoveExtensions
 {
     /// <summary>

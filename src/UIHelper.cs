@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// Needs Unity UI (UnityEngine.UI).
 /// <summary>
 /// Unity UI helpers.
 /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Game;
 
 /// <summary>
 /// Falling water bomb that floats on water, explodes on ground and deletes itself when it drifts

@@ -1,7 +1,6 @@
-// Stand-in for Spine's Unity components (Spine.Unity: SkeletonRenderer, SkeletonAnimation). Nothing
-// is drawn; SkeletonAnimation drives its AnimationState (see Spine/AnimationState.cs) with the frame
-// time. SkeletonAnimator is not here: its Translator.Animator returns UnityEngine.Animator, which is
-// another part of the engine stand-in.
+// Stand-in for Spine's Unity components (Spine.Unity: SkeletonRenderer, SkeletonAnimation,
+// SkeletonAnimator). Nothing is drawn; SkeletonAnimation drives its AnimationState (see
+// Spine/AnimationState.cs) with the frame time; SkeletonAnimator hands its Animator on.
 using UnityEngine;
 
 namespace Spine.Unity
@@ -28,6 +27,22 @@ namespace Spine.Unity
         void Update()
         {
             Update(Time.deltaTime);
+        }
+    }
+}
+
+namespace Spine.Unity
+{
+    // Drives a skeleton from a Mecanim Animator; the Animator keeps its parameters (see Animation.cs).
+    public class SkeletonAnimator : SkeletonRenderer
+    {
+        MecanimTranslator translator;
+
+        public MecanimTranslator Translator => translator ?? (translator = new MecanimTranslator { Animator = GetComponent<Animator>() ?? gameObject.AddComponent<Animator>() });
+
+        public class MecanimTranslator
+        {
+            public Animator Animator { get; internal set; }
         }
     }
 }

@@ -17,6 +17,7 @@ namespace TMPro
     {
         public virtual string text { get; set; } = "";
         public FontStyles fontStyle { get; set; }
+        public TMP_FontAsset font { get; set; }
 
         // The alpha of the text's color.
         public float alpha

@@ -18,10 +18,20 @@ namespace UnityEngine
         JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
     }
 
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+    }
+
     public static class Input
     {
+        /// <summary>The touches of this frame: none, unless a caller sets them.</summary>
+        public static Touch[] touches { get; set; } = new Touch[0];
+
         // Held controls, each with the frame in which it went down.
         static readonly Dictionary<string, int> held = new Dictionary<string, int>();
+        static readonly Dictionary<string, int> released = new Dictionary<string, int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         static Input()
@@ -29,14 +39,16 @@ namespace UnityEngine
             Engine.WorldReset += () =>
             {
                 held.Clear();
+                released.Clear();
+                touches = new Touch[0];
                 axes.Clear();
             };
         }
 
         static void Set(string control, bool down)
         {
-            if (!down)
-                held.Remove(control);
+            if (!down && held.Remove(control))
+                released[control] = Time.frameCount + 1;
             else if (!held.ContainsKey(control))
                 held[control] = Time.frameCount + 1;
         }
@@ -58,6 +70,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => IsHeld("key:" + key);
         public static bool GetKeyDown(KeyCode key) => WentDown("key:" + key);
+        public static bool GetKeyUp(KeyCode key) => released.TryGetValue("key:" + key, out int frame) && frame == Time.frameCount;
         public static bool GetButton(string buttonName) => IsHeld("button:" + buttonName);
         public static bool GetButtonDown(string buttonName) => WentDown("button:" + buttonName);
         public static bool GetMouseButton(int button) => IsHeld("mouse:" + button);

@@ -127,6 +127,13 @@ namespace UnityEngine
             return Cloner.Clone(original, null, false);
         }
 
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var t = Cloner.TransformOf(target);
+            if (t != null)
+                t.root.gameObject.sceneName = "DontDestroyOnLoad";
+        }
+
         public static T FindObjectOfType<T>() where T : Object
         {
             return (T)FindObjectOfType(typeof(T));

@@ -173,6 +173,7 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector2[] uv2 { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
         public Bounds bounds { get; private set; }
 
         public int[] triangles
@@ -201,6 +202,7 @@ namespace UnityEngine
             vertices = new Vector3[0];
             uv = new Vector2[0];
             uv2 = new Vector2[0];
+            colors = new Color[0];
             submeshes = new List<int[]> { new int[0] };
         }
 
