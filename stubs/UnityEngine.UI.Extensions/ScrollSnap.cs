@@ -83,10 +83,3 @@ namespace UnityEngine.UI.Extensions
     }
 }
 
-// Some screens import the library's old namespace too; a namespace exists only with a type in it.
-namespace UI.Extensions
-{
-    static class NamespaceMarker
-    {
-    }
-}
