@@ -92,7 +92,7 @@ public abstract class AbstractFSM : AbstractState
         }
     }
 
-    public void GotoState<T, U>(U data, bool showTransition = false, QueueMode tweenMode = QueueMode.None, bool isActivatedFromTransition = false, Action onTransition = null) where T : AbstractStateWithData<U> where U : AbstractStateData
+    public void GotoState<T, U>(U stateData, bool showTransition = false, QueueMode queueMode = QueueMode.None, bool isActivatedFromTransition = false, Action onTransition = null) where T : AbstractStateWithData<U> where U : AbstractStateData
     {
         Action action = () =>
         {
@@ -105,7 +105,7 @@ public abstract class AbstractFSM : AbstractState
                         onTransition();
                     }
 
-                    GotoState<T, U>(data, false, QueueMode.None, true);
+                    GotoState<T, U>(stateData, false, QueueMode.None, true);
                 });
             }
             else
@@ -119,7 +119,7 @@ public abstract class AbstractFSM : AbstractState
 
                 // Data is set before Activate so OnActivate can read it; the same instance keeps
                 // its last data when reused.
-                newState.SetData(data);
+                newState.SetData(stateData);
 
                 CurrentState = newState;
 
@@ -134,7 +134,7 @@ public abstract class AbstractFSM : AbstractState
             }
         };
 
-        switch (tweenMode)
+        switch (queueMode)
         {
             case QueueMode.Before:
                 queueStateActions.Insert(0, action);

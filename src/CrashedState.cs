@@ -120,11 +120,11 @@ public class CrashedState : AbstractStateWithData<CrashedState.StateData>
         // level is destroyed during the transition.
         if (stateData.LevelPrefab.Pack == null)
         {
-            fsm.GotoState<LevelPackSelectState, LevelPackSelectState.StateData>(new LevelPackSelectState.StateData(), true, QueueMode.None, transitionCallback);
+            fsm.GotoState<LevelPackSelectState, LevelPackSelectState.StateData>(new LevelPackSelectState.StateData(), true, QueueMode.None, false, transitionCallback);
         }
         else
         {
-            fsm.GotoState<LevelSelectState, LevelSelectState.StateData>(new LevelSelectState.StateData(stateData.LevelPrefab.Pack), true, QueueMode.None, transitionCallback);
+            fsm.GotoState<LevelSelectState, LevelSelectState.StateData>(new LevelSelectState.StateData(stateData.LevelPrefab.Pack), true, QueueMode.None, false, transitionCallback);
         }
     }
     private void OnTopBarShop(ShopScreen.PageIndex pageIndex)
@@ -132,7 +132,7 @@ public class CrashedState : AbstractStateWithData<CrashedState.StateData>
         fsm.ClearQueue();
         // The shop transition destroys the level and restores the default theme, then level info
         // for this level is queued after the shop.
-        fsm.GotoState<ShopState, ShopState.StateData>(new ShopState.StateData(pageIndex), true, QueueMode.After, delegate
+        fsm.GotoState<ShopState, ShopState.StateData>(new ShopState.StateData(pageIndex), true, QueueMode.After, false, delegate
         {
             Level.DestructLevel();
             Theme.SetTheme(Theme.GetDefault(), true, true);

@@ -38,7 +38,7 @@ public class DebugOptions : MonoBehaviour {
 		LevelRunData.Instance.ResetRun();
 
 		var game = FindObjectOfType<GameFSM>();
-		var data = new SurvivalGameplayState.StateData(stage);
+		var data = new SurvivalGameplayState.StateData(stage, false, false);
 		game.GotoState<SurvivalGameplayState, SurvivalGameplayState.StateData>(data);
 	}
 }

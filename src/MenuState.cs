@@ -209,14 +209,14 @@ public class MenuState : AbstractState
         // the registration callback continues to competitive.
         if (!string.IsNullOrEmpty(Persistence.DisplayName))
         {
-            fsm.GotoState<CompetitiveStartState, CompetitiveStartState.StateData>(new CompetitiveStartState.StateData());
+            fsm.GotoState<CompetitiveStartState, CompetitiveStartState.StateData>(new CompetitiveStartState.StateData(false));
         }
         else
         {
             Analytics.Service.DispatchUIScreenOpened(Analytics.ScreenCategory.COMPETITIVE, Analytics.ScreenName.NOT_REGISTERED);
             RegisterScreen.Show(false, displayName =>
             {
-                fsm.GotoState<CompetitiveStartState, CompetitiveStartState.StateData>(new CompetitiveStartState.StateData());
+                fsm.GotoState<CompetitiveStartState, CompetitiveStartState.StateData>(new CompetitiveStartState.StateData(false));
             });
         }
     }

@@ -96,7 +96,7 @@ public class MissionsScreen : AbstractScreen<MissionsScreen>
         // and the slot changes only on success.
         PendingScreen.ShowPending("mission-skip", () =>
         {
-            AdType adType = AdType.REWARDED;
+            AdType adType = AdType.Rewarded;
             string placement = $"{AdPlacement.SKIP_MISSION}_{slotWidget.Slot.MissionType.Key}";
 
             Advertisement.PlayAd(adType, placement, () =>

@@ -110,7 +110,7 @@ public class OutOfFuelScreen : AbstractPopup<OutOfFuelScreen>
 
                     switch (failReason)
                     {
-                        case Advertisement.FailReason.CANCELLED:
+                        case Advertisement.FailReason.Cancelled:
                             this.visualStateMachine.SetState("cancelled", false);
                             break;
                         default:

@@ -132,7 +132,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 
 			DestroyRemainingWaterBombs();
 
-			AbstractLevel.ResetElements();
+			AbstractLevel.ResetElements(false, false);
 
 			fireMeterLogic.Reset();
 
@@ -261,7 +261,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 			// the first 4 runs.
 			if (!isStateContinued && Persistence.GetSurvivalStartCount() < hideFireMeterHintOnSurvivalPlayCount)
 			{
-				AbstractScreen<HintScreen>.Instance.ShowHint(Hint.HintType.FireBarHint, delayed: false);
+				AbstractScreen<HintScreen>.Instance.ShowHint("FireBarHint");
 			}
 
 			Analytics.Service.DispatchUIScreenOpened(Analytics.ScreenCategory.SURVIVAL, Analytics.ScreenName.GAMEPLAY);
@@ -273,9 +273,9 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 				// Time stays frozen after a revive until the first throttle input; see
 				// OnThrottleDownStart.
 				Time.timeScale = 0.0f;
-				AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(true);
+				AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(true, true);
 				isWaitingForThrottle = true;
-				AbstractScreen<HintScreen>.Instance.ShowHint(Hint.HintType.AccelerateHint, delayed: true);
+				AbstractScreen<HintScreen>.Instance.ShowHint("AccelerateHint");
 				AbstractScreen<PlaneInputScreen>.Instance.OnThrottleDown += OnThrottleDownStart;
 			}
 			else
@@ -287,7 +287,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 				}
 
 				isWaitingForThrottle = false;
-				AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(false);
+				AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(false, false);
 				AbstractScreen<PauseButtonScreen>.Instance.Show();
 				SingletonMonoBehaviour<PlaneController>.Instance.StartEngineSound();
 				ContinueAudio();
@@ -302,7 +302,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 
 		if (stateData.IsRevived)
 		{
-			LoadingScreen.Load(LoadingScreen.ScreenType.Black, onScreenLoaded, fadeOut: true, automaticUnload: true);
+			LoadingScreen.Load(LoadingScreen.ScreenType.Black, onScreenLoaded);
 		}
 		else if (isStateContinued)
 		{
@@ -407,8 +407,8 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 
 		// A null collider is treated as a landing-type run end; any collider counts as a crash.
 		LevelRunData.Instance.SurvivalCrashResult = collider == null 
-													? Analytics.RunResult.LANDED
-													: Analytics.RunResult.CRASHED;
+													? Analytics.RunResult.BURN
+													: Analytics.RunResult.CRASH;
 
 		bool hasEnoughFuelForRetry = Persistence.GetFuel() >= Monetization.Instance.SurvivalFuelCost;
 		// A revive from an upgrade needs both a remaining revive and a usable recorded frame.
@@ -430,7 +430,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 		fsm.ClearQueue();
 
 		fsm.GotoState<CrashingState, CrashingState.StateData>(
-			stateData: new CrashingState.StateData(crashWaitDuration));
+			stateData: new CrashingState.StateData(crashWaitDuration), queueMode: QueueMode.After);
 
 		if (canBeRevivedByRevive)
 		{
@@ -438,7 +438,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 								LevelRunData.Instance.SurvivalCrashPart);
 
 			fsm.GotoState<SurvivalGameplayState, SurvivalGameplayState.StateData>(
-				stateData: new SurvivalGameplayState.StateData(survivalLevel, isRevived: true));
+				stateData: new SurvivalGameplayState.StateData(survivalLevel, isRevived: true), queueMode: QueueMode.After);
 		}
 		else
 		{
@@ -467,11 +467,11 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 			if (conditionsCheck())
 			{
 				fsm.GotoState<SurvivalReviveOfferState, SurvivalReviveOfferState.StateData>(
-				stateData: new SurvivalReviveOfferState.StateData(survivalLevel));
+				stateData: new SurvivalReviveOfferState.StateData(survivalLevel), queueMode: QueueMode.After);
 			}
 			else
 			{
-				fsm.GotoState<SurvivalScoreState>();
+				fsm.GotoState<SurvivalScoreState>(queueMode: QueueMode.After);
 			}
 		}
 
@@ -497,11 +497,11 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 		fsm.ClearQueue();
 
 		fsm.GotoState<PauseState, PauseState.StateData>(
-			stateData: new PauseState.StateData(null));
+			stateData: new PauseState.StateData(null), queueMode: QueueMode.After);
 		// Pause and then a plain resume of the same level, so leaving the pause re-enters this
 		// state as continued.
 		fsm.GotoState<SurvivalGameplayState, SurvivalGameplayState.StateData>(
-			stateData: new SurvivalGameplayState.StateData(survivalLevel, false));
+			stateData: new SurvivalGameplayState.StateData(survivalLevel, false), queueMode: QueueMode.After);
 		fsm.ContinueQueue();
 	}
 
@@ -525,7 +525,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 
 		TaskManager.AddTask(delegate ()
 		{
-			survivalLevel = AbstractLevel.SpawnOrGetLevel<SurvivalLevel>();
+			survivalLevel = AbstractLevel.SpawnOrGetLevel<SurvivalLevel>(null);
 			survivalLevel.Construct(startStage);
 			
 		}, false);
@@ -584,8 +584,8 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 		isWaitingForThrottle = false;
 
 		Time.timeScale = 1.0f;
-		AbstractScreen<HintScreen>.Instance.HideHints(keepTopPermanentHint:true);
-		AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(false);
+		AbstractScreen<HintScreen>.Instance.HideHints(hideAll: false);
+		AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(false, false);
 		AbstractScreen<PauseButtonScreen>.Instance.Show();
 		SingletonMonoBehaviour<PlaneController>.Instance.StartEngineSound();
 
@@ -676,7 +676,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 			// The plane is placed 10 units behind the revive point along its facing, then tweened
 			// forward to the point.
 			Vector2 teleportPosition = startPosition - (Vector2)(revivePoint.transform.right) * 10.0f;
-			SingletonMonoBehaviour<PlaneController>.Instance.SetTransform(teleportPosition, angle, gradualPhysics: true);
+			SingletonMonoBehaviour<PlaneController>.Instance.SetTransform(teleportPosition, angle, resetCollisions: false, resetEngineSpeed: false);
 
 			SingletonMonoBehaviour<CameraPositioner>.Instance.Activate(true);
 
@@ -696,10 +696,10 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 				SingletonMonoBehaviour<PlaneController>.Instance.Speed = Vector2.zero;
 				RunPerformanceRecorder.Instance.Continue();
 
-				AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(true, useInputMask:true);
+				AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(true, true);
 
 				isWaitingForThrottle = true;
-				AbstractScreen<HintScreen>.Instance.ShowHint(Hint.HintType.AccelerateHint, delayed: true);
+				AbstractScreen<HintScreen>.Instance.ShowHint("AccelerateHint");
 				AbstractScreen<PlaneInputScreen>.Instance.OnThrottleDown += OnThrottleDownStart;
 				survivalLevel.OnCaveOpeningEntered += OnCaveOpeningEntered;
 
@@ -744,11 +744,11 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 
 		fsm.ClearQueue();
 		fsm.GotoState<SurvivalCheckpointState, SurvivalCheckpointState.StateData>(
-		        stateData: new SurvivalCheckpointState.StateData(landingStrip));
+		        stateData: new SurvivalCheckpointState.StateData(landingStrip), queueMode: QueueMode.After);
 		// A plain resume is queued after the checkpoint screen; its continue button advances the
 		// queue.
 		fsm.GotoState<SurvivalGameplayState, SurvivalGameplayState.StateData>(
-		        stateData: new SurvivalGameplayState.StateData(survivalLevel, false));
+		        stateData: new SurvivalGameplayState.StateData(survivalLevel, false), queueMode: QueueMode.After);
 		fsm.ContinueQueue();
 	}
 
@@ -756,7 +756,7 @@ public class SurvivalGameplayState : GameplayState<SurvivalGameplayState.StateDa
 	{
 		LevelRunData.Instance.NotifyTakeOff();
 
-		AbstractScreen<HintScreen>.Instance.HideHints(keepTopPermanentHint:true);
+		AbstractScreen<HintScreen>.Instance.HideHints(hideAll: false);
 	}
 
 	private void OnPauseButtonClicked()

@@ -306,7 +306,7 @@ public class SurvivalLevel : AbstractLevel
 
         TaskManager.AddTask(delegate
         {
-            ResetElements(false);
+            ResetElements(false, false);
         });
 
         TaskManager.AddTask(delegate

@@ -274,7 +274,7 @@ public class SurvivalMapScreen : AbstractScreen<SurvivalMapScreen>
 
     foreach (SurvivalAreaWidget areaWidget in unvisitedAreas)
     {
-      areaWidget.SetState(areaWidget.Theme.IsDiscoveredInSurvival ? SurvivalAreaWidget.State.Discovered : SurvivalAreaWidget.State.Undiscovered, true);
+      areaWidget.SetState(areaWidget.Theme.IsDiscoveredInSurvival ? SurvivalAreaWidget.State.Unvisited : SurvivalAreaWidget.State.Undiscovered, true);
     }
 
     if (LevelRunData.Instance.VisitedThemesCount > 1)
@@ -284,7 +284,7 @@ public class SurvivalMapScreen : AbstractScreen<SurvivalMapScreen>
       SurvivalAreaWidget lastAreaWidget = Instance.areaWidgets.Find(x => x.Theme == lastVisitedTheme);
       if (lastAreaWidget != null)
       {
-        lastAreaWidget.SetState(lastAreaWidget.Theme.IsDiscoveredInSurvival ? SurvivalAreaWidget.State.Discovered : SurvivalAreaWidget.State.Undiscovered, true);
+        lastAreaWidget.SetState(lastAreaWidget.Theme.IsDiscoveredInSurvival ? SurvivalAreaWidget.State.Unvisited : SurvivalAreaWidget.State.Undiscovered, true);
       }
     }
 

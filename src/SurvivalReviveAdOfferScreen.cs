@@ -84,7 +84,7 @@ public class SurvivalReviveAdOfferScreen : AbstractScreen<SurvivalReviveAdOfferS
           // Every failure, cancelled ones included, is recorded as a screen show; only the visual
           // state tells them apart.
           ScreenShowRecorder.DispatchScreenShow(this, Analytics.ScreenCategory.SURVIVAL, Analytics.ScreenName.REVIVE_AD_FAILED);
-          if (failReason == Advertisement.FailReason.AD_NOT_WATCHED)
+          if (failReason == Advertisement.FailReason.Cancelled)
           {
             visualStateMachine.SetState("cancelled");
           }

@@ -39,7 +39,7 @@ public class SurvivalScoreState : AbstractState
 
 		// The level is torn down on leaving, but the trail, reward popups and status strip are
 		// kept.
-		AbstractLevel.DestructLevel(keepTrail: true, keepRewardPopups: true, keepStatusStrip:true);
+		AbstractLevel.DestructLevel();
 
 		Theme.SetTheme(Theme.GetDefault(), true);
 	}
@@ -62,14 +62,12 @@ public class SurvivalScoreState : AbstractState
 		// Opening the shop still tears the level down; this callback does what OnDeactivate would,
 		// and then the survival start state follows.
 		fsm.GotoState<ShopState, ShopState.StateData>(stateData: new ShopState.StateData(pageIndex),
-													  keepBackground: true,
 													  queueMode: QueueMode.After,
-													  notifyEnd: false,
-													  () => {
-		                                                    AbstractLevel.DestructLevel(keepTrail: true, keepRewardPopups: true, keepStatusStrip: true);
+													  onTransition: () => {
+		                                                    AbstractLevel.DestructLevel();
 		                                                    Theme.SetTheme(Theme.GetDefault(), true, true);
 		                                                  });
-		fsm.GotoState<SurvivalStartState, SurvivalStartState.StateData>(stateData: new SurvivalStartState.StateData(null));
+		fsm.GotoState<SurvivalStartState, SurvivalStartState.StateData>(stateData: new SurvivalStartState.StateData(null), queueMode: QueueMode.After);
 		fsm.ContinueQueue();
 	}
 }

@@ -15,7 +15,7 @@ public class SurvivalStartState : AbstractStateWithData<SurvivalStartState.State
     {
         public readonly PlaneSkin SelectedPlaneSkin;
 
-        public StateData(PlaneSkin selectedPlaneSkin)
+        public StateData(PlaneSkin selectedPlaneSkin = null)
         {
             SelectedPlaneSkin = selectedPlaneSkin;
         }
@@ -36,7 +36,7 @@ public class SurvivalStartState : AbstractStateWithData<SurvivalStartState.State
 
         // Any loaded level is torn down immediately and the default theme applied before the start
         // screens show.
-        AbstractLevel.DestructLevel(immediate: true);
+        AbstractLevel.DestructLevel(waitForPotentialReuse: false);
         Theme.SetTheme(Theme.GetDefault());
 
         AbstractScreen<RunStartScreen>.Instance.Initialize(Monetization.Instance.SurvivalFuelCost, survivalReward);
@@ -84,7 +84,7 @@ public class SurvivalStartState : AbstractStateWithData<SurvivalStartState.State
             OnTransition = () =>
             {
                 // Hides the start screen instantly while the transition covers it.
-                AbstractScreen<SurvivalStartScreen>.Instance.Hide(isImmediate: true);
+                AbstractScreen<SurvivalStartScreen>.Instance.Hide(instant: true);
             },
             SelectedSkin = selectedSkin,
             QueueStateAfterPlaneSelect = () => fsm.GotoState<SurvivalStartState, SurvivalStartState.StateData>(new SurvivalStartState.StateData(selectedSkin), false, QueueMode.After),
@@ -149,7 +149,7 @@ public class SurvivalStartState : AbstractStateWithData<SurvivalStartState.State
                         // failures pass none.
                         if (failReason == Advertisement.FailReason.Cancelled)
                         {
-                            PendingScreen.FinishPending(false, failReason: "upgrade-activate-ad-cancelled");
+                            PendingScreen.FinishPending(false, failedReasonContentKey: "upgrade-activate-ad-cancelled");
                         }
                         else
                         {
