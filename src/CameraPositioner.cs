@@ -210,7 +210,7 @@ public class CameraPositioner : SingletonMonoBehaviour<CameraPositioner>
     /// </summary>
     private Vector3 GetPlaneOffset()
     {
-        if (PlaneController.Instance.CurrentFlyState == PlaneController.FlyState.Initial 
+        if (PlaneController.Instance.CurrentFlyState == PlaneController.FlyState.TakingOff 
             || PlaneController.Instance.CurrentFlyState == PlaneController.FlyState.CaveFinish)
         {
             // The take-off offset builds up over takeOffOffsetDuration and drains over

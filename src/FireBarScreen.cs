@@ -98,7 +98,7 @@ public class FireBarScreen : AbstractScreen<FireBarScreen>
    {
       Ray ray = Camera.main.ScreenPointToRay(screenPoint);
       // The plane faces Vector3.back through the origin, i.e. the world z = 0 plane.
-      Plane plane2d = new Plane(Vector3.back, Vector3.zero);
+      UnityEngine.Plane plane2d = new UnityEngine.Plane(Vector3.back, Vector3.zero);
       // If the ray misses the plane, the returned distance is zero and the result is the ray
       // origin.
       plane2d.Raycast(ray, out var distance);

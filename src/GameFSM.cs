@@ -8,7 +8,7 @@ public class GameFSM : AbstractFSM {
             LoadingScreen.Instance.Hide(false);
             GotoState<EnterState>();
         } else {
-            GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(queued: false, replay: false));
+            GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(isCinematicShowed: false, isRetry: false));
         }
     }
 }

@@ -29,7 +29,7 @@ public abstract class IntroductionBehaviour : SurvivalStageBehaviour
         float targetTimeScale = slowMotion ?  SLOW_MOTION_TIME_SCALE : 1.0f;
         float tweenDuration = slowMotion ? SLOW_MOTION_TWEEN_DURATION : SLOW_MOTION_RESET_TWEEN_DURATION;
         
-        PlaneInputScreen.Instance.SetOverlayVisible(slowMotion);
+        PlaneInputScreen.Instance.SetOverlayVisible(slowMotion, false);
 
         float time = 0.0f;
         while (time < tweenDuration)
@@ -54,7 +54,7 @@ public abstract class IntroductionBehaviour : SurvivalStageBehaviour
         Time.timeScale = 1.0f;
         if (PlaneInputScreen.Instance != null)
         {
-            PlaneInputScreen.Instance.SetOverlayVisible(false);
+            PlaneInputScreen.Instance.SetOverlayVisible(false, false);
         }
     }
 

@@ -63,10 +63,10 @@ public class IntroductionCinematicState : AbstractState {
         Analytics.Service. DispatchUICinematicSkip();
 
         cinematic.AbortCinematic();
-        fsm.GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(queued: true, replay : false));
+        fsm.GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(isCinematicShowed: true, isRetry : false));
     }
 
     private void OnCinematicDone() {
-        fsm.GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(queued: true, replay : false));
+        fsm.GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(isCinematicShowed: true, isRetry : false));
     }
 }

@@ -36,7 +36,7 @@ public class IntroductionCrashedState : AbstractState {
 
 		fsm.GotoState<SwitchControlsState>(queueMode: QueueMode. After);
 		// Retry shows the control switch first, then replays the introduction flight.
-		fsm.GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(queued: true, replay : true), true, QueueMode.After);
+		fsm.GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(isCinematicShowed: true, isRetry : true), true, QueueMode.After);
 
         fsm.ContinueQueue();
 	}

@@ -47,7 +47,7 @@ public class IntroductionFinishState : AbstractState
         plane.SetTrailLength(.7f);
         plane.SetPropellerSpeed(SingletonMonoBehaviour<PlaneController>.Instance.Settings.PropellerSpeedMax, float.MaxValue);
         plane.SetEngineTrailEnabled(true);
-        plane.SetPilotVisible(showPilotHead: true, showPilotLegs: true, showPilotArms: true);
+        plane.SetPilotVisible(true);
 
         BubbleEmitter[] bubbleEmitters = plane.GetComponentsInChildren<BubbleEmitter>();
 

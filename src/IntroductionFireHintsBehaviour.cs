@@ -79,7 +79,7 @@ public class IntroductionFireHintsBehaviour : IntroductionBehaviour
         yield return new WaitForSeconds(0.1f);
         tutorialStep = Analytics.TutorialStep.GATHER_BOMBS;
         IntroductionDiveHint.Destruct(false);
-        IntroductionDiveHint.SetAltitude(arrowAltitude);
+        IntroductionDiveHint.SetAltitude(arrowAltitude, false);
 
         // Runs until Deinitialize stops it. Each pass advances the step machine GATHER_BOMBS,
         // GET_OUT_OF_WATER, STABILIZE_TO_FIRES, FLUSH at most one stage per check.

@@ -167,7 +167,7 @@ public class IntroductionGameplayState : GameplayState<IntroductionGameplayState
             {
                 hasAccelerated = false;
 
-                AbstractScreen<PlaneInputScreen>.Instance.SetThrottleButtonVisible(true);
+                AbstractScreen<PlaneInputScreen>.Instance.SetThrottleButtonVisible(true, false);
 
                 CoroutineHelper.Delay(.4f, delegate
                 {
@@ -205,7 +205,7 @@ public class IntroductionGameplayState : GameplayState<IntroductionGameplayState
             hasAccelerated = true;
 
             AbstractScreen<HintScreen>.Instance.HideHint("HoldDeviceHint");
-            AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(false);
+            AbstractScreen<PlaneInputScreen>.Instance.SetOverlayVisible(false, false);
         }
     }
     protected override Theme GetLevelTheme()

@@ -43,7 +43,7 @@ public class IntroductionWaterHintsBehaviour : IntroductionBehaviour
 
     private void OnPlaneTouchesWater()
     {
-        PlaneInputScreen.Instance.SetDropBombButtonVisible(true);
+        PlaneInputScreen.Instance.SetDropBombButtonVisible(true, false);
     }
 
     /// <summary>
@@ -55,9 +55,9 @@ public class IntroductionWaterHintsBehaviour : IntroductionBehaviour
         Analytics.TutorialStep tutorialStep = Analytics.TutorialStep.DIVE;
         Analytics.Service.DispatchTutorialNextStep(Analytics.TutorialStep.DIVE, 0);
 
-        PlaneInputScreen.Instance.SetSteeringButtonsVisible(true);
+        PlaneInputScreen.Instance.SetSteeringButtonsVisible(true, false);
 
-        IntroductionDiveHint.SetAltitude(underwaterArrowAltitude);
+        IntroductionDiveHint.SetAltitude(underwaterArrowAltitude, false);
         
         while (!IsFilledUp())
         {

@@ -79,7 +79,7 @@ public class LevelScoreScreen : AbstractScreen<LevelScoreScreen>
         this.levelPrefab = levelPrefab;
         this.scoreInfo = scoreInfo;
 
-        int xpToAdd = Experience.CalculateExperience(Experience.RunType.Level);
+        int xpToAdd = Experience.CalculateExperience(Experience.RunType.Level, true);
         Experience.AddExperience(xpToAdd);
         MissionSlot.ProcessAll(LevelRunData.Instance);
 

@@ -271,19 +271,19 @@ public class PlaneController : SingletonMonoBehaviour<PlaneController>
         {
             case FlyState.TakingOff:
             case FlyState.LandingTaxi:
-                waterTank.SetSuppressAmmoShow(true);
+                waterTank.SetSuppressAmmoShow(true, true);
                 break;
             case FlyState.Landing:
                 Audio.PlaySound(planePrefab.LandingSound);
                 Audio.PlayLoop(planePrefab.TaxiLoop, "taxiLoop");
-                waterTank.SetSuppressAmmoShow(true);
+                waterTank.SetSuppressAmmoShow(true, true);
                 break;
             case FlyState.Landed:
                 Audio.StopLoop("taxiLoop", false);
-                waterTank.SetSuppressAmmoShow(true);
+                waterTank.SetSuppressAmmoShow(true, true);
                 break;
             default:
-                waterTank.SetSuppressAmmoShow(false);
+                waterTank.SetSuppressAmmoShow(false, true);
                 break;
         }
     }
@@ -320,7 +320,7 @@ public class PlaneController : SingletonMonoBehaviour<PlaneController>
         SetFlyState(FlyState.Crashing);
 
         engineSound.Stop(0);
-        CameraShaker.Effect.Shake(Settings.CameraShakeOnDeath, rumble: true);
+        CameraShaker.Effect.Shake(Settings.CameraShakeOnDeath, alsoRumble: true);
 
         // Unsubscribed so water collected during the crash no longer counts as a gain.
         waterTank.OnBombGain -= OnTankWaterBombGained;
@@ -359,7 +359,7 @@ public class PlaneController : SingletonMonoBehaviour<PlaneController>
             PooledEffect.Play(Plane.ExplosionEffectPrefab, transform.position, null);
             EjectPilotIfNeeded();
 
-            CameraShaker.Effect.Shake(Settings.CameraShakeOnDeathExplosion, rumble: true);
+            CameraShaker.Effect.Shake(Settings.CameraShakeOnDeathExplosion, alsoRumble: true);
 
             Audio.PlaySound(Plane.ExplosionSound);
 
@@ -1006,7 +1006,7 @@ public class PlaneController : SingletonMonoBehaviour<PlaneController>
     {
         if (Plane.IsLandingGearVisible && TimeInFlyState > Settings.LandingGearPullInDelay)
         {
-            Plane.HideLandingGear();
+            Plane.HideLandingGear(false);
         }
     }
 
@@ -1192,7 +1192,7 @@ public class PlaneController : SingletonMonoBehaviour<PlaneController>
         // onto 0 to 1.
         if (diveFactor > 0.5f) {
             var cameraShakeFactor = Mathf.Lerp(Settings.CameraShakeOnDiveMin, Settings.CameraShakeOnDiveMax, 2 * diveFactor - 1f);
-            CameraShaker.Effect.Shake(diveFactor * cameraShakeFactor, rumble: true);
+            CameraShaker.Effect.Shake(diveFactor * cameraShakeFactor, alsoRumble: true);
         }
         dive.Initialize(diveFactor);
 

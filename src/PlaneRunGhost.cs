@@ -217,8 +217,8 @@ public class PlaneRunGhost : LevelElement {
 
 	void UpdateWiggle () {
 		float engineSpeed = Mathf.Lerp(
-			planeSettings.GetMinEngineSpeed(currentWaterLevel),
-			planeSettings.GetMaxEngineSpeed(currentWaterLevel),
+			planeSettings.GetMinEngineSpeed(currentWaterLevel, 1),
+			planeSettings.GetMaxEngineSpeed(currentWaterLevel, 1),
 			currentEngineFactor
 		);
 		plane.Wiggler.UpdateWiggle(currentSpeed.magnitude, time, currentWaterLevel, 1, engineSpeed, currentAngle);

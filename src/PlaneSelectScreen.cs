@@ -177,7 +177,7 @@ public class PlaneSelectScreen : AbstractScreen<PlaneSelectScreen>
     {
         // The centered plane's own skin becomes the previewed one; it may be null, in which case
         // the plane alone decides the buttons.
-        displayedSkin = centeredPlane.GetSkin();
+        displayedSkin = centeredPlane.GetSkin(null);
         planeIconScroll.UpdateCenteredPlaneColors(displayedSkin);
 
         // Both the plane and its skin are marked visited when centered.

@@ -6,7 +6,7 @@ public class SettingsGeneralPage : SettingsPage {
         });
 
         AddButton("settings-tutorial-button",
-            () => fsm.GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(firstIntro: false, noGhost: false), true));
+            () => fsm.GotoState<IntroductionGameplayState, IntroductionGameplayState.StateData>(new IntroductionGameplayState.StateData(isCinematicShowed: false, isRetry: false), true));
 
         AddButton("settings-about-button", () => {
             var url = "http://studio.example/";
