@@ -92,7 +92,7 @@ public abstract class AbstractFSM : AbstractState
         }
     }
 
-    public void GotoState<T, U>(U data, bool showTransition = false, QueueMode tweenMode = QueueMode.None, bool isActivatedFromTransition = false, Action onTransition = null) where T : AbstractStateWithData<U> where U : AbstractStateData
+    public void GotoState<T, U>(U data, bool showTransition = false, QueueMode queueMode = QueueMode.None, bool isActivatedFromTransition = false, Action onTransition = null) where T : AbstractStateWithData<U> where U : AbstractStateData
     {
         Action action = () =>
         {
@@ -134,7 +134,7 @@ public abstract class AbstractFSM : AbstractState
             }
         };
 
-        switch (tweenMode)
+        switch (queueMode)
         {
             case QueueMode.Before:
                 queueStateActions.Insert(0, action);

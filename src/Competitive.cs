@@ -852,7 +852,7 @@ public class GamesparksCompetiveService : ICompetitiveService
 			{
 				if (response.HasErrors)
 				{
-					Debug.LogWarning("[SubmitScore] Event 'SUBMIT_COMPETITIVE_RUN'; Errors retrieved from submitted score: " + response.Errors.JSON);
+					Debug.LogWarning("[SubmitScore] Event 'FIND_COMPETITIVE_RUN'; Errors retrieved from submitted score: " + response.Errors.JSON);
 					onDone.Invoke(false, null);
 				}
 				else

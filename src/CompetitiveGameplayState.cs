@@ -142,8 +142,8 @@ public class CompetitiveGameplayState : GameplayState<CompetitiveGameplayState.S
             }
         };
 
-        // Only the first round shows the versus or solo pre-run screen; later rounds use a plain
-        // black load without a transition.
+        // Only the first round shows the full loading screen, which covers the searching screen;
+        // later rounds use a plain black load.
         if(stateData.RunData.CurrentRoundIndex == 0) {
             bool versus = stateData.RunData.IsSoloRun == false; 
 
@@ -151,17 +151,10 @@ public class CompetitiveGameplayState : GameplayState<CompetitiveGameplayState.S
                 CompetitiveSearchingScreen.Instance.ShowVersusHint();
             }
 
-            LoadingScreen.ScreenType type = versus ? LoadingScreen.ScreenType.COMPETITIVE_VERSUS_PRE_RUN : LoadingScreen.ScreenType.COMPETITIVE_SOLO_PRE_RUN;
-
-            LoadingScreen.Load(type, generateMap, 
-                skipPreload:        true, 
-                waitForScreenClose: true,
-                onShown:            () => CompetitiveSearchingScreen.Instance.Hide(false));
+            LoadingScreen.Load(LoadingScreen.ScreenType.Default, generateMap);
+            CompetitiveSearchingScreen.Instance.Hide(false);
         } else {
-            LoadingScreen.Load(LoadingScreen.ScreenType.Black, generateMap, 
-                skipPreload:        true, 
-                waitForScreenClose: true,
-                skipTransition:     true);
+            LoadingScreen.Load(LoadingScreen.ScreenType.Black, generateMap);
         }
     }
 
@@ -287,7 +280,7 @@ public class CompetitiveGameplayState : GameplayState<CompetitiveGameplayState.S
 
         Time.timeScale = 1.0f;
         PlaneInputScreen.Instance.SetOverlayVisible(false, false);
-        TimerScreen.Instance.SetTitleVisible(false);
+        TimerScreen.Instance.SetTitleVisible(false, false);
         StartMusic();
         
         SingletonMonoBehaviour<PlaneController>.Instance.SetSoundMute(false);

@@ -39,7 +39,7 @@ public class CompetitiveRoundEndState : AbstractStateWithData<CompetitiveRoundEn
 		else
 		{
 			// The next round of the same match costs no fuel, hence the price of 0.
-			RunStartScreen.Instance.Initialize(0);
+			RunStartScreen.Instance.Initialize(0, null);
 			RunStartScreen.Instance.Show();
 			RunStartScreen.Instance.OnStart += OnScreenStart;
 

@@ -80,11 +80,11 @@ public class ControlsSettingsScreen : AbstractScreen<ControlsSettingsScreen>
       sliderTrackers = new List<SliderTracker>();
       // Defaults here must match the values the reset handlers write, or a reset is reported as a
       // custom value.
-      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.ControlButtonSize, 225, () => Persistence.GameButtonSize));
-      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.ControlButtonSpacing, 30, () => Persistence.GameButtonSpacing));
-      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.ControlButtonOffset, 33, () => Persistence.GameButtonOffset));
-      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.ControlAreaPosition, 30, () => Persistence.GameButtonPosition));
-      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.ControlAreaTransparency, 100, () => Persistence.GameButtonTransparency));
+      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.CONTROL_SLIDER_SIZE, 225, () => Persistence.GameButtonSize));
+      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.CONTROL_SLIDER_SPACING, 30, () => Persistence.GameButtonSpacing));
+      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.CONTROL_SLIDER_OFFSET, 33, () => Persistence.GameButtonOffset));
+      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.CONTROL_SLIDER_POSITION, 30, () => Persistence.GameButtonPosition));
+      sliderTrackers.Add(new SliderTracker(Analytics.SettingName.CONTROL_SLIDER_OPACITY, 100, () => Persistence.GameButtonTransparency));
    }
 
    protected override void OnHide()

@@ -134,7 +134,7 @@ public class DeltaDNAAnalyticsService : IAnalyticsService
 	{
 		// Active and inactive upgrade info are separate screen names, each suffixed with the
 		// upgrade keyword.
-		Analytics.ScreenName currentScreen = (!isActive) ? Analytics.ScreenName.UPGRADE_INFO_INACTIVE : Analytics.ScreenName.UPGRADE_INFO_ACTIVE;
+		Analytics.ScreenName currentScreen = (!isActive) ? Analytics.ScreenName.UPGRADE_INSPECT : Analytics.ScreenName.UPGRADE_INSPECT_ACTIVE;
 		string screenName = string.Concat(currentScreen, "_", upgrade.Title.Keyword);
 		DispatchUIScreenOpened(Analytics.ScreenCategory.SURVIVAL, screenName);
 	}
@@ -345,7 +345,7 @@ public class DeltaDNAAnalyticsService : IAnalyticsService
 		gameEvent.AddParam("resultDistance", runDistancePercentage);
 		// The rating is only reported for successful runs; crashed or other outcomes carry no
 		// resultRating.
-		if (result == Analytics.RunResult.SUCCESS)
+		if (result == Analytics.RunResult.FINISH)
 		{
 			string resultRating = string.Empty;
 			// Timed levels are rated by medal from the run duration; other levels by star count.
@@ -491,7 +491,7 @@ public class DeltaDNAAnalyticsService : IAnalyticsService
 		// With no local run recorded, matchEnd carries no result fields.
 		if (runData.BestLocalRun != null)
 		{
-			gameEvent.AddParam("resultOutcome", runData.BestLocalRun.RunRecording.IsCrashed ? Analytics.RunResult.CRASHED : Analytics.RunResult.SUCCESS);
+			gameEvent.AddParam("resultOutcome", runData.BestLocalRun.RunRecording.IsCrashed ? Analytics.RunResult.CRASH : Analytics.RunResult.FINISH);
 			gameEvent.AddParam("resultFires", runData.BestLocalRun.RunRecording.FlushCount);
 			// True only when every fire in the level was flushed by the best local run.
 			gameEvent.AddParam("resultAllFiresFlushed", runData.BestLocalRun.RunRecording.FlushCount == runData.LevelPrefab.GetFireCount());

@@ -9,9 +9,9 @@ public static class FacebookManager
 		GameEventListener.Instance.OnGameFocusChanged += OnFocusChanged;
 	}
 
-	static void OnFocusChanged(bool paused)
+	static void OnFocusChanged(bool focus)
 	{
-		if (!paused)
+		if (focus)
 		{
 			InitializeSDKIfNeededAndActivateApp();
 		}

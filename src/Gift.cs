@@ -21,7 +21,7 @@ public class Gift
 
 	private void GiftCoins ()
 	{
-		Transaction trans = new Transaction(TransactionName.CUSTOMER_SERVICE_GIFT, coinsReceived: Coins);
+		Transaction trans = new Transaction(TransactionName.CUSTOMER_SERVICE_GIFT, 0, Coins);
 		trans.Process(TransactionType.REWARD);
 		// Top bar may not exist when a gift arrives, so the coin tween is skipped then.
 		if (AbstractScreen<TopBarScreen>.Instance != null) AbstractScreen<TopBarScreen>.Instance.TweenCoins();

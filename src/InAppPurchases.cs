@@ -388,7 +388,7 @@ public class InAppPurchases : IStoreListener
 			    {
 				    if (plane.RewardRequirement.IsRewardForStarterPack())
 				    {
-					    transaction.AddReceivedItem(plane, 1);
+					    transaction.AddReceivedItem(ItemType.PLANE, plane.Title.Keyword, 1);
 				    }
 			    }
 				transaction.AddReceivedItem(ItemType.BOOST, Analytics.ItemName.FUEL_CAP_INCREASE, Monetization.Instance.ShopStarterPackFuelMaxReward);
@@ -408,13 +408,13 @@ public class InAppPurchases : IStoreListener
 				break;
 		    case ProductID.coins_10k:
 				// Coin amounts come from Monetization per product, not from the product name.
-				transaction = new Transaction(TransactionName.BUY_COINS_10, coinsReceived: (int)Monetization.Instance.GetShopCoinAmount(productID));
+				transaction = new Transaction(TransactionName.BUY_COINS_10, 0, (int)Monetization.Instance.GetShopCoinAmount(productID));
 			    break;
 		    case ProductID.coins_50k:
-				transaction = new Transaction(TransactionName.BUY_COINS_50, coinsReceived: (int)Monetization.Instance.GetShopCoinAmount(productID));
+				transaction = new Transaction(TransactionName.BUY_COINS_50, 0, (int)Monetization.Instance.GetShopCoinAmount(productID));
 			    break;
 		    case ProductID.coins_500k:
-				transaction = new Transaction(TransactionName.BUY_COINS_500, coinsReceived: (int)Monetization.Instance.GetShopCoinAmount(productID));
+				transaction = new Transaction(TransactionName.BUY_COINS_500, 0, (int)Monetization.Instance.GetShopCoinAmount(productID));
 			    break;
 		    case ProductID.subscription_2:
 				transaction = new Transaction(TransactionName.BUY_UNLIMITED_FUEL_SUBSCRIPTION);
@@ -426,7 +426,7 @@ public class InAppPurchases : IStoreListener
 
 		// Product may be null if the store is not initialized.
 		transaction.AddPurchasedProduct(product);
-		TransactionType type = isConfirmedPurchase ? TransactionType.PURCHASED : TransactionType.PENDING;
+		TransactionType type = isConfirmedPurchase ? TransactionType.PURCHASE : TransactionType.INTENT;
 		transaction.Process(type);
 	}
 

@@ -60,7 +60,7 @@ public class LevelInfoState : AbstractStateWithData<LevelInfoState.StateData>
         BackScreen.Instance.AddListener(OnScreenBack);
         TopBarScreen.Instance.AddShopListener(OnTopBarShop);
 
-        RunStartScreen.Instance.Initialize(Monetization.Instance.LevelFuelCost);
+        RunStartScreen.Instance.Initialize(Monetization.Instance.LevelFuelCost, null);
         RunStartScreen.Instance.Show();
         RunStartScreen.Instance.OnStart += OnScreenStart;
 

@@ -39,7 +39,7 @@ public class LevelLeaderboardScreen : AbstractScreen<LevelLeaderboardScreen>
 	{
 		// Day filtering is reported as the day screen; every other filter mode counts as the
 		// all-time screen.
-		Analytics.ScreenName screenName = filterMode == LevelLeaderboard.FilterMode.Day ? Analytics.ScreenName.LEADERBOARD_DAY : Analytics.ScreenName.LEADERBOARD_ALL;
+		Analytics.ScreenName screenName = filterMode == LevelLeaderboard.FilterMode.Day ? Analytics.ScreenName.DAILY : Analytics.ScreenName.ALL_TIME;
 		Analytics.Service.DispatchUIScreenOpenedLeaderboard(screenName, levelPrefab);
 	}
 	private void OnWidgetLeaderboardLoadFail()

@@ -109,7 +109,7 @@ public class LevelPackSelectState : AbstractStateWithData<LevelPackSelectState.S
         LevelPackSelectScreen.Instance.Hide(false);
         fsm.ClearQueue();
 
-        fsm.GotoState<ShopState, ShopState.StateData>(new ShopState.StateData(pageIndex), true, QueueMode.After, delegate {
+        fsm.GotoState<ShopState, ShopState.StateData>(new ShopState.StateData(pageIndex), true, QueueMode.After, false, delegate {
 
             Theme.SetTheme(Theme.GetDefault());
         });

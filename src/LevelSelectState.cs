@@ -252,7 +252,7 @@ public class LevelSelectState : AbstractStateWithData<LevelSelectState.StateData
         var levelPack = levelPackWidget;
         levelPackWidget = null;
 
-        fsm.GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(levelWidget.LevelPrefab, levelPack, levelVisualWidget));
+        fsm.GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(levelWidget.LevelPrefab, levelPack, levelVisualWidget, null));
     }
 
     private void OnScreenBuyPack()

@@ -68,7 +68,7 @@ public class MissionsScreen : AbstractScreen<MissionsScreen>
             coinReward *= 2;
         }
         
-        Analytics.Service.DispatchMissionComplete(slotWidget.Slot);
+        Analytics.Service.DispatchMissionCollect(slotWidget.Slot);
 
         Transaction transaction = new Transaction(TransactionName.FINISH_MISSION, 0, coinReward);
         transaction.Process(TransactionType.REWARD);

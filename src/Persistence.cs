@@ -1386,7 +1386,7 @@ public static class Persistence
 				totalAchievedStarCount += GetLevelAchievedStarCount(level.Key);
 				// Gold medals are counted per level from the stored times, not from
 				// TotalGoldMedalCount.
-				if (level.GetPersistenceTimeMedal() == GoldMedal.MedalType.Gold)
+				if (level.GetPersistenceTimeMedal() == TimeMedal.Gold)
 					totalGoldMedalCount++;
 			}
 		}

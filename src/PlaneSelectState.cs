@@ -150,7 +150,7 @@ public class PlaneSelectState : AbstractStateWithData<PlaneSelectState.StateData
 
 		StateHelper.PayCoins(this, trans, Analytics.ScreenCategory.PLANES, "PLANE_" + plane.Title.Keyword, false, () =>
 		{
-			Reward reward = isPlanePurchase ? (Reward)plane : skin;
+			IReward reward = isPlanePurchase ? (IReward)plane : skin;
 
 			Persistence.BuyReward(reward);
 			Persistence.ResetPlaneOfferShown();

@@ -136,7 +136,7 @@ public class ProfileEditState : AbstractStateWithData<ProfileEditState.StateData
 		// Anything that is not a ProfileAvatar is treated as a title.
 		bool isAvatarPurchase = rewardToBuy is ProfileAvatar;
 
-		TransactionName transactionName = isAvatarPurchase ? TransactionName.BUY_PROFILE_AVATAR : TransactionName.BUY_PROFILE_TITLE;
+		TransactionName transactionName = isAvatarPurchase ? TransactionName.PROFILE_AVATAR : TransactionName.PROFILE_TITLE;
 		Transaction trans = new Transaction(transactionName, rewardToBuy.RewardRequirement.Amount);
 
 		ItemType itemType = isAvatarPurchase ? ItemType.PROFILE_AVATAR : ItemType.PROFILE_TITLE;
@@ -190,17 +190,16 @@ public class ProfileEditState : AbstractStateWithData<ProfileEditState.StateData
 		string title;
 		string info;
 
-		// If the league was already reached this season, the reward is pending, not locked. The
-		// analytics names are swapped against the texts, which are the ones that match the branch.
+		// If the league was already reached this season, the reward is pending, not locked.
 		if (avatar.RewardRequirement.IsTargetLeagueAchieved(Competitive.GetHighestLeagueThisSeason()))
 		{
-			screenName = Analytics.ScreenName.SEASON_REWARD_LOCKED;
+			screenName = Analytics.ScreenName.SEASON_REWARD_PENDING;
 			title = Localization.GetTranslation("profile-edit-competitive-season-reward-pending-title");
 			info = Localization.GetTranslation("profile-edit-competitive-season-reward-pending-info");
 		}
 		else
 		{
-			screenName = Analytics.ScreenName.SEASON_REWARD_PENDING;
+			screenName = Analytics.ScreenName.SEASON_REWARD_LOCKED;
 			title = Localization.GetTranslation("profile-edit-competitive-season-reward-locked-title");
 			info = Localization.GetTranslation("profile-edit-competitive-season-reward-locked-info", "league", avatar.RewardRequirement.League.Title.Translation);
 		}
@@ -210,6 +209,6 @@ public class ProfileEditState : AbstractStateWithData<ProfileEditState.StateData
             title,
 			info,
             "avatar",
-            image: avatar.Thumbnail);
+            overrideSprite: avatar.Thumbnail);
     }
 }

@@ -42,7 +42,7 @@ public class RegisterScreen : AbstractPopup<RegisterScreen>
 		Instance.onCancelCallback = onCancel;
 
         // Fields are set before Show because OnShow reads isRenameScreen.
-        Instance.Show(Analytics.ScreenCategory.REGISTER, isRename ? Analytics.ScreenName.RENAME : Analytics.ScreenName.ENTER_NAME);
+        Instance.Show(Analytics.ScreenCategory.REGISTER, isRename ? Analytics.ScreenName.RENAME_FORM : Analytics.ScreenName.REGISTER_FORM);
     }
 
     public void ShowWarning(string warning)

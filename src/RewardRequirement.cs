@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -530,7 +531,7 @@ public class RewardRequirement : IRemoteTweakable
     private int GetCurrentPlaneCount()
     {
         int count = 0;
-        Plane[] planes = Plane.LoadAll();
+        Plane[] planes = Plane.LoadAll().ToArray();
 
         for (int i = 0; i < planes.Length; ++i)
         {

@@ -19,7 +19,7 @@ public static class StateHelper
         // When the selected skin is the one the plane's GetSkin returns, the unlock check is made
         // on the plane itself.
         IReward reward = parameters.SelectedSkin;
-        if (reward == parameters.SelectedSkin.Plane.GetSkin())
+        if (reward == parameters.SelectedSkin.Plane.GetSkin(null))
             reward = parameters.SelectedSkin.Plane;
         
         // Missing items goes to plane select state
@@ -239,7 +239,7 @@ public static class StateHelper
                 adPlacement = AdPlacement.DOUBLE_COINS + "_" + screenCategory;
             // A user cancel finishes the pending screen with its own message key; every other
             // failure uses the generic one.
-            Advertisement.PlayAd(AdType.DoubleCoins, adPlacement, () => PendingScreen.FinishPending(true, onDouble), (failReason) => {if (failReason == Advertisement.FailReason.USER_CANCELED) PendingScreen.FinishPending(false, null, "coin-double-ad-cancelled"); else PendingScreen.FinishPending(false);});
+            Advertisement.PlayAd(AdType.Rewarded, adPlacement, () => PendingScreen.FinishPending(true, onDouble), (failReason) => {if (failReason == Advertisement.FailReason.Cancelled) PendingScreen.FinishPending(false, null, "coin-double-ad-cancelled"); else PendingScreen.FinishPending(false);});
         });
         AbstractScreen<DoubleCoinsScreen>.Instance.OnBuy += () => PendingScreen.ShowPending("purchase", () => InAppPurchases.Purchase(InAppPurchases.ProductID.double_coins, () => PendingScreen.FinishPending(true, onDouble), () => PendingScreen.FinishPending(false)));
     }
