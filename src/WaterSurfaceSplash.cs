@@ -41,8 +41,9 @@ public class WaterSurfaceSplash : PooledEffect
         RemoveInstanceCount();
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         RemoveInstanceCount();
     }
 

@@ -92,7 +92,7 @@ namespace UnityEngine
 
         static bool IsSerialized(FieldInfo f, bool engineType)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized)
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0)
                 return false;
             if (typeof(Delegate).IsAssignableFrom(f.FieldType))
                 return false;
@@ -161,7 +161,7 @@ namespace UnityEngine
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum)
                 return value;
-            if (type.IsSerializable && !(value is IDictionary))
+            if ((type.Attributes & TypeAttributes.Serializable) != 0 && !(value is IDictionary))
             {
                 var copy = type.IsValueType ? value : New(type);
                 if (!type.IsValueType)
