@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game's store, ad, sign-in and cloud-save services over the SDK stand-ins.</summary>
+public class ServicesTests : EngineTest, IDisposable
+{
+    readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+    public ServicesTests()
+    {
+        Application.persistentDataPath = Path.Combine(root, "save");
+        Directory.CreateDirectory(Path.Combine(root, "Other"));
+        File.WriteAllText(Path.Combine(root, "Other/Monetization.asset"),
+            "{\"m_Script\":\"Monetization\",\"InitialFuelMax\":5,\"ShopCoinAmounts\":[{\"Coins\":10000,\"ProductID\":0}]}");
+        File.WriteAllText(Path.Combine(root, "Other/Experience.asset"), "{\"m_Script\":\"Experience\",\"RequiredExperiencePerLevel\":100}");
+        File.WriteAllText(Path.Combine(root, "Other/Game.asset"), "{\"m_Script\":\"Game\"}");
+        File.WriteAllText(Path.Combine(root, "Other/BuildVersion.txt"), "1.0.0");
+        Resources.rootPath = root;
+        // As the splash scene starts the services.
+        Analytics.Initialize();
+        Monetization.Initialize();
+        Experience.Initialize();
+    }
+
+    public new void Dispose()
+    {
+        Resources.rootPath = null;
+        base.Dispose();
+        Directory.Delete(root, true);
+    }
+
+    [Fact]
+    public void PurchaseTheStoreRefusesGrantsNothing()
+    {
+        InAppPurchases.Initialize();
+        int bought = Persistence.InAppPurchasesCount;
+        string result = null;
+
+        InAppPurchases.Purchase(InAppPurchases.ProductID.double_coins, () => result = "paid", () => result = "refused");
+        Engine.RunFrames(3, 0.02f);
+
+        Assert.Equal("refused", result);
+        Assert.False(Persistence.IsQuestCompleted(Quest.BuyDoubleCoins));
+        Assert.Equal(bought, Persistence.InAppPurchasesCount);
+        // The refusal ended the purchase, so the next one is not blocked as "in progress".
+        InAppPurchases.Purchase(InAppPurchases.ProductID.coins_10k, null, () => result = "refused again");
+        Assert.Equal("refused again", result);
+    }
+
+    [Fact]
+    public void RewardedAdThatIsNotAvailableFailsAndRewardsNothing()
+    {
+        Advertisement.Initialize();
+        Advertisement.FailReason? failed = null;
+        bool rewarded = false;
+
+        Advertisement.PlayAd(AdType.Rewarded, AdPlacement.UPGRADE_ACTIVATE, () => rewarded = true, reason => failed = reason);
+        Engine.RunFrames(60, 0.05f);
+
+        Assert.False(rewarded);
+        Assert.Equal(Advertisement.FailReason.Unknown, failed);
+    }
+
+    [Fact]
+    public void DeviceLoginSetsTheUserId()
+    {
+        Authentication.Initialize();
+        Engine.RunFrames(3, 0.02f);
+
+        Assert.True(Authentication.IsInitializedTried);
+        Assert.True(Authentication.Service.IsAuthenticated());
+        Assert.False(string.IsNullOrEmpty(Authentication.Service.LocalUserId));
+    }
+
+    [Fact]
+    public void CloudSaveErrorsLeaveTheLocalSaveAsItWas()
+    {
+        Authentication.Initialize();
+        Engine.RunFrames(3, 0.02f);
+        Authentication.ConnectToService(new CloudSignedIn(), null, null);
+        Engine.RunFrames(20, 0.02f);
+        Persistence.Coins = 4321;
+        var stamp = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+        Persistence.Timestamp = stamp;
+        bool? loaded = null, synced = null;
+
+        CloudSave.LoadFromCloud(ok => loaded = ok);
+        CloudSave.Synchronise(ok => synced = ok);
+        Engine.RunFrames(5, 0.02f);
+
+        Assert.False(loaded);
+        Assert.False(synced);
+        Assert.Equal(4321, Persistence.Coins);
+        Assert.Equal(stamp, Persistence.Timestamp.ToUniversalTime());
+    }
+
+    /// <summary>A player signed in with cloud save (Facebook's stand-in never signs anyone in).</summary>
+    class CloudSignedIn : IAuthenticationService
+    {
+        public string LocalUserId => "cloud-player";
+        public bool IsCloudSaveEnabled => true;
+        public bool IsAuthenticated() => true;
+        public void Connect(Action onSuccess, Action onFail, string displayName = null) => onSuccess?.Invoke();
+        public void Disconnect() { }
+        public void Register(string displayName, Action onSuccess, Action onFailed) => onSuccess?.Invoke();
+        public void CheckForExistingDeviceUser(Action<string> onUserExists, Action onIsNewUser, Action onFail) => onIsNewUser?.Invoke();
+        public void ChangeDisplayName(string newDisplayName, Action onSuccess, Action onFail) => onSuccess?.Invoke();
+    }
+}
