@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The in-house framework (mesh, audio, strings, coroutines) as the game's own callers use it.</summary>
+public class FrameworkTests : EngineTest, System.IDisposable
+{
+    readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+    public FrameworkTests()
+    {
+        // The forest theme the surfaces fall back on outside a level chunk.
+        Directory.CreateDirectory(Path.Combine(root, "Creation/Themes/Forest"));
+        File.WriteAllText(Path.Combine(root, "Creation/Themes/Forest/Forest.asset"), "{\"m_Script\":\"ThemeGroup\",\"themes\":[\"Creation/Themes/Forest/Day\"]}");
+        File.WriteAllText(Path.Combine(root, "Creation/Themes/Forest/Day.asset"), "{\"m_Script\":\"Theme\",\"isDefault\":true,\"themeGroup\":\"Creation/Themes/Forest/Forest\"}");
+        Resources.rootPath = root;
+    }
+
+    public new void Dispose()
+    {
+        Resources.rootPath = null;
+        base.Dispose();
+        Directory.Delete(root, true);
+    }
+
+    [Fact]
+    public void FloorSurfaceBuildsAGroundMeshFacingTheCamera()
+    {
+        var go = new GameObject("surface");
+        go.SetActive(false);
+        go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<PolygonCollider2D>();
+        var surface = go.AddComponent<Surface>();
+        surface.WaterCurve = ScriptableObject.CreateInstance<WaterCurve>();
+        foreach (var x in new[] { -5f, 0f, 5f })
+            surface.Points.Add(new Surface.Point { Position = new Vector2(x, x == 0f ? 2f : 0f) });
+        go.SetActive(true);
+
+        surface.UpdateMesh();
+
+        var mesh = go.GetComponent<MeshFilter>().sharedMesh;
+        var v = mesh.vertices;
+        int[] t = mesh.GetTriangles(0);
+        // Three strips (flat-edge, edge-clay, clay-vertical) of two rings of three points, then the fill.
+        Assert.Equal(23, v.Length);
+        Assert.Equal(23, mesh.colors.Length);
+        Assert.Equal(new[] { 0.9f, 0.7f, 0.5f, 0.3f }, mesh.uv.Select(uv => uv.y).Distinct());
+        Assert.Equal(0.3f, mesh.uv[22].y);
+        Assert.Equal(-200f, v.Min(p => p.y));
+        // 12 strip triangles and 3 fill triangles,
+        // each clockwise as the camera sees it, so none is culled.
+        Assert.Equal(45, t.Length);
+        for (int i = 0; i < t.Length; i += 3)
+        {
+            Vector3 a = v[t[i]], b = v[t[i + 1]], c = v[t[i + 2]];
+            Assert.True((b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x) < 0f, "triangle " + i / 3);
+        }
+    }
+}
