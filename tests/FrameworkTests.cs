@@ -59,4 +59,65 @@ public class FrameworkTests : EngineTest, System.IDisposable
             Assert.True((b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x) < 0f, "triangle " + i / 3);
         }
     }
+
+    [Fact]
+    public void RemoteSettingsWaitCountsRealTimeWhileGameTimeIsStopped()
+    {
+        // The startup tasks run with time stopped (TaskManager), and the game waits on this.
+        RemoteSettingsProvider.Available = false;
+        Time.timeScale = 0f;
+
+        RemoteSettingsProvider.Initialize();
+        Engine.RunFrames(6, 0.02f);
+        Assert.False(RemoteSettingsProvider.Available);
+
+        Engine.RunFrames(1, 0.02f);
+        Assert.True(RemoteSettingsProvider.Available);
+    }
+
+    [Fact]
+    public void TimerWidgetShowsMinutesSecondsAndTruncatedHundredths()
+    {
+        var timer = Make<TimerWidget>("timer");
+        var texts = new[] { Make<TMPro.TextMeshProUGUI>("a"), Make<TMPro.TextMeshProUGUI>("b") };
+        typeof(TimerWidget).GetField("timerTexts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(timer, texts);
+
+        timer.SetTime(75.459f);
+        Assert.All(texts, t => Assert.Equal("1:15.45", t.text));
+        timer.SetTime(9.05f);
+        Assert.All(texts, t => Assert.Equal("9.05", t.text));
+    }
+
+    [Fact]
+    public void EngineLoopFallsSilentWhileSoundEffectsAreOffAndKeepsRunning()
+    {
+        var engine = ScriptableObject.CreateInstance<EngineSound>();
+        var prefab = Make<AudioSource>("engine loop");
+        prefab.volume = 0.8f;
+        prefab.clip = new AudioClip { length = 1f };
+        typeof(EngineSound).GetField("engineLoop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(engine, prefab);
+        Persistence.SFXEnabled = true;
+        try
+        {
+            engine.Start();
+            var loop = Object.FindObjectsOfType<AudioLoop>().Single().Source;
+            Assert.True(loop.isPlaying);
+            Assert.False(loop.mute);
+
+            Persistence.SFXEnabled = false;
+            Assert.True(loop.mute);
+            Assert.True(loop.isPlaying);
+            Assert.Null(Audio.PlaySound(prefab));
+
+            Persistence.SFXEnabled = true;
+            Assert.False(loop.mute);
+            engine.SetMute(true);
+            Assert.True(loop.mute);
+            Assert.Equal(0.8f, loop.volume);
+        }
+        finally
+        {
+            Persistence.SFXEnabled = true;
+        }
+    }
 }

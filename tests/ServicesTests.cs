@@ -17,6 +17,8 @@ public class ServicesTests : EngineTest, IDisposable
         File.WriteAllText(Path.Combine(root, "Other/Experience.asset"), "{\"m_Script\":\"Experience\",\"RequiredExperiencePerLevel\":100}");
         File.WriteAllText(Path.Combine(root, "Other/Game.asset"), "{\"m_Script\":\"Game\"}");
         File.WriteAllText(Path.Combine(root, "Other/BuildVersion.txt"), "1.0.0");
+        Directory.CreateDirectory(Path.Combine(root, "Content/Planes/Production"));
+        File.WriteAllText(Path.Combine(root, "Content/Planes/Production/PlaneBundleLibrary.asset"), "{\"m_Script\":\"PlaneBundleLibrary\",\"bundles\":[]}");
         Resources.rootPath = root;
         // As the splash scene starts the services.
         Analytics.Initialize();
@@ -94,6 +96,43 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.False(synced);
         Assert.Equal(4321, Persistence.Coins);
         Assert.Equal(stamp, Persistence.Timestamp.ToUniversalTime());
+    }
+
+    [Fact]
+    public void PlannedCloudSaveWaitsGameTimeAndSendsOneSaveHoldingTheProgress()
+    {
+        Authentication.Initialize();
+        Engine.RunFrames(3, 0.02f);
+        Authentication.ConnectToService(new CloudSignedIn(), null, null);
+        Engine.RunFrames(20, 0.02f);
+        Persistence.Coins = 777;
+        int sent = GameSparks.Core.GS.SentRequests.Count;
+        Time.timeScale = 0.5f;
+
+        CloudSave.SaveToCloud(1f);
+        CloudSave.SaveToCloud(0f);
+        Engine.RunFrames(95, 0.02f);
+        Assert.Equal(sent, GameSparks.Core.GS.SentRequests.Count);
+
+        Engine.RunFrames(10, 0.02f);
+        var save = Assert.Single(System.Linq.Enumerable.Skip(GameSparks.Core.GS.SentRequests, sent));
+        Assert.Contains("SET_SAVE", save);
+        Assert.Contains("777", save);
+    }
+
+    [Fact]
+    public void LoadedSaveObjectRestoresTheProgressAndExportsItAgain()
+    {
+        Authentication.Initialize();
+        Engine.RunFrames(3, 0.02f);
+        Persistence.Coins = 500;
+        SaveObject save = Persistence.GenerateSaveObject();
+        Persistence.Coins = 7;
+
+        Persistence.LoadSaveObject(save);
+
+        Assert.Equal(500, Persistence.Coins);
+        Assert.Contains(Persistence.GenerateSaveObject().Ints, i => i.Key == "Coins" && i.Value == 500);
     }
 
     /// <summary>A player signed in with cloud save (Facebook's stand-in never signs anyone in).</summary>
