@@ -1,30 +1,11 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The in-house framework (mesh, audio, strings, coroutines) as the game's own callers use it.</summary>
-public class FrameworkTests : EngineTest, System.IDisposable
+public class FrameworkTests : GameDataTest
 {
-    readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-    public FrameworkTests()
-    {
-        // The forest theme the surfaces fall back on outside a level chunk.
-        Directory.CreateDirectory(Path.Combine(root, "Creation/Themes/Forest"));
-        File.WriteAllText(Path.Combine(root, "Creation/Themes/Forest/Forest.asset"), "{\"m_Script\":\"ThemeGroup\",\"themes\":[\"Creation/Themes/Forest/Day\"]}");
-        File.WriteAllText(Path.Combine(root, "Creation/Themes/Forest/Day.asset"), "{\"m_Script\":\"Theme\",\"isDefault\":true,\"themeGroup\":\"Creation/Themes/Forest/Forest\"}");
-        Resources.rootPath = root;
-    }
-
-    public new void Dispose()
-    {
-        Resources.rootPath = null;
-        base.Dispose();
-        Directory.Delete(root, true);
-    }
-
     [Fact]
     public void FloorSurfaceBuildsAGroundMeshFacingTheCamera()
     {
@@ -80,7 +61,7 @@ public class FrameworkTests : EngineTest, System.IDisposable
     {
         var timer = Make<TimerWidget>("timer");
         var texts = new[] { Make<TMPro.TextMeshProUGUI>("a"), Make<TMPro.TextMeshProUGUI>("b") };
-        typeof(TimerWidget).GetField("timerTexts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(timer, texts);
+        SetField(timer, "timerTexts", texts);
 
         timer.SetTime(75.459f);
         Assert.All(texts, t => Assert.Equal("1:15.45", t.text));
@@ -95,7 +76,7 @@ public class FrameworkTests : EngineTest, System.IDisposable
         var prefab = Make<AudioSource>("engine loop");
         prefab.volume = 0.8f;
         prefab.clip = new AudioClip { length = 1f };
-        typeof(EngineSound).GetField("engineLoop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(engine, prefab);
+        SetField(engine, "engineLoop", prefab);
         Persistence.SFXEnabled = true;
         try
         {

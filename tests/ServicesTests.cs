@@ -4,33 +4,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The game's store, ad, sign-in and cloud-save services over the SDK stand-ins.</summary>
-public class ServicesTests : EngineTest, IDisposable
+public class ServicesTests : GameDataTest
 {
-    readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
     public ServicesTests()
     {
-        Application.persistentDataPath = Path.Combine(root, "save");
-        Directory.CreateDirectory(Path.Combine(root, "Other"));
-        File.WriteAllText(Path.Combine(root, "Other/Monetization.asset"),
-            "{\"m_Script\":\"Monetization\",\"InitialFuelMax\":5,\"ShopCoinAmounts\":[{\"Coins\":10000,\"ProductID\":0}]}");
-        File.WriteAllText(Path.Combine(root, "Other/Experience.asset"), "{\"m_Script\":\"Experience\",\"RequiredExperiencePerLevel\":100}");
-        File.WriteAllText(Path.Combine(root, "Other/Game.asset"), "{\"m_Script\":\"Game\"}");
-        File.WriteAllText(Path.Combine(root, "Other/BuildVersion.txt"), "1.0.0");
-        Directory.CreateDirectory(Path.Combine(root, "Content/Planes/Production"));
-        File.WriteAllText(Path.Combine(root, "Content/Planes/Production/PlaneBundleLibrary.asset"), "{\"m_Script\":\"PlaneBundleLibrary\",\"bundles\":[]}");
-        Resources.rootPath = root;
         // As the splash scene starts the services.
         Analytics.Initialize();
         Monetization.Initialize();
         Experience.Initialize();
-    }
-
-    public new void Dispose()
-    {
-        Resources.rootPath = null;
-        base.Dispose();
-        Directory.Delete(root, true);
     }
 
     [Fact]

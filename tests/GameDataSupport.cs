@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Tests whose code loads the game's data assets: a Resources folder and a player data folder of
+/// the test's own, holding the few assets those paths need.
+/// </summary>
+public abstract class GameDataTest : EngineTest, IDisposable
+{
+    readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+    protected GameDataTest()
+    {
+        Application.persistentDataPath = Path.Combine(root, "save");
+        Asset("Other/Monetization.asset", "{'m_Script':'Monetization','InitialFuelMax':5,'ShopCoinAmounts':[{'Coins':10000,'ProductID':0}]}");
+        Asset("Other/Experience.asset", "{'m_Script':'Experience','RequiredExperiencePerLevel':100}");
+        Asset("Other/Game.asset", "{'m_Script':'Game'}");
+        Asset("Other/BuildVersion.txt", "1.0.0");
+        Asset("Content/Planes/Production/PlaneBundleLibrary.asset", "{'m_Script':'PlaneBundleLibrary','bundles':[]}");
+        Asset("Content/Levels/Production/LevelPackLibrary.asset", "{'m_Script':'LevelPackLibrary','packs':[]}");
+        // The forest theme the surfaces fall back on outside a level chunk.
+        Asset("Creation/Themes/Forest/Forest.asset", "{'m_Script':'ThemeGroup','themes':['Creation/Themes/Forest/Day']}");
+        Asset("Creation/Themes/Forest/Day.asset", "{'m_Script':'Theme','isDefault':true,'themeGroup':'Creation/Themes/Forest/Forest'}");
+        Asset("Generated/Localization.txt", "1\nEnglish\n");
+        Resources.rootPath = root;
+    }
+
+    protected void Asset(string path, string text)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, path)));
+        File.WriteAllText(Path.Combine(root, path), text.Replace('\'', '"'));
+    }
+
+    public new void Dispose()
+    {
+        Resources.rootPath = null;
+        base.Dispose();
+        Directory.Delete(root, true);
+    }
+
+    /// <summary>Sets a serialized private field, as a scene or prefab would.</summary>
+    protected static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+    }
+}
