@@ -34,11 +34,7 @@ public class FrameworkTests : GameDataTest
         // 12 strip triangles and 3 fill triangles,
         // each clockwise as the camera sees it, so none is culled.
         Assert.Equal(45, t.Length);
-        for (int i = 0; i < t.Length; i += 3)
-        {
-            Vector3 a = v[t[i]], b = v[t[i + 1]], c = v[t[i + 2]];
-            Assert.True((b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x) < 0f, "triangle " + i / 3);
-        }
+        Assert.All(Windings(v, t), w => Assert.True(w < 0f));
     }
 
     [Fact]
@@ -100,5 +96,53 @@ public class FrameworkTests : GameDataTest
         {
             Persistence.SFXEnabled = true;
         }
+    }
+
+    [Fact]
+    public void PoolOnAFloorGetsWaterSubmeshesAndATriggerCollider()
+    {
+        var go = new GameObject("surface");
+        go.SetActive(false);
+        go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<PolygonCollider2D>();
+        var surface = go.AddComponent<Surface>();
+        var curve = ScriptableObject.CreateInstance<WaterCurve>();
+        curve.EdgeWaterCurve = curve.ClayWaterCurve = curve.GroundWaterCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        surface.WaterCurve = curve;
+        foreach (var p in new[] { new Vector2(-10, 0), new Vector2(-4, -3), new Vector2(4, -3), new Vector2(10, 0) })
+            surface.Points.Add(new Surface.Point { Position = p });
+        surface.Points[1].HasWater = surface.Points[2].HasWater = true;
+        surface.Points[1].WaterId = surface.Points[2].WaterId = "pool";
+        surface.Waters.Add(new Surface.Water { Id = "pool", Points = { new Vector2(-4, -1), new Vector2(4, -1) } });
+        go.SetActive(true);
+
+        surface.UpdateMesh();
+
+        var mesh = go.GetComponent<MeshFilter>().sharedMesh;
+        // Ground, then the water's edge, waves and body, which face the camera.
+        Assert.Equal(4, mesh.subMeshCount);
+        for (int sub = 1; sub < 4; sub++)
+        {
+            var windings = Windings(mesh.vertices, mesh.GetTriangles(sub));
+            Assert.Contains(windings, w => w < 0f);
+            Assert.All(windings, w => Assert.True(w < 1e-4f));
+        }
+        var pool = go.GetComponentsInChildren<PolygonCollider2D>().Single(c => c.name == "Water: pool");
+        Assert.True(pool.isTrigger);
+        Assert.Equal(LayerMask.NameToLayer("Water"), pool.gameObject.layer);
+        Assert.Equal(LayerMask.NameToLayer("WaterEdge"), go.GetComponentInChildren<EdgeCollider2D>().gameObject.layer);
+    }
+
+    /// <summary>Twice the signed area of each triangle as the camera sees it: negative is clockwise, a front face.</summary>
+    static List<float> Windings(Vector3[] v, int[] t)
+    {
+        var result = new List<float>();
+        for (int i = 0; i < t.Length; i += 3)
+        {
+            Vector3 a = v[t[i]], b = v[t[i + 1]], c = v[t[i + 2]];
+            result.Add((b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x));
+        }
+        return result;
     }
 }
