@@ -9,20 +9,12 @@ public class FrameworkTests : GameDataTest
     [Fact]
     public void FloorSurfaceBuildsAGroundMeshFacingTheCamera()
     {
-        var go = new GameObject("surface");
-        go.SetActive(false);
-        go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<PolygonCollider2D>();
-        var surface = go.AddComponent<Surface>();
-        surface.WaterCurve = ScriptableObject.CreateInstance<WaterCurve>();
-        foreach (var x in new[] { -5f, 0f, 5f })
-            surface.Points.Add(new Surface.Point { Position = new Vector2(x, x == 0f ? 2f : 0f) });
-        go.SetActive(true);
+        var surface = NewSurface(new Vector2(-5, 0), new Vector2(0, 2), new Vector2(5, 0));
+        surface.gameObject.SetActive(true);
 
         surface.UpdateMesh();
 
-        var mesh = go.GetComponent<MeshFilter>().sharedMesh;
+        var mesh = surface.GetComponent<MeshFilter>().sharedMesh;
         var v = mesh.vertices;
         int[] t = mesh.GetTriangles(0);
         // Three strips (flat-edge, edge-clay, clay-vertical) of two rings of three points, then the fill.
@@ -31,8 +23,7 @@ public class FrameworkTests : GameDataTest
         Assert.Equal(new[] { 0.9f, 0.7f, 0.5f, 0.3f }, mesh.uv.Select(uv => uv.y).Distinct());
         Assert.Equal(0.3f, mesh.uv[22].y);
         Assert.Equal(-200f, v.Min(p => p.y));
-        // 12 strip triangles and 3 fill triangles,
-        // each clockwise as the camera sees it, so none is culled.
+        // 12 strip triangles and 3 fill triangles, each clockwise as the camera sees it, so none is culled.
         Assert.Equal(45, t.Length);
         Assert.All(Windings(v, t), w => Assert.True(w < 0f));
     }
@@ -101,20 +92,13 @@ public class FrameworkTests : GameDataTest
     [Fact]
     public void PoolOnAFloorGetsWaterSubmeshesAndATriggerCollider()
     {
-        var go = new GameObject("surface");
-        go.SetActive(false);
-        go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<PolygonCollider2D>();
-        var surface = go.AddComponent<Surface>();
-        var curve = ScriptableObject.CreateInstance<WaterCurve>();
+        var surface = NewSurface(new Vector2(-10, 0), new Vector2(-4, -3), new Vector2(4, -3), new Vector2(10, 0));
+        var curve = surface.WaterCurve;
         curve.EdgeWaterCurve = curve.ClayWaterCurve = curve.GroundWaterCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-        surface.WaterCurve = curve;
-        foreach (var p in new[] { new Vector2(-10, 0), new Vector2(-4, -3), new Vector2(4, -3), new Vector2(10, 0) })
-            surface.Points.Add(new Surface.Point { Position = p });
         surface.Points[1].HasWater = surface.Points[2].HasWater = true;
         surface.Points[1].WaterId = surface.Points[2].WaterId = "pool";
         surface.Waters.Add(new Surface.Water { Id = "pool", Points = { new Vector2(-4, -1), new Vector2(4, -1) } });
+        var go = surface.gameObject;
         go.SetActive(true);
 
         surface.UpdateMesh();
@@ -132,6 +116,21 @@ public class FrameworkTests : GameDataTest
         Assert.True(pool.isTrigger);
         Assert.Equal(LayerMask.NameToLayer("Water"), pool.gameObject.layer);
         Assert.Equal(LayerMask.NameToLayer("WaterEdge"), go.GetComponentInChildren<EdgeCollider2D>().gameObject.layer);
+    }
+
+    /// <summary>A floor surface through the points, on an inactive object as in a level prefab.</summary>
+    static Surface NewSurface(params Vector2[] points)
+    {
+        var go = new GameObject("surface");
+        go.SetActive(false);
+        go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<PolygonCollider2D>();
+        var surface = go.AddComponent<Surface>();
+        surface.WaterCurve = ScriptableObject.CreateInstance<WaterCurve>();
+        foreach (var p in points)
+            surface.Points.Add(new Surface.Point { Position = p });
+        return surface;
     }
 
     /// <summary>Twice the signed area of each triangle as the camera sees it: negative is clockwise, a front face.</summary>
