@@ -17,6 +17,8 @@ public class ServicesTests : GameDataTest
     [Fact]
     public void PurchaseTheStoreRefusesGrantsNothing()
     {
+        // The store as it stands: unpaid (an earlier test may have made it pay).
+        UnityEngine.Purchasing.StandardPurchasingModule.Instance().useFakeStoreAlways = false;
         InAppPurchases.Initialize();
         int bought = Persistence.InAppPurchasesCount;
         string result = null;
@@ -101,6 +103,8 @@ public class ServicesTests : GameDataTest
         Authentication.ConnectToService(new CloudSignedIn(), null, null);
         Engine.RunFrames(20, 0.02f);
         Persistence.Coins = 777;
+        // A save planned in an earlier test died with its world.
+        SetField(typeof(CloudSave), "isCloudSavePlanned", false);
         int sent = GameSparks.Core.GS.SentRequests.Count;
         Time.timeScale = 0.5f;
 
