@@ -42,6 +42,13 @@ public class BackScreen : AbstractScreen<BackScreen>
         layeredCallbacks.Add(onBack);
         if (layeredCallbacks.Count == 1)
         {
+            // A hide under way is cut short, so Show replays the button's show instead of
+            // returning early while the hide goes on to deactivate it.
+            if (isHiding)
+            {
+                gameObject.SetActive(false);
+                IsShowing = false;
+            }
             hideNextFrame = false;
             isHiding = false;
             Show();

@@ -65,25 +65,27 @@ public class PopupAndButtonTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void SubscriptionInfoBackHidesThePopupAndAnswersOnlyTheCurrentCaller()
+    public void SubscriptionInfoBackAnswersTheCurrentCallerAndAReopenKeepsTheBackButton()
     {
-        var back = UiSupport.MakeScreen<BackScreen>("backButton");
+        var back = UiSupport.MakeScreen<BackScreen>(s => s.Child<AnimatedWidget>("panel"), "backButton");
         var info = UiSupport.MakeScreen<SubscriptionInfoScreen>("buyButton", "privacyButton", "termsButton");
         int first = 0, second = 0;
         StateHelper.ShowSubscriptionInfo(null, () => first++);
-        Engine.RunFrames(2, 0.02f);
-        back.Button("backButton").Tap();
         Engine.RunFrames(20, 0.02f);
+        back.Button("backButton").Tap();
+        Engine.RunFrames(10, 0.02f);
         Assert.Equal(1, first);
         Assert.False(info.IsShowing || info.gameObject.activeSelf);
-        Assert.False(back.gameObject.activeSelf);
 
+        // Reopened while the back button is still playing its hide.
         StateHelper.ShowSubscriptionInfo(null, () => second++);
-        Engine.RunFrames(2, 0.02f);
+        Engine.RunFrames(30, 0.02f);
         Assert.True(back.gameObject.activeSelf);
+        Assert.Equal(1f, back.GetComponentInChildren<CanvasGroup>(true).alpha);
         back.Button("backButton").Tap();
-        Engine.RunFrames(20, 0.02f);
+        Engine.RunFrames(40, 0.02f);
         Assert.Equal((1, 1), (first, second));
+        Assert.False(back.gameObject.activeSelf);
     }
 
     [Fact]
