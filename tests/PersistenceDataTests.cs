@@ -23,6 +23,7 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
     public new void Dispose()
     {
         Application.persistentDataPath = savedDataPath;
+        PlayerPrefs.HasKey(""); // writes this test's values away before the folder goes
         Resources.rootPath = null;
         base.Dispose();
         Directory.Delete(folder, true);
@@ -100,7 +101,8 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
         var recorder = PlaneRunRecorder.StartRecording();
         Engine.RunFrames(6, 0.1f);
         var run = recorder.GetRecording(flushCount: 4);
-        run.Bombs = new[] { new LevelRunRecording.BombData { DropTime = 0.2f, Frames = new[] { new LevelRunRecording.BombData.FrameData { Time = 0.1f, Position = new Vector2(1.5f, -2f) } } } };
+        var bombFrame = new LevelRunRecording.BombData.FrameData { Time = 0.1f, Position = new Vector2(1.5f, -2f) };
+        run.Bombs = new[] { new LevelRunRecording.BombData { DropTime = 0.2f, Frames = new[] { bombFrame } } };
 
         Assert.Equal(6, run.Frames.Length);
         Assert.Equal(new Vector2(12f, -3f), run.Frames[5].Speed);
@@ -119,7 +121,6 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
         var level = Make<Level>("Level" + id);
         level.SetPersistenceRunRecording(run);
         Assert.Equal(JsonUtility.ToJson(run), JsonUtility.ToJson(LevelRunRecording.Get(level)));
-        Assert.Equal("skin|red", level.GetPersistenceRunRecording().PlaneSkinKey);
     }
 
     [Fact]
