@@ -1,0 +1,32 @@
+using UnityEngine;
+using Xunit;
+using static GameplaySupport;
+
+public class SurvivalFireMeterTests : EngineTest
+{
+    [Fact]
+    public void FireMeterFillsThenCrashesThePlane()
+    {
+        var fsm = StartGame(("Other/PlaneControllerSettings", "{\"fireMeterAutoIncrease\":0.5,\"fireMeterFullDurationMax\":1}"));
+        Persistence.CompleteQuest(Quest.SwitchPlane);
+        LevelRunData.Instance.ResetRun();
+        Build<Logo>(); Build<TopBarScreen>(); Build<MissionsProgressScreen>(); Build<PlaneInputScreen>();
+        Build<SurvivalGameplayScreen>(); Build<UpgradeStatusScreen>(); Build<PointsScreen>(); Build<PauseButtonScreen>();
+        Build<HintScreen>(); Build<LoadingScreen>(); Build<SurvivalPointsManager>();
+        var fireBar = Build<FireBarScreen>();
+        // The plane as a run leaves it (its Initialize needs the WaterTank prefab from Resources).
+        var plane = BuildPlane();
+        var level = Build<SurvivalLevel>();
+        level.Set("CurrentStage", ScriptableObject.CreateInstance<SurvivalStage>());
+
+        var reward = ScriptableObject.CreateInstance<Reward>();
+        reward.RewardStatus = new RewardStatus("Survival");
+        fsm.gameObject.AddComponent<SurvivalGameplayState>().Set("survivalReward", reward);
+        fsm.GotoState<SurvivalGameplayState, SurvivalGameplayState.StateData>(new SurvivalGameplayState.StateData(level, false));
+        Engine.RunFrames(25, 0.1f);
+        Assert.True(fireBar.transform.Find("alert").gameObject.activeSelf);
+        Assert.Equal(PlaneController.FlyState.Flying, plane.CurrentFlyState);
+        Engine.RunFrames(10, 0.1f);
+        Assert.Equal(PlaneController.FlyState.Crashing, plane.CurrentFlyState);
+    }
+}
