@@ -24,14 +24,29 @@ public static class GameplaySupport
 
     /// <summary>A scene object with T on it, awoken after its empty references are filled, as a
     /// scene built in the editor would have them.</summary>
-    public static T Build<T>(string name = null) where T : Component
+    public static T Build<T>(string name = null, Transform parent = null) where T : Component
     {
         var go = new GameObject(name ?? typeof(T).Name);
         go.SetActive(false);
+        go.transform.SetParent(parent, false);
         var c = go.AddComponent<T>();
         Fill(c);
         go.SetActive(true);
         return c;
+    }
+
+    static GameObject prefabs;
+
+    /// <summary>A prefab: built as Build does, but kept out of play (under an inactive object), so
+    /// only its copies wake up.</summary>
+    public static T Prefab<T>(string name = null) where T : Component
+    {
+        if (!prefabs)
+        {
+            prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+        }
+        return Build<T>(name, prefabs.transform);
     }
 
     /// <summary>What the splash and init scenes set up before play: services over fresh saves and

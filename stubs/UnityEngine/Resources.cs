@@ -6,7 +6,8 @@
 //            class itself). A field that refers to another asset holds that asset's Resources path.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.
 // Prefabs, sprites, textures, sounds and any path with nothing there answer as the engine does:
-// Load gives null and LoadAll an empty array. A loaded asset stays loaded (Load gives the same
+// Load gives null and LoadAll an empty array, unless a caller (a test) put a prefab at that path
+// with Resources.prefabs. A loaded asset stays loaded (Load gives the same
 // object again) until UnloadAsset or Engine.Reset.
 using System;
 using System.Collections.Generic;
@@ -42,7 +43,11 @@ namespace UnityEngine
         static Resources()
         {
             Engine.WorldReset += loaded.Clear;
+            Engine.WorldReset += prefabs.Clear;
         }
+
+        /// <summary>Set by a caller: the prefab (a root object kept out of play) that Load gives for a path.</summary>
+        public static Dictionary<string, Object> prefabs { get; } = new Dictionary<string, Object>();
 
         /// <summary>The folder the assets are read from.</summary>
         public static string rootPath
@@ -69,6 +74,8 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (path != null && prefabs.TryGetValue(path, out var prefab) && prefab)
+                return systemTypeInstance.IsInstanceOfType(prefab) ? prefab : (prefab as GameObject)?.GetComponent(systemTypeInstance) ?? (prefab as Component)?.GetComponent(systemTypeInstance);
             string full = Path.Combine(rootPath, path ?? "");
             string folder = Path.GetDirectoryName(full);
             if (!Directory.Exists(folder))
