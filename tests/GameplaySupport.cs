@@ -22,6 +22,13 @@ public static class GameplaySupport
         throw new MissingFieldException(o.GetType().Name, name);
     }
 
+    public static object Get(this object o, string name)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(name, Members) is FieldInfo f) return f.GetValue(o);
+        throw new MissingFieldException(o.GetType().Name, name);
+    }
+
     /// <summary>A scene object with T on it, awoken after its empty references are filled, as a
     /// scene built in the editor would have them.</summary>
     public static T Build<T>(string name = null, Transform parent = null) where T : Component
@@ -68,8 +75,11 @@ public static class GameplaySupport
         Directory.CreateDirectory(root);
         Resources.rootPath = root;
         Application.persistentDataPath = root;
-        PlayerPrefs.DeleteAll();
+        // A fresh save, as a cloud load brings it (this also drops the saves' in-memory cache).
+        Persistence.LoadSaveObject(new SaveObject(null, null, new System.Collections.Generic.List<StoredString>(),
+            new System.Collections.Generic.List<StoredInt>(), new System.Collections.Generic.List<StoredFloat>()));
         TaskManager.Clear();
+        typeof(TaskManager).GetField("OnDone", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Time.timeScale = 1f;
         Analytics.Initialize();
         Monetization.Initialize();

@@ -13,7 +13,7 @@ public class LevelGameplayTests : EngineTest
         fsm = StartGame(("Other/PlaneControllerSettings", "{}"));
         Persistence.CompleteQuest(Quest.SwitchPlane);
         Build<Logo>(); Build<TopBarScreen>(); Build<MissionsProgressScreen>(); Build<PlaneInputScreen>();
-        Build<FireMapScreen>(); Build<TimerScreen>(); Build<LevelScoreScreen>(); Build<PauseButtonScreen>();
+        Build<FireMapScreen>(); Build<TimerScreen>(); Build<LevelScoreScreen>().Set("levelVisualWidgetPrefab", Prefab<LevelVisualWidget>()); Build<DetachCanvas>(); Build<PauseButtonScreen>();
         Build<HintScreen>(); Build<LoadingScreen>(); Build<CrashedScreen>();
         Resources.prefabs["Other/Components/WaterTank"] = Prefab<WaterTank>().Set("waterBombAmmoVisualPrefab", Prefab<WaterBombAmmoVisual>());
         var plane = Prefab<Plane>("Plane");
@@ -27,12 +27,42 @@ public class LevelGameplayTests : EngineTest
         level.Spawnpoint.StartsFlying = true;
         level.Spawnpoint.LevelChunks = new List<LevelChunk>();
         level.Finish = ScriptableObject.CreateInstance<LevelFinish>();
-        level.Finish.LevelChunks = new List<LevelChunk> { Prefab<LevelChunk>("finish chunk") };
+        var finishChunk = Prefab<LevelChunk>("finish chunk");
+        var finish = new GameObject("finish").AddComponent<BoxCollider2D>();
+        finish.gameObject.layer = LayerMask.NameToLayer("Finish");
+        finish.transform.SetParent(finishChunk.transform, false);
+        level.Finish.LevelChunks = new List<LevelChunk> { finishChunk };
+        Build<Fire>("fire", level.transform).gameObject.AddComponent<BoxCollider2D>();
+        // What the level editor saves in the prefab: the spawnpoint and finish chunks, spawned.
+        level.MainSection.UpdateChunks(level);
+        foreach (var spawner in level.GetComponentsInChildren<LevelChunkSpawner>(true)) spawner.Show();
 
         fsm.GotoState<LevelGameplayState, LevelGameplayState.StateData>(new LevelGameplayState.StateData(level, false));
         Engine.RunFrames(5, 0.1f);
         Input.SetButton("Accelerate", true);
         Engine.RunFrames(5, 0.1f);
+    }
+
+    Collider2D PlaneBody => PlaneController.Instance.PlanePhysics.GetComponentInChildren<PolygonCollider2D>();
+
+    [Fact]
+    public void FinishSubmitsStarsAndTimeAndShowsThemOnTheScoreScreen()
+    {
+        StartLevel();
+        var instance = Object.FindObjectsOfType<Level>()[0];
+        var bomb = new GameObject("bomb explosion").AddComponent<WaterBombExplosion>().gameObject.AddComponent<CircleCollider2D>();
+        Physics2D.FireTriggerEnter(instance.GetComponentInChildren<Fire>().GetComponent<Collider2D>(), bomb);
+        Engine.RunFrames(10, 0.1f);
+        Physics2D.FireTriggerEnter(instance.GetComponentInChildren<LevelChunk>().transform.Find("finish").GetComponent<Collider2D>(), PlaneBody);
+        Engine.RunFrames(2, 0.1f);
+
+        Assert.Equal(3, Persistence.GetLevelAchievedStarCount(level.Key));
+        Assert.InRange(level.GetPersistenceTime(), 1.4f, 1.7f);
+        var shown = (LevelScoreInfo)LevelScoreScreen.Instance.Get("scoreInfo");
+        Assert.Same(level, LevelScoreScreen.Instance.Get("levelPrefab"));
+        Assert.Equal(3, shown.StarCount);
+        Assert.Equal(level.GetPersistenceTime(), shown.Duration);
+        Assert.True(LevelScoreScreen.Instance.IsShowing);
     }
 
     [Fact]
@@ -41,7 +71,7 @@ public class LevelGameplayTests : EngineTest
         StartLevel();
         var ground = Make<BoxCollider2D>("ground");
         ground.gameObject.layer = LayerMask.NameToLayer("Ground");
-        Physics2D.FireTriggerEnter(ground, PlaneController.Instance.PlanePhysics.GetComponentInChildren<PolygonCollider2D>());
+        Physics2D.FireTriggerEnter(ground, PlaneBody);
         Engine.RunFrames(2, 0.1f);
         Assert.IsType<CrashingState>(fsm.CurrentState);
         Engine.RunFrames(30, 0.1f);
