@@ -58,7 +58,10 @@ public static class GameplaySupport
 
     /// <summary>What the splash and init scenes set up before play: services over fresh saves and
     /// the given Resources assets (path, JSON of serialized fields), and the FSM.</summary>
-    public static GameFSM StartGame(params (string path, string json)[] assets)
+    public static GameFSM StartGame(params (string path, string json)[] assets) => StartGame(null, assets);
+
+    /// <summary>As above; prefabs is called once the assets are in place, before the services load them.</summary>
+    public static GameFSM StartGame(Action prefabs, params (string path, string json)[] assets)
     {
         var root = Path.Combine(Path.GetTempPath(), "gameplay-" + Guid.NewGuid().ToString("N"));
         var common = new[] {
@@ -75,6 +78,7 @@ public static class GameplaySupport
         Directory.CreateDirectory(root);
         Resources.rootPath = root;
         Application.persistentDataPath = root;
+        prefabs?.Invoke();
         // A fresh save, as a cloud load brings it (this also drops the saves' in-memory cache).
         Persistence.LoadSaveObject(new SaveObject(null, null, new System.Collections.Generic.List<StoredString>(),
             new System.Collections.Generic.List<StoredInt>(), new System.Collections.Generic.List<StoredFloat>()));

@@ -8,19 +8,8 @@ public class LevelGameplayTests : EngineTest
     GameFSM fsm;
     Level level;
 
-    void StartLevel()
+    Level BuildLevel()
     {
-        fsm = StartGame(("Other/PlaneControllerSettings", "{}"));
-        Persistence.CompleteQuest(Quest.SwitchPlane);
-        Build<Logo>(); Build<TopBarScreen>(); Build<MissionsProgressScreen>(); Build<PlaneInputScreen>();
-        Build<FireMapScreen>(); Build<TimerScreen>(); Build<LevelScoreScreen>().Set("levelVisualWidgetPrefab", Prefab<LevelVisualWidget>()); Build<DetachCanvas>(); Build<PauseButtonScreen>();
-        Build<HintScreen>(); Build<LoadingScreen>(); Build<CrashedScreen>();
-        Resources.prefabs["Other/Components/WaterTank"] = Prefab<WaterTank>().Set("waterBombAmmoVisualPrefab", Prefab<WaterBombAmmoVisual>());
-        var plane = Prefab<Plane>("Plane");
-        plane.WaterBombVisualPrefab = Prefab<WaterBombVisual>();
-        new GameObject("body collider").AddComponent<PolygonCollider2D>().transform.SetParent(plane.transform, false);
-        Persistence.SelectedPlane = plane;
-        fsm.gameObject.AddComponent<LevelGameplayState>().Set("planeControllerPrefab", Prefab<PlaneController>());
         level = Prefab<Level>("Level 1");
         level.Spawnpoint = ScriptableObject.CreateInstance<LevelSpawnpoint>();
         level.Spawnpoint.SpawnPosition = new Vector2(0f, 10f);
@@ -37,6 +26,27 @@ public class LevelGameplayTests : EngineTest
         level.MainSection.UpdateChunks(level);
         foreach (var spawner in level.GetComponentsInChildren<LevelChunkSpawner>(true)) spawner.Show();
 
+        return level;
+    }
+
+    void StartLevel(bool inPack = false)
+    {
+        // A pack of this one level; its time trials stay locked (survival never played).
+        fsm = StartGame(() => Resources.prefabs["Levels/Level 1"] = BuildLevel(), ("Other/PlaneControllerSettings", "{}"),
+            ("Content/Levels/Production/LevelPackLibrary", inPack ? "{\"packs\":[\"Content/Levels/Production/Pack\"]}" : "{\"packs\":[]}"),
+            ("Content/Levels/Production/Pack", "{\"m_Script\":\"LevelPack\",\"title\":{\"Keyword\":\"pack\"},\"levels\":[\"Levels/Level 1\"]}"),
+            ("Other/Monetization", "{\"LevelStarCoinRewards\":[5,10,20],\"LevelFirstTimeFullScoreCoinReward\":50}"));
+        Level.InitializeLevels();
+        Persistence.CompleteQuest(Quest.SwitchPlane);
+        Build<Logo>(); Build<TopBarScreen>(); Build<MissionsProgressScreen>(); Build<PlaneInputScreen>();
+        Build<FireMapScreen>(); Build<TimerScreen>(); Build<LevelScoreScreen>().Set("levelVisualWidgetPrefab", Prefab<LevelVisualWidget>()); Build<DetachCanvas>(); Build<PauseButtonScreen>();
+        Build<HintScreen>(); Build<LoadingScreen>(); Build<CrashedScreen>();
+        Resources.prefabs["Other/Components/WaterTank"] = Prefab<WaterTank>().Set("waterBombAmmoVisualPrefab", Prefab<WaterBombAmmoVisual>());
+        var plane = Prefab<Plane>("Plane");
+        plane.WaterBombVisualPrefab = Prefab<WaterBombVisual>();
+        new GameObject("body collider").AddComponent<PolygonCollider2D>().transform.SetParent(plane.transform, false);
+        Persistence.SelectedPlane = plane;
+        fsm.gameObject.AddComponent<LevelGameplayState>().Set("planeControllerPrefab", Prefab<PlaneController>());
         fsm.GotoState<LevelGameplayState, LevelGameplayState.StateData>(new LevelGameplayState.StateData(level, false));
         Engine.RunFrames(5, 0.1f);
         Input.SetButton("Accelerate", true);
@@ -45,24 +55,43 @@ public class LevelGameplayTests : EngineTest
 
     Collider2D PlaneBody => PlaneController.Instance.PlanePhysics.GetComponentInChildren<PolygonCollider2D>();
 
-    [Fact]
-    public void FinishSubmitsStarsAndTimeAndShowsThemOnTheScoreScreen()
+    /// <summary>Flushes the level's one fire with a water bomb, flies on, and hits the finish.</summary>
+    LevelScoreInfo FlushAndFinish()
     {
-        StartLevel();
         var instance = Object.FindObjectsOfType<Level>()[0];
         var bomb = new GameObject("bomb explosion").AddComponent<WaterBombExplosion>().gameObject.AddComponent<CircleCollider2D>();
         Physics2D.FireTriggerEnter(instance.GetComponentInChildren<Fire>().GetComponent<Collider2D>(), bomb);
         Engine.RunFrames(10, 0.1f);
         Physics2D.FireTriggerEnter(instance.GetComponentInChildren<LevelChunk>().transform.Find("finish").GetComponent<Collider2D>(), PlaneBody);
         Engine.RunFrames(2, 0.1f);
+        Assert.True(LevelScoreScreen.Instance.IsShowing);
+        Assert.Same(level, LevelScoreScreen.Instance.Get("levelPrefab"));
+        return (LevelScoreInfo)LevelScoreScreen.Instance.Get("scoreInfo");
+    }
+
+    [Fact]
+    public void FinishSubmitsStarsAndTimeAndShowsThemOnTheScoreScreen()
+    {
+        StartLevel();
+        var shown = FlushAndFinish();
 
         Assert.Equal(3, Persistence.GetLevelAchievedStarCount(level.Key));
         Assert.InRange(level.GetPersistenceTime(), 1.4f, 1.7f);
-        var shown = (LevelScoreInfo)LevelScoreScreen.Instance.Get("scoreInfo");
-        Assert.Same(level, LevelScoreScreen.Instance.Get("levelPrefab"));
         Assert.Equal(3, shown.StarCount);
         Assert.Equal(level.GetPersistenceTime(), shown.Duration);
-        Assert.True(LevelScoreScreen.Instance.IsShowing);
+    }
+
+    [Fact]
+    public void FinishInAPackPaysTheFirstAllStarsCoinsWithoutTime()
+    {
+        StartLevel(inPack: true);
+        var shown = FlushAndFinish();
+
+        Assert.Equal(3, Persistence.GetLevelAchievedStarCount(level.Key));
+        Assert.False(shown.IsTimed);
+        Assert.Equal(float.MaxValue, level.GetPersistenceTime()); // no time stored
+        Assert.Equal(50, shown.CoinReward);
+        Assert.Equal(50, Persistence.Coins);
     }
 
     [Fact]
