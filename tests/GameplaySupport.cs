@@ -99,23 +99,16 @@ public static class GameplaySupport
         return Build<GameFSM>();
     }
 
-    /// <summary>A plane as PlaneController.Initialize leaves it, built by hand: Initialize itself
-    /// needs the WaterTank prefab from Resources, which the stand-in can't hold. Its own flight
-    /// update is off, so it stays where it is.</summary>
-    public static PlaneController BuildPlane()
+    /// <summary>The plane's prefabs: the selected plane (with its body collider), the WaterTank
+    /// that Initialize loads from Resources, and the controller prefab that the states spawn.</summary>
+    public static PlaneController PlanePrefabs()
     {
-        var settings = PlaneControllerSettings.Get(null);
-        var controller = Build<PlaneController>().Set("Settings", settings)
-            .Set("engineSound", ScriptableObject.CreateInstance<EngineSound>());
-        controller.enabled = false;
-        var plane = Build<Plane>();
+        Resources.prefabs["Other/Components/WaterTank"] = Prefab<WaterTank>().Set("waterBombAmmoVisualPrefab", Prefab<WaterBombAmmoVisual>());
+        var plane = Prefab<Plane>("Plane");
+        plane.WaterBombVisualPrefab = Prefab<WaterBombVisual>();
         new GameObject("body collider").AddComponent<PolygonCollider2D>().transform.SetParent(plane.transform, false);
-        plane.transform.SetParent(controller.transform, false);
-        controller.Set("Plane", plane.Set("WaterFillLocations", new Vector3[0]));
-        controller.Set("PlanePhysics", PlanePhysics.Instantiate(controller));
-        var tank = Build<WaterTank>().Set("planeController", controller).Set("settings", settings)
-            .Set("ammoVisual", Build<WaterBombAmmoVisual>());
-        return controller.Set("waterTank", tank);
+        Persistence.SelectedPlane = plane;
+        return Prefab<PlaneController>();
     }
 
     public static void Fill(object o, int depth = 3, Component owner = null)

@@ -41,12 +41,7 @@ public class LevelGameplayTests : EngineTest
         Build<Logo>(); Build<TopBarScreen>(); Build<MissionsProgressScreen>(); Build<PlaneInputScreen>();
         Build<FireMapScreen>(); Build<TimerScreen>(); Build<LevelScoreScreen>().Set("levelVisualWidgetPrefab", Prefab<LevelVisualWidget>()); Build<DetachCanvas>(); Build<PauseButtonScreen>();
         Build<HintScreen>(); Build<LoadingScreen>(); Build<CrashedScreen>();
-        Resources.prefabs["Other/Components/WaterTank"] = Prefab<WaterTank>().Set("waterBombAmmoVisualPrefab", Prefab<WaterBombAmmoVisual>());
-        var plane = Prefab<Plane>("Plane");
-        plane.WaterBombVisualPrefab = Prefab<WaterBombVisual>();
-        new GameObject("body collider").AddComponent<PolygonCollider2D>().transform.SetParent(plane.transform, false);
-        Persistence.SelectedPlane = plane;
-        fsm.gameObject.AddComponent<LevelGameplayState>().Set("planeControllerPrefab", Prefab<PlaneController>());
+        fsm.gameObject.AddComponent<LevelGameplayState>().Set("planeControllerPrefab", PlanePrefabs());
         fsm.GotoState<LevelGameplayState, LevelGameplayState.StateData>(new LevelGameplayState.StateData(level, false));
         Engine.RunFrames(5, 0.1f);
         Input.SetButton("Accelerate", true);

@@ -14,8 +14,9 @@ public class SurvivalFireMeterTests : EngineTest
         Build<SurvivalGameplayScreen>(); Build<UpgradeStatusScreen>(); Build<PointsScreen>(); Build<PauseButtonScreen>();
         Build<HintScreen>(); Build<LoadingScreen>(); Build<SurvivalPointsManager>();
         var fireBar = Build<FireBarScreen>();
-        // The plane as a run leaves it (its Initialize needs the WaterTank prefab from Resources).
-        var plane = BuildPlane();
+        // The plane as the run's start spawned it (as GameplayState does).
+        var plane = Object.Instantiate(PlanePrefabs());
+        plane.Initialize(Persistence.SelectedPlane, Persistence.SelectedPlaneSkinKey, true, Vector2.zero, 0);
         var level = Build<SurvivalLevel>();
         level.Set("CurrentStage", ScriptableObject.CreateInstance<SurvivalStage>());
 
