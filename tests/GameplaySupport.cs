@@ -68,6 +68,7 @@ public static class GameplaySupport
             ("Other/LevelRunData", "{\"visitedThemes\":[],\"visitedStages\":[],\"discoveredLandmarks\":[],\"logs\":[]}"), ("Other/Monetization", "{}"), ("Other/Game", "{}"), ("Other/BuildVersion.txt", "1.0"),
             ("Other/Experience", "{\"requiredExperiencePerLevel\":100,\"requiredExperienceIncrementFactorPerLevel\":1}"),
             ("Content/Levels/Production/LevelPackLibrary", "{\"packs\":[]}"),
+            ("Content/Planes/Production/PlaneBundleLibrary", "{\"bundles\":[]}"),
             ("Creation/Themes/Forest/Forest", "{\"themes\":[\"Creation/Themes/Forest/Day\"],\"dynamicMaterials\":[],\"sceneryMusic\":\"Forest\"}"),
             ("Creation/Themes/Forest/Day", "{\"m_Script\":\"Theme\",\"themeGroup\":\"Creation/Themes/Forest/Forest\",\"isDefault\":true}") };
         foreach (var (path, json) in common.Concat(assets))
@@ -91,6 +92,7 @@ public static class GameplaySupport
         Persistence.Initialize();
         LevelRunData.Initialize();
         PlaneControllerSettings.Initialize();
+        Reward.LoadRewards();
         var camera = Build<Camera>("Main Camera").gameObject;
         camera.tag = "MainCamera";
         camera.AddComponent<ShakeEffect>();

@@ -32,7 +32,7 @@ public class LevelGameplayTests : EngineTest
     void StartLevel(bool inPack = false)
     {
         // A pack of this one level; its time trials stay locked (survival never played).
-        fsm = StartGame(() => Resources.prefabs["Levels/Level 1"] = BuildLevel(), ("Other/PlaneControllerSettings", "{}"),
+        fsm = StartGame(() => Resources.prefabs["Levels/Level 1"] = BuildLevel(), ("Other/PlaneControllerSettings", "{\"waterDragCurve\":{}}"),
             ("Content/Levels/Production/LevelPackLibrary", inPack ? "{\"packs\":[\"Content/Levels/Production/Pack\"]}" : "{\"packs\":[]}"),
             ("Content/Levels/Production/Pack", "{\"m_Script\":\"LevelPack\",\"title\":{\"Keyword\":\"pack\"},\"levels\":[\"Levels/Level 1\"]}"),
             ("Other/Monetization", "{\"LevelStarCoinRewards\":[5,10,20],\"LevelFirstTimeFullScoreCoinReward\":50}"));
@@ -40,7 +40,7 @@ public class LevelGameplayTests : EngineTest
         Persistence.CompleteQuest(Quest.SwitchPlane);
         Build<Logo>(); Build<TopBarScreen>(); Build<MissionsProgressScreen>(); Build<PlaneInputScreen>();
         Build<FireMapScreen>(); Build<TimerScreen>(); Build<LevelScoreScreen>().Set("levelVisualWidgetPrefab", Prefab<LevelVisualWidget>()); Build<DetachCanvas>(); Build<PauseButtonScreen>();
-        Build<HintScreen>(); Build<LoadingScreen>(); Build<CrashedScreen>();
+        Build<HintScreen>(); Build<LoadingScreen>(); Build<CrashedScreen>(); Build<RewardScreen>();
         fsm.gameObject.AddComponent<LevelGameplayState>().Set("planeControllerPrefab", PlanePrefabs());
         fsm.GotoState<LevelGameplayState, LevelGameplayState.StateData>(new LevelGameplayState.StateData(level, false));
         Engine.RunFrames(5, 0.1f);

@@ -7,7 +7,7 @@ public class SurvivalFireMeterTests : EngineTest
     [Fact]
     public void FireMeterFillsThenCrashesThePlane()
     {
-        var fsm = StartGame(("Other/PlaneControllerSettings", "{\"fireMeterAutoIncrease\":0.5,\"fireMeterFullDurationMax\":1}"));
+        var fsm = StartGame(("Other/PlaneControllerSettings", "{\"waterDragCurve\":{},\"fireMeterAutoIncrease\":0.5,\"fireMeterFullDurationMax\":1}"));
         Persistence.CompleteQuest(Quest.SwitchPlane);
         LevelRunData.Instance.ResetRun();
         Build<Logo>(); Build<TopBarScreen>(); Build<MissionsProgressScreen>(); Build<PlaneInputScreen>();
