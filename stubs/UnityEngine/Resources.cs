@@ -46,7 +46,7 @@ namespace UnityEngine
             Engine.WorldReset += prefabs.Clear;
         }
 
-        /// <summary>Set by a caller: the prefab (a root object kept out of play) that Load gives for a path.</summary>
+        /// <summary>Set by a caller: the prefab (an object kept out of play, e.g. under an inactive one) that Load gives for a path.</summary>
         public static Dictionary<string, Object> prefabs { get; } = new Dictionary<string, Object>();
 
         /// <summary>The folder the assets are read from.</summary>
