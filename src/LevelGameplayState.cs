@@ -232,11 +232,8 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 			levelPrefab.SetPersistenceRunRecording(planeRunRecorder.GetRecording(flushCount));
 		}
 
-		// Only a timed run with all stars has a time that counts, as on the score screen.
-		if (scoreInfo.IsTimed && scoreInfo.IsMaxStars && !string.IsNullOrEmpty(Persistence.DisplayName))
-		{
-			LevelLeaderboard.SubmitScore(levelPrefab, duration, rankPercentage => { }, () => Debug.LogWarning("Could not submit the level time to the leaderboard."));
-		}
+		// The time goes to the level leaderboard from LevelScoreScreen, through
+		// LevelScoreInfo.LoadLeaderboardRank.
 
 		ProcessFinishQuests(levelPrefab, starCount);
 		LogLevelResult(levelPrefab, scoreInfo, duration);
