@@ -48,7 +48,7 @@ public class FrameworkTests : GameDataTest
     {
         var timer = Make<TimerWidget>("timer");
         var texts = new[] { Make<TMPro.TextMeshProUGUI>("a"), Make<TMPro.TextMeshProUGUI>("b") };
-        SetField(timer, "timerTexts", texts);
+        timer.Set("timerTexts", texts);
 
         timer.SetTime(75.459f);
         Assert.All(texts, t => Assert.Equal("1:15.45", t.text));
@@ -63,7 +63,7 @@ public class FrameworkTests : GameDataTest
         var prefab = Make<AudioSource>("engine loop");
         prefab.volume = 0.8f;
         prefab.clip = new AudioClip { length = 1f };
-        SetField(engine, "engineLoop", prefab);
+        engine.Set("engineLoop", prefab);
         Persistence.SFXEnabled = true;
         try
         {

@@ -38,13 +38,4 @@ public abstract class GameDataTest : EngineTest, IDisposable
         base.Dispose();
         Directory.Delete(root, true);
     }
-
-    /// <summary>Sets a serialized private field, as a scene or prefab would; given a type, a
-    /// private static one (state a test relies on, left by an earlier test).</summary>
-    protected static void SetField(object target, string name, object value)
-    {
-        var type = target as Type;
-        (type ?? target.GetType()).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static)
-            .SetValue(type == null ? target : null, value);
-    }
 }

@@ -11,9 +11,15 @@ public static class GameplaySupport
 {
     const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-    /// <summary>Sets a field (or auto-property) of the object or its base classes, by name.</summary>
+    /// <summary>Sets a field (or auto-property) of the object or its base classes, by name; given a
+    /// Type, a static field of that type.</summary>
     public static T Set<T>(this T o, string name, object value)
     {
+        if (o is Type type)
+        {
+            type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
+            return o;
+        }
         for (var t = o.GetType(); t != null; t = t.BaseType)
         {
             var f = t.GetField(name, Members) ?? t.GetField("<" + name + ">k__BackingField", Members);

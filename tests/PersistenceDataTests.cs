@@ -59,7 +59,7 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
     static PlaneStatsList Stats(PlaneStatistic statistic, float value)
     {
         var stat = new PlaneStatsList.Stat { Statistic = statistic, Value = value };
-        return new PlaneStatsList().With("stats", new List<PlaneStatsList.Stat> { stat });
+        return new PlaneStatsList().Set("stats", new List<PlaneStatsList.Stat> { stat });
     }
 
     static LevelRunRecording Run(float runTime, bool crashed)
@@ -89,10 +89,10 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
         Make<PlaneInputScreen>("Input").gameObject.SetActive(false);
         var plane = Make<Plane>("Plane");
         plane.Title = new LocalizedText { Keyword = "plane-a" };
-        plane.With("CurrentSkin", new PlaneSkin { Title = new LocalizedText { Keyword = "skin|red" } });
+        plane.Set("CurrentSkin", new PlaneSkin { Title = new LocalizedText { Keyword = "skin|red" } });
         var tank = Make<WaterTank>("Tank");
-        var controller = Make<PlaneController>("Controller").With("Plane", plane)
-            .With("PlanePhysics", Make<PlanePhysics>("Physics")).With("waterTank", tank);
+        var controller = Make<PlaneController>("Controller").Set("Plane", plane)
+            .Set("PlanePhysics", Make<PlanePhysics>("Physics")).Set("waterTank", tank);
         // Only the recorder runs; the controller's state is set as a flight would leave it.
         controller.enabled = tank.enabled = false;
         controller.Speed = new Vector2(12f, -3f);
@@ -139,7 +139,7 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
     public void PackStarsAndUnlocksFollowItsLevelsResults()
     {
         var levels = new List<Level> { Make<Level>("A" + id), Make<Level>("B" + id), Make<Level>("C" + id) };
-        var pack = ScriptableObject.CreateInstance<LevelPack>().With("levels", levels);
+        var pack = ScriptableObject.CreateInstance<LevelPack>().Set("levels", levels);
         var allStars = RewardRequirement.GetFullLevelPackScoreRequirement(pack);
         Assert.True(pack.IsLevelUnlocked(levels[0]));
         Assert.False(pack.IsLevelUnlocked(levels[2]));
@@ -165,7 +165,7 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
         PlaneControllerSettings.Initialize();
         var plane = Make<Plane>("Plane");
         plane.Stats = Stats(PlaneStatistic.MaxEngineSpeed, 1f);
-        var skin = new PlaneSkin().With("stats", Stats(PlaneStatistic.SteerSpeed, 0.5f));
+        var skin = new PlaneSkin().Set("stats", Stats(PlaneStatistic.SteerSpeed, 0.5f));
         skin.Initialize(plane);
         var upgrade = ScriptableObject.CreateInstance<Upgrade>();
         upgrade.Stats = Stats(PlaneStatistic.MaxEngineSpeed, 2f);

@@ -52,7 +52,7 @@ public class PopupAndButtonTests : EngineTest, IDisposable
     public void BackTapReachesTheMissionsStateWhichContinuesTheQueue()
     {
         var back = UiSupport.MakeScreen<BackScreen>("backButton");
-        UiSupport.MakeScreen<MissionsScreen>(s => s.SetUiField("slotTemplate", s.Child<MissionSlotWidget>("slot")));
+        UiSupport.MakeScreen<MissionsScreen>(s => s.Set("slotTemplate", s.Child<MissionSlotWidget>("slot")));
         var fsm = Make<GameFSM>("fsm");
         int continued = 0;
         fsm.GotoState<MissionsState>();
@@ -93,7 +93,7 @@ public class PopupAndButtonTests : EngineTest, IDisposable
     {
         var back = UiSupport.MakeScreen<BackScreen>("backButton");
         var transition = Make<Transition>("transition");
-        transition.SetUiField("image", transition.Child<Image>("image")).SetUiField("duration", 0.4f);
+        transition.Set("image", transition.Child<Image>("image")).Set("duration", 0.4f);
         int backs = 0;
         back.AddListener(() => backs++);
         transition.Play(null);
@@ -112,8 +112,8 @@ public class PopupAndButtonTests : EngineTest, IDisposable
         var screen = UiSupport.MakeScreen<PointsScreen>(s =>
         {
             var score = s.Child<TextMeshProUGUI>("score");
-            s.SetUiField("scoreText", score.gameObject.AddComponent<AnimatedIntText>());
-            s.SetUiField("pointsEntryTemplate", s.Child<PointsEntryWidget>("entry"));
+            s.Set("scoreText", score.gameObject.AddComponent<AnimatedIntText>());
+            s.Set("pointsEntryTemplate", s.Child<PointsEntryWidget>("entry"));
         });
         var text = screen.GetComponentInChildren<TextMeshProUGUI>(true);
         screen.ResetPoints();
@@ -131,7 +131,7 @@ public class PopupAndButtonTests : EngineTest, IDisposable
     public void NewMarkShowsWhileARewardIsAchievedAndNotVisited()
     {
         GameObject mark = null;
-        var widget = UiSupport.MakeScreen<NewRewardWidget>(w => w.SetUiField("newVisual", mark = w.Child<Transform>("mark").gameObject));
+        var widget = UiSupport.MakeScreen<NewRewardWidget>(w => w.Set("newVisual", mark = w.Child<Transform>("mark").gameObject));
         var reward = ScriptableObject.CreateInstance<Reward>();
         reward.RewardStatus = new RewardStatus("test-reward");
         widget.AddReward(reward, true);

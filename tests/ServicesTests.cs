@@ -103,7 +103,7 @@ public class ServicesTests : GameDataTest
         Engine.RunFrames(20, 0.02f);
         Persistence.Coins = 777;
         // A save planned in an earlier test died with its world.
-        SetField(typeof(CloudSave), "isCloudSavePlanned", false);
+        typeof(CloudSave).Set("isCloudSavePlanned", false);
         int sent = GameSparks.Core.GS.SentRequests.Count;
         Time.timeScale = 0.5f;
 

@@ -14,10 +14,10 @@ public class SplashSceneTests : GameDataTest
         go.SetActive(false);
         var splash = go.AddComponent<SplashScene>();
         var video = go.AddComponent<VideoPlayer>();
-        SetField(splash, "videoPlayer", video);
-        SetField(splash, "moviePath", "Intro/intro.mp4");
-        SetField(splash, "nextSceneName", "Loading");
-        SetField(splash, "fadeOutDuration", 0.5f);
+        splash.Set("videoPlayer", video);
+        splash.Set("moviePath", "Intro/intro.mp4");
+        splash.Set("nextSceneName", "Loading");
+        splash.Set("fadeOutDuration", 0.5f);
         VideoPlayer.videoLength = 2f;
         try
         {

@@ -18,12 +18,6 @@ static class UiSupport
         throw new MissingFieldException(type.Name, name);
     }
 
-    public static T SetUiField<T>(this T o, string name, object value)
-    {
-        Field(o.GetType(), name).SetValue(o, value);
-        return o;
-    }
-
     public static AnimatedButton Button(this Component o, string field) => (AnimatedButton)Field(o.GetType(), field).GetValue(o);
 
     public static T Child<T>(this Component parent, string name) where T : Component
@@ -43,7 +37,7 @@ static class UiSupport
         go.SetActive(false);
         var screen = go.AddComponent<T>();
         foreach (var field in buttonFields)
-            screen.SetUiField(field, screen.Child<AnimatedButton>(field));
+            screen.Set(field, screen.Child<AnimatedButton>(field));
         setup?.Invoke(screen);
         go.SetActive(true);
         return screen;
