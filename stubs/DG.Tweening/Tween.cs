@@ -292,7 +292,7 @@ namespace DG.Tweening
                 catch (Exception e)
                 {
                     t.active = false;
-                    Debug.LogException(e);
+                    Debug.LogUncaught(e);
                 }
             }
             tweens.RemoveAll(t => !t.active);

@@ -50,10 +50,10 @@ namespace UnityEngine
             Debug.Log("OpenURL: " + url);
         }
 
-        // This machine has no advertising identifier.
+        // This machine has no advertising identifier: the request is refused, and the callback is
+        // never called, as on a platform without one.
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
-            delegateMethod?.Invoke("", false, "No advertising identifier on this device");
             return false;
         }
 

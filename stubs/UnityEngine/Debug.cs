@@ -46,6 +46,14 @@ namespace UnityEngine
             Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
         }
 
+        // An exception that escaped a script (a message method, a coroutine, a tween callback) is
+        // reported by the engine itself, also when the game has switched its own logging off.
+        internal static void LogUncaught(Exception exception)
+        {
+            Console.Error.WriteLine(exception);
+            Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+        }
+
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
         }

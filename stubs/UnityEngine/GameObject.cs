@@ -9,6 +9,9 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
+        // A prefab asset (Resources): never active in the hierarchy, so nothing in it wakes until
+        // it is instantiated.
+        internal bool isPrefab;
 
         public GameObject() : this("New Game Object")
         {
@@ -53,7 +56,7 @@ namespace UnityEngine
         {
             get
             {
-                if (destroyed || !activeSelfValue)
+                if (destroyed || !activeSelfValue || isPrefab)
                     return false;
                 var p = transform.parent;
                 return p == null || p.gameObject.activeInHierarchy;

@@ -95,7 +95,7 @@ namespace UnityEngine
                 || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject);
         }
 
-        static bool IsCustomSerializable(Type t)
+        internal static bool IsCustomSerializable(Type t)
         {
             if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t))
                 return false;

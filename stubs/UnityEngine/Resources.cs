@@ -4,9 +4,14 @@
 //   P.asset  a ScriptableObject: a JSON object of its serialized fields (Unity's field rules, as
 //            JsonUtility), with "m_Script" naming its C# class (optional when Load<T> asks for that
 //            class itself). A field that refers to another asset holds that asset's Resources path.
+//   P.prefab a prefab whose root holds one of the game's components: a JSON object of that
+//            component's serialized fields, with "m_Script" naming its class; its other references
+//            are blanks (SceneObjects.cs). It is in no scene and wakes only when instantiated.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.
-// Prefabs, sprites, textures, sounds and any path with nothing there answer as the engine does:
-// Load gives null and LoadAll an empty array. A loaded asset stays loaded (Load gives the same
+// Prefabs are not written: Load of a GameObject or a component type at a path with nothing there
+// gives a blank prefab of that type (SceneObjects.cs), which is in no scene and wakes only when
+// instantiated. Sprites, textures, sounds and any other path with nothing there answer as the
+// engine does: Load gives null and LoadAll an empty array. A loaded asset stays loaded (Load gives the same
 // object again) until UnloadAsset or Engine.Reset.
 using System;
 using System.Collections.Generic;
@@ -71,13 +76,24 @@ namespace UnityEngine
         {
             string full = Path.Combine(rootPath, path ?? "");
             string folder = Path.GetDirectoryName(full);
-            if (!Directory.Exists(folder))
-                return null;
             string name = Path.GetFileName(full);
-            foreach (var file in Directory.GetFiles(folder, name + ".*").OrderBy(f => f, StringComparer.Ordinal))
-                if (Path.GetFileNameWithoutExtension(file) == name && LoadFile(file, systemTypeInstance) is Object asset)
-                    return asset;
-            return null;
+            if (Directory.Exists(folder))
+                foreach (var file in Directory.GetFiles(folder, name + ".*").OrderBy(f => f, StringComparer.Ordinal))
+                    if (Path.GetFileNameWithoutExtension(file) == name && LoadFile(file, systemTypeInstance) is Object asset)
+                        return asset;
+            return MissingPrefab(path, systemTypeInstance);
+        }
+
+        // Prefabs are not written: a prefab asked for by its type is a blank one (SceneObjects.cs),
+        // the same object each time it is loaded.
+        static Object MissingPrefab(string path, Type type)
+        {
+            if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+                return null;
+            string key = "prefab:" + path + ":" + type.FullName;
+            if (!loaded.TryGetValue(key, out var prefab) || !prefab)
+                loaded[key] = prefab = Blanks.Prefab(path, type);
+            return prefab;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
@@ -111,7 +127,11 @@ namespace UnityEngine
         static Object LoadFile(string file, Type wanted)
         {
             if (loaded.TryGetValue(file, out var cached) && cached)
+            {
+                if ((wanted == typeof(GameObject) || wanted == typeof(Object)) && cached is Component c)
+                    return c.gameObject;
                 return wanted.IsInstanceOfType(cached) ? cached : null;
+            }
             string extension = Path.GetExtension(file).ToLowerInvariant();
             string name = Path.GetFileNameWithoutExtension(file);
             Object asset = null;
@@ -136,6 +156,19 @@ namespace UnityEngine
                 Engine.SendMessage(so, "Awake");
                 Engine.SendMessage(so, "OnEnable");
                 return so;
+            }
+            else if (extension == ".prefab")
+            {
+                string json = File.ReadAllText(file);
+                var type = ScriptType((string)JObject.Parse(json)["m_Script"]);
+                if (type == null || !typeof(Component).IsAssignableFrom(type) || !(wanted == typeof(Object) || wanted == typeof(GameObject) || wanted.IsAssignableFrom(type)))
+                    return null;
+                var component = (Component)Blanks.Prefab(name, type, prefab =>
+                {
+                    loaded[file] = prefab;
+                    UnitySerialization.Populate(json, prefab, true);
+                });
+                return wanted == typeof(GameObject) || wanted == typeof(Object) ? component.gameObject : component;
             }
             if (asset != null)
                 loaded[file] = asset;

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// What each scene the game loads holds, as its scene file would: the first scene's SplashScene
+/// (with the name of the next scene), then GameInitializer with the loading screen, then "Main"
+/// with GameFSM and every screen and scene singleton the states look up. The stand-in fills the
+/// rest of each object's serialized fields (Engine.CreateSceneObjects).
+/// </summary>
+public static class GameScenes
+{
+	public const string First = "Splash";
+	public const string Initialization = "Initialization";
+	public const string Main = "Main";
+
+	/// <summary>Registers the scenes; setUp sees each scene object before it wakes.</summary>
+	public static void Register(Action<Component> setUp = null)
+	{
+		Type[] initialization = { typeof(GameInitializer), typeof(LoadingScreen) };
+
+		SceneManager.RegisterScene(First, () => Engine.CreateSceneObjects(new[] { typeof(SplashScene) }, c =>
+		{
+			SetField(c, "nextSceneName", Initialization);
+			setUp?.Invoke(c);
+		}));
+		SceneManager.RegisterScene(Initialization, () => Engine.CreateSceneObjects(initialization, setUp));
+		SceneManager.RegisterScene(Main, () => Engine.CreateSceneObjects(
+			new[] { typeof(GameFSM) }.Concat(SceneSingletons().Except(initialization)), c =>
+			{
+				if (c is AbstractFSM)
+					SetField(c, "showLog", true);
+				setUp?.Invoke(c);
+			}));
+	}
+
+	/// <summary>Loads the first scene, as the engine does at launch.</summary>
+	public static void Start()
+	{
+		SceneManager.LoadScene(First);
+	}
+
+	// Every concrete screen (AbstractScreen<T>) and scene singleton (SingletonMonoBehaviour<T>)
+	// of the game.
+	static IEnumerable<Type> SceneSingletons()
+	{
+		return typeof(GameFSM).Assembly.GetTypes()
+			.Where(t => !t.IsAbstract && !t.IsGenericType && (Derives(t, typeof(AbstractScreen<>)) || Derives(t, typeof(SingletonMonoBehaviour<>))))
+			.OrderBy(t => t.FullName, StringComparer.Ordinal);
+	}
+
+	static bool Derives(Type type, Type genericBase)
+	{
+		for (var t = type.BaseType; t != null; t = t.BaseType)
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == genericBase)
+				return true;
+		return false;
+	}
+
+	static void SetField(Component c, string name, object value)
+	{
+		for (var t = c.GetType(); t != null; t = t.BaseType)
+		{
+			var field = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				field.SetValue(c, value);
+				return;
+			}
+		}
+	}
+}

@@ -1,0 +1,181 @@
+// Part of the engine stand-in: what a scene file or a prefab would have set. There are no scene
+// files here: the player program says which objects a scene holds (Engine.CreateSceneObjects),
+// and the stand-in fills their serialized fields as the engine's serializer leaves them: a string,
+// array or list is never null, a [Serializable] class is always there, and an object reference
+// that the scene file would have set points at the object of that type the scene holds, else at a
+// blank object of its type (a child GameObject with that component, a blank Sprite, Material,
+// ScriptableObject, ...), whose own references are filled the same way down to a few levels.
+// A prefab that Resources can't find is such a blank, kept out of the scene: nothing in it wakes
+// or updates until it is instantiated.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public static partial class Engine
+    {
+        /// <summary>Creates the objects of the current scene, one root object per type, as the
+        /// scene file would: setUp may set each component's own values (the scene's settings), then
+        /// the serialized fields left unset are filled (see above), then the objects wake.</summary>
+        public static Component[] CreateSceneObjects(IEnumerable<Type> types, Action<Component> setUp = null)
+        {
+            var made = new List<Component>();
+            foreach (var type in types)
+            {
+                var go = new GameObject(type.Name);
+                go.activeSelfValue = false;
+                made.Add(go.AddComponent(type));
+            }
+            foreach (var c in made)
+                setUp?.Invoke(c);
+            // Only the game's own objects that the scene holds are looked up; engine parts (transforms,
+            // images, ...) referred to are each the owner's own.
+            var held = RootObjects(CurrentScene).SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Assembly != typeof(Object).Assembly).ToList();
+            Func<Type, Object> inScene = type => held.FirstOrDefault(type.IsInstanceOfType);
+            foreach (var c in made)
+                foreach (var component in c.gameObject.GetComponents<Component>())
+                    Blanks.Fill(component, c.gameObject, inScene, 0);
+            foreach (var c in made)
+                c.gameObject.SetActive(true);
+            return made.ToArray();
+        }
+    }
+
+    static class Blanks
+    {
+        // How deep blanks get blanks of their own; deeper references stay null.
+        const int MaxDepth = 4;
+        static readonly Assembly stubs = typeof(Object).Assembly;
+        static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>();
+
+        /// <summary>A blank prefab for a path Resources has nothing at: a root object that is not in
+        /// any scene, with the asked component and its references filled.</summary>
+        internal static Object Prefab(string path, Type type, Action<Component> read = null, int depth = 0)
+        {
+            var root = new GameObject(System.IO.Path.GetFileName(path ?? "")) { isPrefab = true };
+            Engine.RemoveFromScene(root);
+            if (type == typeof(GameObject))
+                return root;
+            var component = AddComponent(root, type);
+            read?.Invoke(component);
+            foreach (var c in root.GetComponents<Component>())
+                Fill(c, root, null, depth + 1);
+            return component;
+        }
+
+        internal static void Fill(object target, GameObject owner, Func<Type, Object> inScene, int depth)
+        {
+            foreach (var f in UnitySerialization.SerializedFields(target.GetType()))
+            {
+                if (f.DeclaringType.Assembly == stubs)
+                    continue;
+                var type = f.FieldType;
+                var value = f.GetValue(target);
+                if (type == typeof(string))
+                {
+                    if (value == null)
+                        f.SetValue(target, "");
+                }
+                else if (UnitySerialization.ElementType(type) != null)
+                {
+                    if (value == null)
+                        f.SetValue(target, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+                }
+                else if (typeof(Object).IsAssignableFrom(type))
+                {
+                    if (ReferenceEquals(value, null))
+                        f.SetValue(target, Reference(type, f.Name, owner, inScene, depth));
+                }
+                else if (UnitySerialization.IsCustomSerializable(type) && depth < MaxDepth)
+                {
+                    value = value ?? UnitySerialization.New(type);
+                    Fill(value, owner, inScene, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
+        static Object Reference(Type type, string name, GameObject owner, Func<Type, Object> inScene, int depth)
+        {
+            var held = inScene?.Invoke(type);
+            if (held != null)
+                return held;
+            if (depth >= MaxDepth)
+                return null;
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                if (owner == null)
+                    return Prefab(name, type, null, depth);
+                if (Concrete(type) == null)
+                    return null;
+                var child = new GameObject(name);
+                child.transform.SetParent(owner.transform, false);
+                if (type == typeof(GameObject))
+                    return child;
+                var component = AddComponent(child, type);
+                foreach (var c in child.GetComponents<Component>())
+                    Fill(c, child, inScene, depth + 1);
+                return component;
+            }
+            var asset = Concrete(type);
+            if (asset == null)
+                return null;
+            var blank = (Object)New(asset);
+            blank.name = name;
+            Fill(blank, null, null, depth + 1);
+            if (blank is ScriptableObject)
+            {
+                Engine.SendMessage(blank, "Awake");
+                Engine.SendMessage(blank, "OnEnable");
+            }
+            return blank;
+        }
+
+        static Component AddComponent(GameObject go, Type type)
+        {
+            var c = go.AddComponent(Concrete(type) ?? type);
+            return c;
+        }
+
+        // The type itself, or for an abstract one the first concrete type made from it (the
+        // scene would hold one of them).
+        static Type Concrete(Type type)
+        {
+            if (!type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters)
+                return type;
+            if (!concrete.TryGetValue(type, out var found))
+            {
+                found = AppDomain.CurrentDomain.GetAssemblies()
+                    .OrderBy(a => a == type.Assembly ? 0 : 1)
+                    .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                    .Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters)
+                    .OrderBy(t => t.Assembly == type.Assembly ? 0 : 1).ThenBy(t => t.FullName, StringComparer.Ordinal)
+                    .FirstOrDefault();
+                concrete[type] = found;
+            }
+            return found;
+        }
+
+        // A blank engine object: its parameterless constructor, else its shortest one with
+        // default arguments (new Material(null), ...).
+        static object New(Type type)
+        {
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return Activator.CreateInstance(type, true);
+            foreach (var ctor in type.GetConstructors().OrderBy(c => c.GetParameters().Length))
+            {
+                try
+                {
+                    return ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray());
+                }
+                catch (TargetInvocationException)
+                {
+                }
+            }
+            return RuntimeHelpers.GetUninitializedObject(type);
+        }
+    }
+}
