@@ -10,7 +10,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public static class Engine
+    public static partial class Engine
     {
         const BindingFlags InstanceMembers = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -140,7 +140,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException ?? e, target);
+                Debug.LogUncaught(e.InnerException ?? e);
                 return null;
             }
         }
@@ -167,7 +167,7 @@ namespace UnityEngine
                 }
                 catch (TargetInvocationException e)
                 {
-                    Debug.LogException(e.InnerException ?? e, mb);
+                    Debug.LogUncaught(e.InnerException ?? e);
                 }
             }
         }
@@ -365,7 +365,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, co.owner);
+                    Debug.LogUncaught(e);
                     Stop(co);
                     return;
                 }
