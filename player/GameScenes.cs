@@ -28,7 +28,7 @@ public static class GameScenes
 		}));
 		SceneManager.RegisterScene(Initialization, () => Engine.CreateSceneObjects(initialization, setUp));
 		SceneManager.RegisterScene(Main, () => Engine.CreateSceneObjects(
-			new[] { typeof(GameFSM) }.Concat(SceneSingletons().Except(initialization)), c =>
+			new[] { new[] { typeof(GameFSM) }.Concat(States()).ToArray() }.Concat(SceneSingletons().Except(initialization).Select(t => new[] { t })), c =>
 			{
 				if (c is AbstractFSM)
 					SetField(c, "showLog", true);
@@ -42,12 +42,24 @@ public static class GameScenes
 		SceneManager.LoadScene(First);
 	}
 
+	// Every state of the game: they sit on the FSM's object, idle until it enters them.
+	static IEnumerable<Type> States()
+	{
+		return typeof(GameFSM).Assembly.GetTypes()
+			.Where(t => !t.IsAbstract && !t.IsGenericType && typeof(AbstractState).IsAssignableFrom(t) && !typeof(AbstractFSM).IsAssignableFrom(t))
+			.OrderBy(t => t.FullName, StringComparer.Ordinal);
+	}
+
+	// Singletons that are parts of the plane and of the level pieces, which the game instantiates
+	// itself: they are not in the scene.
+	static readonly Type[] PrefabParts = { typeof(PlaneController), typeof(SurvivalSpawnpoint), typeof(HangarDoor), typeof(CinematicLocator) };
+
 	// Every concrete screen (AbstractScreen<T>) and scene singleton (SingletonMonoBehaviour<T>)
 	// of the game.
 	static IEnumerable<Type> SceneSingletons()
 	{
 		return typeof(GameFSM).Assembly.GetTypes()
-			.Where(t => !t.IsAbstract && !t.IsGenericType && (Derives(t, typeof(AbstractScreen<>)) || Derives(t, typeof(SingletonMonoBehaviour<>))))
+			.Where(t => !t.IsAbstract && !t.IsGenericType && !PrefabParts.Contains(t) && (Derives(t, typeof(AbstractScreen<>)) || Derives(t, typeof(SingletonMonoBehaviour<>))))
 			.OrderBy(t => t.FullName, StringComparer.Ordinal);
 	}
 

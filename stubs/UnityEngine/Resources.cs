@@ -153,6 +153,8 @@ namespace UnityEngine
                 // Registered before its fields are read, so assets that refer to each other resolve.
                 loaded[file] = so;
                 UnitySerialization.Populate(json, so, true);
+                // As the engine reads an asset: no null string, array, list or [Serializable] class.
+                Blanks.Fill(so, null, null, 0, false);
                 Engine.SendMessage(so, "Awake");
                 Engine.SendMessage(so, "OnEnable");
                 return so;

@@ -3,8 +3,9 @@
 // and the stand-in fills their serialized fields as the engine's serializer leaves them: a string,
 // array or list is never null, a [Serializable] class is always there, and an object reference
 // that the scene file would have set points at the object of that type the scene holds, else at a
-// blank object of its type (a child GameObject with that component, a blank Sprite, Material,
-// ScriptableObject, ...), whose own references are filled the same way down to a few levels.
+// blank object of its type (a child GameObject with that component, or a blank prefab when the
+// field's name says it holds a prefab; a blank Sprite, Material, ScriptableObject, ...), whose own
+// references are filled the same way down to a few levels.
 // A prefab that Resources can't find is such a blank, kept out of the scene: nothing in it wakes
 // or updates until it is instantiated.
 using System;
@@ -22,12 +23,20 @@ namespace UnityEngine
         /// the serialized fields left unset are filled (see above), then the objects wake.</summary>
         public static Component[] CreateSceneObjects(IEnumerable<Type> types, Action<Component> setUp = null)
         {
+            return CreateSceneObjects(types.Select(t => new[] { t }), setUp);
+        }
+
+        /// <summary>As above, with several components on one root object: each array lists the
+        /// components of one object; the first is the one the object is named after.</summary>
+        public static Component[] CreateSceneObjects(IEnumerable<Type[]> objects, Action<Component> setUp = null)
+        {
             var made = new List<Component>();
-            foreach (var type in types)
+            foreach (var types in objects)
             {
-                var go = new GameObject(type.Name);
+                var go = new GameObject(types[0].Name);
                 go.activeSelfValue = false;
-                made.Add(go.AddComponent(type));
+                foreach (var type in types)
+                    made.Add(go.AddComponent(type));
             }
             foreach (var c in made)
                 setUp?.Invoke(c);
@@ -35,11 +44,12 @@ namespace UnityEngine
             // images, ...) referred to are each the owner's own.
             var held = RootObjects(CurrentScene).SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Assembly != typeof(Object).Assembly).ToList();
             Func<Type, Object> inScene = type => held.FirstOrDefault(type.IsInstanceOfType);
-            foreach (var c in made)
-                foreach (var component in c.gameObject.GetComponents<Component>())
-                    Blanks.Fill(component, c.gameObject, inScene, 0);
-            foreach (var c in made)
-                c.gameObject.SetActive(true);
+            var roots = made.Select(c => c.gameObject).Distinct().ToList();
+            foreach (var go in roots)
+                foreach (var component in go.GetComponents<Component>())
+                    Blanks.Fill(component, go, inScene, 0);
+            foreach (var go in roots)
+                go.SetActive(true);
             return made.ToArray();
         }
     }
@@ -66,7 +76,7 @@ namespace UnityEngine
             return component;
         }
 
-        internal static void Fill(object target, GameObject owner, Func<Type, Object> inScene, int depth)
+        internal static void Fill(object target, GameObject owner, Func<Type, Object> inScene, int depth, bool references = true)
         {
             foreach (var f in UnitySerialization.SerializedFields(target.GetType()))
             {
@@ -86,13 +96,13 @@ namespace UnityEngine
                 }
                 else if (typeof(Object).IsAssignableFrom(type))
                 {
-                    if (ReferenceEquals(value, null))
+                    if (references && ReferenceEquals(value, null))
                         f.SetValue(target, Reference(type, f.Name, owner, inScene, depth));
                 }
                 else if (UnitySerialization.IsCustomSerializable(type) && depth < MaxDepth)
                 {
                     value = value ?? UnitySerialization.New(type);
-                    Fill(value, owner, inScene, depth + 1);
+                    Fill(value, owner, inScene, depth + 1, references);
                     f.SetValue(target, value);
                 }
             }
@@ -107,7 +117,9 @@ namespace UnityEngine
                 return null;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                if (owner == null)
+                // A field named for a prefab refers to a prefab asset (not live), others to a part
+                // of the owner's own hierarchy.
+                if (owner == null || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
                     return Prefab(name, type, null, depth);
                 if (Concrete(type) == null)
                     return null;
