@@ -28,7 +28,7 @@ public static class GameScenes
 		}));
 		SceneManager.RegisterScene(Initialization, () => Engine.CreateSceneObjects(initialization, setUp));
 		SceneManager.RegisterScene(Main, () => Engine.CreateSceneObjects(
-			new[] { new[] { typeof(GameFSM) }.Concat(States()).ToArray() }.Concat(SceneSingletons().Except(initialization).Select(t => new[] { t })), c =>
+			new[] { new[] { typeof(GameFSM) }.Concat(States()).ToArray(), MainCamera }.Concat(SceneSingletons().Except(initialization).Select(t => new[] { t })), c =>
 			{
 				if (c is AbstractFSM)
 					SetField(c, "showLog", true);
@@ -49,6 +49,9 @@ public static class GameScenes
 			.Where(t => !t.IsAbstract && !t.IsGenericType && typeof(AbstractState).IsAssignableFrom(t) && !typeof(AbstractFSM).IsAssignableFrom(t))
 			.OrderBy(t => t.FullName, StringComparer.Ordinal);
 	}
+
+	// The main camera, whose shaker the game finds with FindObjectOfType.
+	static readonly Type[] MainCamera = { typeof(Camera), typeof(CameraShaker) };
 
 	// Singletons that are parts of the plane and of the level pieces, which the game instantiates
 	// itself: they are not in the scene.

@@ -81,7 +81,6 @@ public static class Program
 		Console.WriteLine("Current state: " + (fsm != null && fsm.CurrentState != null ? fsm.CurrentState.GetType().Name : "none"));
 		Console.WriteLine("Screens showing: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<AbstractScreen>().Where(s => s.IsShowing).Select(s => s.GetType().Name)));
 		Console.WriteLine("Exceptions and errors logged: " + problems);
-		Console.WriteLine("DIAG " + RemoteSettingsProvider.Available + " " + CloudSave.IsSynchronizeTried + " " + CloudSave.IsConflictResolved + " " + Authentication.IsInitializedTried + " " + TaskManager.IsProcessing + " " + TaskManager.Progress);
 		PlayerPrefs.Save();
 		return 0;
 	}

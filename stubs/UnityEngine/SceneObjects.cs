@@ -67,6 +67,7 @@ namespace UnityEngine
         {
             var root = new GameObject(System.IO.Path.GetFileName(path ?? "")) { isPrefab = true };
             Engine.RemoveFromScene(root);
+            root.AddComponent<RectTransform>();
             if (type == typeof(GameObject))
                 return root;
             var component = AddComponent(root, type);
@@ -124,6 +125,8 @@ namespace UnityEngine
                 if (Concrete(type) == null)
                     return null;
                 var child = new GameObject(name);
+                // A RectTransform serves wherever a Transform does, and UI code asks for one.
+                child.AddComponent<RectTransform>();
                 child.transform.SetParent(owner.transform, false);
                 if (type == typeof(GameObject))
                     return child;
