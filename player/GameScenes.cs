@@ -15,6 +15,7 @@ public static class GameScenes
 	public const string First = "Splash";
 	public const string Initialization = "Initialization";
 	public const string Main = "Main";
+	const string IntroductionStage = "Content/Endless/Forest/Introduction";
 
 	/// <summary>Registers the scenes; setUp sees each scene object before it wakes.</summary>
 	public static void Register(Action<Component> setUp = null)
@@ -32,6 +33,9 @@ public static class GameScenes
 			{
 				if (c is AbstractFSM)
 					SetField(c, "showLog", true);
+				// The introduction starts on the introduction's first stage.
+				if (c is IntroductionGameplayState)
+					SetField(c, "startStage", Resources.Load<SurvivalStage>(IntroductionStage));
 				setUp?.Invoke(c);
 			}));
 	}

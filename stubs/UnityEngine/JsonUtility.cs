@@ -250,6 +250,8 @@ namespace UnityEngine
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
                 var token = Newtonsoft.Json.Linq.JToken.Load(reader);
+                if (token is Newtonsoft.Json.Linq.JObject part && part["m_Script"] != null)
+                    return Blanks.InlinePart(part, objectType, Resources.ScriptType((string)part["m_Script"]));
                 return token.Type == Newtonsoft.Json.Linq.JTokenType.String ? Resources.Load((string)token, objectType) : null;
             }
         }

@@ -5,8 +5,10 @@
 //            JsonUtility), with "m_Script" naming its C# class (optional when Load<T> asks for that
 //            class itself). A field that refers to another asset holds that asset's Resources path.
 //   P.prefab a prefab whose root holds one of the game's components: a JSON object of that
-//            component's serialized fields, with "m_Script" naming its class; its other references
-//            are blanks (SceneObjects.cs). It is in no scene and wakes only when instantiated.
+//            component's serialized fields, with "m_Script" naming its class. A reference to a
+//            part of the prefab is written inline, as an object with its own "m_Script" and fields
+//            (a child object with that component). A reference not written is None, as in an
+//            asset. It is in no scene and wakes only when instantiated.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.
 // Prefabs are not written: Load of a GameObject or a component type at a path with nothing there
 // gives a blank prefab of that type (SceneObjects.cs), which is in no scene and wakes only when
@@ -177,7 +179,7 @@ namespace UnityEngine
             return asset;
         }
 
-        static Type ScriptType(string name)
+        internal static Type ScriptType(string name)
         {
             if (string.IsNullOrEmpty(name))
                 return null;

@@ -71,10 +71,53 @@ namespace UnityEngine
             if (type == typeof(GameObject))
                 return root;
             var component = AddComponent(root, type);
-            read?.Invoke(component);
+            if (read != null)
+            {
+                var outer = prefabOwner;
+                prefabOwner = root;
+                try
+                {
+                    read(component);
+                }
+                finally
+                {
+                    prefabOwner = outer;
+                }
+            }
+            // A prefab written in a file holds what the file says; a missing one is all blank.
             foreach (var c in root.GetComponents<Component>())
-                Fill(c, root, null, depth + 1);
+                Fill(c, root, null, depth + 1, read == null);
             return component;
+        }
+
+        // The prefab object whose file is being read: a part written inline in it becomes its child.
+        [ThreadStatic] static GameObject prefabOwner;
+
+        /// <summary>A part written inline in a prefab file ({"m_Script": ..., fields}): a child of
+        /// the object being read, with that component and those fields.</summary>
+        internal static Object InlinePart(Newtonsoft.Json.Linq.JObject json, Type wanted, Type type)
+        {
+            if (prefabOwner == null || type == null || !typeof(Component).IsAssignableFrom(type))
+                return null;
+            var child = new GameObject(type.Name);
+            child.AddComponent<RectTransform>();
+            child.transform.SetParent(prefabOwner.transform, false);
+            var component = AddComponent(child, type);
+            var outer = prefabOwner;
+            prefabOwner = child;
+            try
+            {
+                UnitySerialization.Populate(json.ToString(), component, true);
+                foreach (var c in child.GetComponents<Component>())
+                    Fill(c, child, null, 1, false);
+            }
+            finally
+            {
+                prefabOwner = outer;
+            }
+            if (wanted == typeof(GameObject))
+                return child;
+            return wanted.IsInstanceOfType(component) ? component : child.GetComponent(wanted);
         }
 
         internal static void Fill(object target, GameObject owner, Func<Type, Object> inScene, int depth, bool references = true)
