@@ -61,7 +61,16 @@ public static class Program
 			if (c is GameFSM f)
 			{
 				fsm = f;
-				f.OnStateChanged += () => Console.WriteLine("[" + Time.realtimeSinceStartup.ToString("0.00") + " s] state: " + f.CurrentState.GetType().Name);
+				// OnStateChanged comes after the state's activation; a state that moves on within its
+				// own activation is reported by the state it moved to, so a repeat is not printed.
+				string last = null;
+				f.OnStateChanged += () =>
+				{
+					string name = f.CurrentState.GetType().Name;
+					if (name != last)
+						Console.WriteLine("[" + Time.realtimeSinceStartup.ToString("0.00") + " s] state: " + name);
+					last = name;
+				};
 			}
 		});
 		GameScenes.Start();

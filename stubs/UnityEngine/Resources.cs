@@ -7,13 +7,15 @@
 //   P.prefab a prefab whose root holds one of the game's components: a JSON object of that
 //            component's serialized fields, with "m_Script" naming its class. A reference to a
 //            part of the prefab is written inline, as an object with its own "m_Script" and fields
-//            (a child object with that component). A reference not written is None, as in an
+//            (a child object with that component); "m_Children" lists more parts the same way.
+//            A reference not written is None, as in an
 //            asset. It is in no scene and wakes only when instantiated.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.
 // Prefabs are not written: Load of a GameObject or a component type at a path with nothing there
 // gives a blank prefab of that type (SceneObjects.cs), which is in no scene and wakes only when
-// instantiated. Sprites, textures, sounds and any other path with nothing there answer as the
-// engine does: Load gives null and LoadAll an empty array. A loaded asset stays loaded (Load gives the same
+// instantiated; Load of a sound, sprite, texture, material or other art with nothing there gives
+// a blank one of that type. Text and ScriptableObjects with nothing there answer as the engine
+// does (null), and LoadAll gives only what is there. A loaded asset stays loaded (Load gives the same
 // object again) until UnloadAsset or Engine.Reset.
 using System;
 using System.Collections.Generic;
@@ -90,12 +92,21 @@ namespace UnityEngine
         // the same object each time it is loaded.
         static Object MissingPrefab(string path, Type type)
         {
-            if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+            bool prefabType = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+            if (!prefabType && !IsArt(type))
                 return null;
-            string key = "prefab:" + path + ":" + type.FullName;
+            string key = "missing:" + path + ":" + type.FullName;
             if (!loaded.TryGetValue(key, out var prefab) || !prefab)
-                loaded[key] = prefab = Blanks.Prefab(path, type);
+                loaded[key] = prefab = prefabType ? Blanks.Prefab(path, type) : Blanks.Asset(Path.GetFileName(path ?? ""), type);
             return prefab;
+        }
+
+        // Art (a sound, sprite, texture, material, ...) missing is a blank placeholder; the game's
+        // data (text, ScriptableObjects) missing is missing.
+        static bool IsArt(Type type)
+        {
+            return type.Assembly == typeof(Object).Assembly && type != typeof(Object) && !type.IsAbstract
+                && !typeof(TextAsset).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type);
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
@@ -171,6 +182,7 @@ namespace UnityEngine
                 {
                     loaded[file] = prefab;
                     UnitySerialization.Populate(json, prefab, true);
+                    Blanks.AddChildren(JObject.Parse(json));
                 });
                 return wanted == typeof(GameObject) || wanted == typeof(Object) ? component.gameObject : component;
             }

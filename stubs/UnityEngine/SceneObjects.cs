@@ -108,6 +108,7 @@ namespace UnityEngine
             try
             {
                 UnitySerialization.Populate(json.ToString(), component, true);
+                AddChildren(json);
                 foreach (var c in child.GetComponents<Component>())
                     Fill(c, child, null, 1, false);
             }
@@ -118,6 +119,15 @@ namespace UnityEngine
             if (wanted == typeof(GameObject))
                 return child;
             return wanted.IsInstanceOfType(component) ? component : child.GetComponent(wanted);
+        }
+
+        /// <summary>The parts listed under "m_Children" in a prefab file (each {"m_Script": ...,
+        /// fields}), made children of the object being read.</summary>
+        internal static void AddChildren(Newtonsoft.Json.Linq.JObject json)
+        {
+            if (json["m_Children"] is Newtonsoft.Json.Linq.JArray children)
+                foreach (var child in children.OfType<Newtonsoft.Json.Linq.JObject>())
+                    InlinePart(child, typeof(GameObject), Resources.ScriptType((string)child["m_Script"]));
         }
 
         internal static void Fill(object target, GameObject owner, Func<Type, Object> inScene, int depth, bool references = true)
@@ -178,6 +188,13 @@ namespace UnityEngine
                     Fill(c, child, inScene, depth + 1);
                 return component;
             }
+            return Asset(name, type, depth);
+        }
+
+        /// <summary>A blank asset of a type that is not a component: a ScriptableObject, a Sprite,
+        /// a Material, a sound, ...</summary>
+        internal static Object Asset(string name, Type type, int depth = 0)
+        {
             var asset = Concrete(type);
             if (asset == null)
                 return null;
