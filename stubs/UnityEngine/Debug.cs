@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Debug and its logger: messages go to the console and to
-// Application.logMessageReceived, where the player program and the tests can read them.
+// Application.logMessageReceived, where the player program and the tests can read them. With the
+// logger switched off nothing the game logs goes out, but an exception that escapes a script is
+// still reported by the engine (LogUncaught).
 using System;
 
 namespace UnityEngine
