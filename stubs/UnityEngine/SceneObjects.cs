@@ -6,8 +6,9 @@
 // blank object of its type (a child GameObject with that component, or a blank prefab when the
 // field's name says it holds a prefab; a blank Sprite, Material, ScriptableObject, ...), whose own
 // references are filled the same way down to a few levels.
-// A prefab that Resources can't find is such a blank, kept out of the scene: nothing in it wakes
-// or updates until it is instantiated.
+// A prefab that Resources can't find is such a blank, and one written in Resources (P.prefab) is
+// read into the same kind of object; both are kept out of the scene: nothing in them wakes or
+// updates until they are instantiated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,8 +62,9 @@ namespace UnityEngine
         static readonly Assembly stubs = typeof(Object).Assembly;
         static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>();
 
-        /// <summary>A blank prefab for a path Resources has nothing at: a root object that is not in
-        /// any scene, with the asked component and its references filled.</summary>
+        /// <summary>A prefab: a root object in no scene with the asked component. For a path
+        /// Resources has nothing at, its references are blanks; for a prefab file, read sets what
+        /// the file says and the references it leaves out stay None.</summary>
         internal static Object Prefab(string path, Type type, Action<Component> read = null, int depth = 0)
         {
             var root = new GameObject(System.IO.Path.GetFileName(path ?? "")) { isPrefab = true };
@@ -211,8 +213,10 @@ namespace UnityEngine
 
         static Component AddComponent(GameObject go, Type type)
         {
-            var c = go.AddComponent(Concrete(type) ?? type);
-            return c;
+            // A Transform (or RectTransform) asked for is the object's own.
+            if (type.IsInstanceOfType(go.transform))
+                return go.transform;
+            return go.AddComponent(Concrete(type) ?? type);
         }
 
         // The type itself, or for an abstract one the first concrete type made from it (the
