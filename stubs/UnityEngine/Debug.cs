@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Debug and its logger: messages go to the console and to
-// Application.logMessageReceived, where the player program and the tests can read them.
+// Application.logMessageReceived, where the player program and the tests can read them. With the
+// logger switched off nothing the game logs goes out, but an exception that escapes a script is
+// still reported by the engine (LogUncaught).
 using System;
 
 namespace UnityEngine
@@ -42,6 +44,14 @@ namespace UnityEngine
         {
             if (!unityLogger.logEnabled)
                 return;
+            Console.Error.WriteLine(exception);
+            Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+        }
+
+        // An exception that escaped a script (a message method, a coroutine, a tween callback) is
+        // reported by the engine itself, also when the game has switched its own logging off.
+        internal static void LogUncaught(Exception exception)
+        {
             Console.Error.WriteLine(exception);
             Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
         }

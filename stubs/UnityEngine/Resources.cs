@@ -4,10 +4,18 @@
 //   P.asset  a ScriptableObject: a JSON object of its serialized fields (Unity's field rules, as
 //            JsonUtility), with "m_Script" naming its C# class (optional when Load<T> asks for that
 //            class itself). A field that refers to another asset holds that asset's Resources path.
+//   P.prefab a prefab whose root holds one of the game's components: a JSON object of that
+//            component's serialized fields, with "m_Script" naming its class. A reference to a
+//            part of the prefab is written inline, as an object with its own "m_Script" and fields
+//            (a child object with that component); "m_Children" lists more parts the same way.
+//            A reference not written is None, as in an
+//            asset. It is in no scene and wakes only when instantiated.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.
-// Prefabs, sprites, textures, sounds and any path with nothing there answer as the engine does:
-// Load gives null and LoadAll an empty array, unless a caller (a test) put a prefab at that path
-// with Resources.prefabs. A loaded asset stays loaded (Load gives the same
+// A test may put a prefab of its own at a path with Resources.prefabs. Otherwise prefabs are not
+// written: Load of a GameObject or a component type at a path with nothing there gives a blank prefab of that type (SceneObjects.cs), which is in no scene and wakes only when
+// instantiated; Load of a sound, sprite, texture, material or other art with nothing there gives
+// a blank one of that type. Text and ScriptableObjects with nothing there answer as the engine
+// does (null), and LoadAll gives only what is there. A loaded asset stays loaded (Load gives the same
 // object again) until UnloadAsset or Engine.Reset.
 using System;
 using System.Collections.Generic;
@@ -78,13 +86,33 @@ namespace UnityEngine
                 return systemTypeInstance.IsInstanceOfType(prefab) ? prefab : (prefab as GameObject)?.GetComponent(systemTypeInstance) ?? (prefab as Component)?.GetComponent(systemTypeInstance);
             string full = Path.Combine(rootPath, path ?? "");
             string folder = Path.GetDirectoryName(full);
-            if (!Directory.Exists(folder))
-                return null;
             string name = Path.GetFileName(full);
-            foreach (var file in Directory.GetFiles(folder, name + ".*").OrderBy(f => f, StringComparer.Ordinal))
-                if (Path.GetFileNameWithoutExtension(file) == name && LoadFile(file, systemTypeInstance) is Object asset)
-                    return asset;
-            return null;
+            if (Directory.Exists(folder))
+                foreach (var file in Directory.GetFiles(folder, name + ".*").OrderBy(f => f, StringComparer.Ordinal))
+                    if (Path.GetFileNameWithoutExtension(file) == name && LoadFile(file, systemTypeInstance) is Object asset)
+                        return asset;
+            return MissingPrefab(path, systemTypeInstance);
+        }
+
+        // Prefabs are not written: a prefab asked for by its type is a blank one (SceneObjects.cs),
+        // the same object each time it is loaded.
+        static Object MissingPrefab(string path, Type type)
+        {
+            bool prefabType = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+            if (!prefabType && !IsArt(type))
+                return null;
+            string key = "missing:" + path + ":" + type.FullName;
+            if (!loaded.TryGetValue(key, out var prefab) || !prefab)
+                loaded[key] = prefab = prefabType ? Blanks.Prefab(path, type) : Blanks.Asset(Path.GetFileName(path ?? ""), type);
+            return prefab;
+        }
+
+        // Art (a sound, sprite, texture, material, ...) missing is a blank placeholder; the game's
+        // data (text, ScriptableObjects) missing is missing.
+        static bool IsArt(Type type)
+        {
+            return type.Assembly == typeof(Object).Assembly && type != typeof(Object) && !type.IsAbstract
+                && !typeof(TextAsset).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type);
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
@@ -118,7 +146,11 @@ namespace UnityEngine
         static Object LoadFile(string file, Type wanted)
         {
             if (loaded.TryGetValue(file, out var cached) && cached)
+            {
+                if ((wanted == typeof(GameObject) || wanted == typeof(Object)) && cached is Component c)
+                    return c.gameObject;
                 return wanted.IsInstanceOfType(cached) ? cached : null;
+            }
             string extension = Path.GetExtension(file).ToLowerInvariant();
             string name = Path.GetFileNameWithoutExtension(file);
             Object asset = null;
@@ -140,16 +172,32 @@ namespace UnityEngine
                 // Registered before its fields are read, so assets that refer to each other resolve.
                 loaded[file] = so;
                 UnitySerialization.Populate(json, so, true);
+                // As the engine reads an asset: no null string, array, list or [Serializable] class.
+                Blanks.Fill(so, null, null, 0, false);
                 Engine.SendMessage(so, "Awake");
                 Engine.SendMessage(so, "OnEnable");
                 return so;
+            }
+            else if (extension == ".prefab")
+            {
+                string json = File.ReadAllText(file);
+                var type = ScriptType((string)JObject.Parse(json)["m_Script"]);
+                if (type == null || !typeof(Component).IsAssignableFrom(type) || !(wanted == typeof(Object) || wanted == typeof(GameObject) || wanted.IsAssignableFrom(type)))
+                    return null;
+                var component = (Component)Blanks.Prefab(name, type, prefab =>
+                {
+                    loaded[file] = prefab;
+                    UnitySerialization.Populate(json, prefab, true);
+                    Blanks.AddChildren(JObject.Parse(json));
+                });
+                return wanted == typeof(GameObject) || wanted == typeof(Object) ? component.gameObject : component;
             }
             if (asset != null)
                 loaded[file] = asset;
             return asset;
         }
 
-        static Type ScriptType(string name)
+        internal static Type ScriptType(string name)
         {
             if (string.IsNullOrEmpty(name))
                 return null;

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// What each scene the game loads holds, as its scene file would: the first scene's SplashScene
+/// (with the name of the next scene), then GameInitializer with the loading screen, then "Main"
+/// with GameFSM and every screen and scene singleton the states look up. The stand-in fills the
+/// rest of each object's serialized fields (Engine.CreateSceneObjects).
+/// </summary>
+public static class GameScenes
+{
+	public const string First = "Splash";
+	public const string Initialization = "Initialization";
+	public const string Main = "Main";
+	const string IntroductionStage = "Content/Endless/Forest/Introduction";
+
+	/// <summary>Registers the scenes; setUp sees each scene object before it wakes.</summary>
+	public static void Register(Action<Component> setUp = null)
+	{
+		Type[] initialization = { typeof(GameInitializer), typeof(LoadingScreen) };
+
+		SceneManager.RegisterScene(First, () => Engine.CreateSceneObjects(new[] { typeof(SplashScene) }, c =>
+		{
+			SetField(c, "nextSceneName", Initialization);
+			setUp?.Invoke(c);
+		}));
+		SceneManager.RegisterScene(Initialization, () => Engine.CreateSceneObjects(initialization, setUp));
+		SceneManager.RegisterScene(Main, () => Engine.CreateSceneObjects(
+			new[] { new[] { typeof(GameFSM) }.Concat(States()).ToArray(), MainCamera }.Concat(SceneSingletons().Except(initialization).Select(t => new[] { t })), c =>
+			{
+				if (c is AbstractFSM)
+					SetField(c, "showLog", true);
+				// The introduction starts on the introduction's first stage.
+				if (c is IntroductionGameplayState)
+					SetField(c, "startStage", Resources.Load<SurvivalStage>(IntroductionStage));
+				setUp?.Invoke(c);
+			}));
+	}
+
+	/// <summary>Loads the first scene, as the engine does at launch.</summary>
+	public static void Start()
+	{
+		SceneManager.LoadScene(First);
+	}
+
+	// Every state of the game: they sit on the FSM's object, idle until it enters them.
+	static IEnumerable<Type> States()
+	{
+		return typeof(GameFSM).Assembly.GetTypes()
+			.Where(t => !t.IsAbstract && !t.IsGenericType && typeof(AbstractState).IsAssignableFrom(t) && !typeof(AbstractFSM).IsAssignableFrom(t))
+			.OrderBy(t => t.FullName, StringComparer.Ordinal);
+	}
+
+	// The main camera, whose shaker the game finds with FindObjectOfType.
+	static readonly Type[] MainCamera = { typeof(Camera), typeof(CameraShaker) };
+
+	// Singletons that are parts of the plane and of the level pieces, which the game instantiates
+	// itself: they are not in the scene.
+	static readonly Type[] PrefabParts = { typeof(PlaneController), typeof(SurvivalSpawnpoint), typeof(HangarDoor), typeof(CinematicLocator) };
+
+	// Every concrete screen (AbstractScreen<T>) and scene singleton (SingletonMonoBehaviour<T>)
+	// of the game.
+	static IEnumerable<Type> SceneSingletons()
+	{
+		return typeof(GameFSM).Assembly.GetTypes()
+			.Where(t => !t.IsAbstract && !t.IsGenericType && !PrefabParts.Contains(t) && (Derives(t, typeof(AbstractScreen<>)) || Derives(t, typeof(SingletonMonoBehaviour<>))))
+			.OrderBy(t => t.FullName, StringComparer.Ordinal);
+	}
+
+	static bool Derives(Type type, Type genericBase)
+	{
+		for (var t = type.BaseType; t != null; t = t.BaseType)
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == genericBase)
+				return true;
+		return false;
+	}
+
+	static void SetField(Component c, string name, object value)
+	{
+		for (var t = c.GetType(); t != null; t = t.BaseType)
+		{
+			var field = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				field.SetValue(c, value);
+				return;
+			}
+		}
+	}
+}
