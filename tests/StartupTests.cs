@@ -1,37 +1,33 @@
-using System.Collections.Generic;
+using System;
+using System.Diagnostics;
 using System.IO;
-using UnityEngine;
 using Xunit;
 
-/// <summary>The real start-up chain, from the first scene to the first state, over the player's scenes.</summary>
-public class StartupTests : EngineTest
+/// <summary>The real start-up chain, from the first scene to the first state, run by the player in a
+/// process of its own (the game's static state starts fresh, as on a device).</summary>
+public class StartupTests
 {
     [Fact]
     public void ReturningPlayerStartsOnTheTitleScreen()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        Persistence.CompleteQuest(Quest.CompleteIntroduction);
-        var logged = new List<string>();
-        Application.LogCallback onLog = (condition, stack, type) =>
+        string root = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(root, "player", "Saves")))
+            root = Path.GetDirectoryName(root);
+        var start = new ProcessStartInfo("dotnet")
         {
-            if (type == LogType.Exception || type == LogType.Error)
-                logged.Add(condition + "\n" + stack);
+            RedirectStandardOutput = true,
         };
-        Application.logMessageReceived += onLog;
-        try
-        {
-            GameScenes.Register();
-            GameScenes.Start();
-            Engine.RunFrames(120, 1f / 60f);
-        }
-        finally
-        {
-            Application.logMessageReceived -= onLog;
-        }
+        foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--frames", "120", "--save-from", Path.Combine(root, "player", "Saves", "Returning") })
+            start.ArgumentList.Add(arg);
+        using var player = Process.Start(start);
+        string output = player.StandardOutput.ReadToEnd();
+        player.WaitForExit();
 
-        Assert.Empty(logged);
-        Assert.IsType<EnterState>(Object.FindObjectOfType<GameFSM>().CurrentState);
-        Assert.True(EnterScreen.Instance.IsShowing);
-        Assert.Contains(DeltaDNA.DDNA.Instance.RecordedEvents, e => e.Key == "gameInitialized");
+        Assert.Equal(0, player.ExitCode);
+        Assert.Contains("state: EnterState", output);
+        Assert.Contains("Current state: EnterState", output);
+        Assert.Contains("EnterScreen", output.Substring(output.IndexOf("Screens showing:", StringComparison.Ordinal)));
+        Assert.Contains("analytics: gameInitialized", output);
+        Assert.Contains("Exceptions and errors logged: 0", output);
     }
 }

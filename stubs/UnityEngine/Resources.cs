@@ -8,14 +8,14 @@
 //            component's serialized fields, with "m_Script" naming its class. A reference to a
 //            part of the prefab is written inline, as an object with its own "m_Script" and fields
 //            (a child object with that component); "m_Children" lists more parts the same way.
-//            A reference not written is None, as in an
-//            asset. It is in no scene and wakes only when instantiated.
+//            A reference not written is None, as in an asset. It is in no scene and wakes only
+//            when instantiated.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.
-// A test may put a prefab of its own at a path with Resources.prefabs. Otherwise prefabs are not
-// written: Load of a GameObject or a component type at a path with nothing there gives a blank prefab of that type (SceneObjects.cs), which is in no scene and wakes only when
-// instantiated; Load of a sound, sprite, texture, material or other art with nothing there gives
-// a blank one of that type. Text and ScriptableObjects with nothing there answer as the engine
-// does (null), and LoadAll gives only what is there. A loaded asset stays loaded (Load gives the same
+// A test may put a prefab of its own at a path with Resources.prefabs. Load of a GameObject or a
+// component type at a path with nothing there gives a blank prefab of that type (SceneObjects.cs),
+// in no scene; Load of a sound, sprite, texture, material or other art with nothing there gives a
+// blank one of that type. Text and ScriptableObjects with nothing there answer as the engine does
+// (null), and LoadAll gives only what is there. A loaded asset stays loaded (Load gives the same
 // object again) until UnloadAsset or Engine.Reset.
 using System;
 using System.Collections.Generic;
