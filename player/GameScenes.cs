@@ -16,6 +16,7 @@ public static class GameScenes
 	public const string Initialization = "Initialization";
 	public const string Main = "Main";
 	const string IntroductionStage = "Content/Endless/Forest/Introduction";
+	const string LevelPacksPage = "UI/LevelPacksPage";
 
 	/// <summary>Registers the scenes; setUp sees each scene object before it wakes.</summary>
 	public static void Register(Action<Component> setUp = null)
@@ -36,6 +37,9 @@ public static class GameScenes
 				// The introduction starts on the introduction's first stage.
 				if (c is IntroductionGameplayState)
 					SetField(c, "startStage", Resources.Load<SurvivalStage>(IntroductionStage));
+				// The level pack pages hold the packs at their locators.
+				if (c is LevelPackSelectScreen)
+					SetField(c, "pagePrefab", Resources.Load<LevelPacksPageWidget>(LevelPacksPage));
 				setUp?.Invoke(c);
 			}));
 	}

@@ -45,12 +45,15 @@ public static class Program
 		Application.persistentDataPath = save;
 		Console.WriteLine("Save folder: " + save);
 
-		int problems = 0;
+		int exceptions = 0, errors = 0;
 		Application.logMessageReceived += (condition, stackTrace, type) =>
 		{
 			if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert)
 			{
-				problems++;
+				if (type == LogType.Exception)
+					exceptions++;
+				else
+					errors++;
 				Console.WriteLine("[" + type + "] " + condition + (string.IsNullOrEmpty(stackTrace) ? "" : "\n" + stackTrace));
 			}
 		};
@@ -59,19 +62,7 @@ public static class Program
 		GameScenes.Register(c =>
 		{
 			if (c is GameFSM f)
-			{
 				fsm = f;
-				// OnStateChanged comes after the state's activation; a state that moves on within its
-				// own activation is reported by the state it moved to, so a repeat is not printed.
-				string last = null;
-				f.OnStateChanged += () =>
-				{
-					string name = f.CurrentState.GetType().Name;
-					if (name != last)
-						Console.WriteLine("[" + Time.realtimeSinceStartup.ToString("0.00") + " s] state: " + name);
-					last = name;
-				};
-			}
 		});
 		GameScenes.Start();
 
@@ -81,6 +72,9 @@ public static class Program
 		{
 			Engine.RunFrames(1, FrameSeconds);
 			frame++;
+			// The splash turns the game's log off in a release build; the player turns it back on,
+			// so the FSM's own log shows each state it enters.
+			Debug.unityLogger.logEnabled = true;
 			var events = DeltaDNA.DDNA.Instance.RecordedEvents;
 			for (; printedEvents < events.Count; printedEvents++)
 				Console.WriteLine("[" + Time.realtimeSinceStartup.ToString("0.00") + " s] analytics: " + events[printedEvents].Key + " " + MiniJSON.Json.Serialize(events[printedEvents].Value));
@@ -89,7 +83,7 @@ public static class Program
 		Console.WriteLine("Stopped after " + frame + " frames (" + Time.realtimeSinceStartup.ToString("0.00") + " s).");
 		Console.WriteLine("Current state: " + (fsm != null && fsm.CurrentState != null ? fsm.CurrentState.GetType().Name : "none"));
 		Console.WriteLine("Screens showing: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<AbstractScreen>().Where(s => s.IsShowing).Select(s => s.GetType().Name)));
-		Console.WriteLine("Exceptions and errors logged: " + problems);
+		Console.WriteLine("Exceptions logged: " + exceptions + ", errors logged: " + errors);
 		PlayerPrefs.Save();
 		return 0;
 	}

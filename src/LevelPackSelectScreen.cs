@@ -140,14 +140,6 @@ public class LevelPackSelectScreen : AbstractScreen<LevelPackSelectScreen>
 			LevelPacksPageWidget page = Instantiate(pagePrefab, transform);
 			List<LevelPack> constructedLevelPacks = new List<LevelPack>();
 
-			// A page prefab without pack locators takes no pack, so the loop would never end.
-			if (page.IsFull)
-			{
-				Debug.LogWarning("Level pack page prefab has no pack locators.");
-				Destroy(page.gameObject);
-				break;
-			}
-
 			while (!page.IsFull && validLevelPacks.Count > 0)
 			{
 				page.AddPack(validLevelPacks[0]);

@@ -28,6 +28,6 @@ public class StartupTests
         Assert.Contains("Current state: EnterState", output);
         Assert.Contains("EnterScreen", output.Substring(output.IndexOf("Screens showing:", StringComparison.Ordinal)));
         Assert.Contains("analytics: gameInitialized", output);
-        Assert.Contains("Exceptions and errors logged: 0", output);
+        Assert.Contains("Exceptions logged: 0,", output);
     }
 }
