@@ -17,6 +17,7 @@ public static class GameScenes
 	public const string Main = "Main";
 	const string IntroductionStage = "Content/Endless/Forest/Introduction";
 	const string LevelPacksPage = "UI/LevelPacksPage";
+	static readonly string[] Hints = { "AccelerateHint", "AccelereToFillHint", "DiveHint", "FireBarHint", "FlushHint", "GoDownHint", "HoldDeviceHint", "PullUpHint", "StabilizeHint" };
 
 	/// <summary>Registers the scenes; setUp sees each scene object before it wakes.</summary>
 	public static void Register(Action<Component> setUp = null)
@@ -40,6 +41,10 @@ public static class GameScenes
 				// The level pack pages hold the packs at their locators.
 				if (c is LevelPackSelectScreen)
 					SetField(c, "pagePrefab", Resources.Load<LevelPacksPageWidget>(LevelPacksPage));
+				// The hint screen holds one hint widget per hint the game shows, named after it.
+				if (c is HintScreen)
+					foreach (string hint in Hints)
+						UnityEngine.Object.Instantiate(Resources.Load<HintWidget>("UI/Hints/" + hint), c.transform).name = hint;
 				setUp?.Invoke(c);
 			}));
 	}

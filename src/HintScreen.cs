@@ -37,12 +37,7 @@ public class HintScreen : AbstractScreen<HintScreen>
   public void HideHint(string hintName, bool instant = false)
   {
     HintWidget hint = hints.Find(x => x.name == hintName);
-    // Unknown names log and stop, as in ShowHint.
-    if (hint == null)
-    {
-      Debug.LogWarning("Can't find hint '" + hintName + "'.");
-      return;
-    }
+    // The lookup result is used without a null check, so an unknown name throws here.
     keepShowingHints.Remove(hint);
     hint.Hide(instant);
   }
