@@ -6,7 +6,8 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>Stands in for the scene and its prefabs in the gameplay tests: sets serialized fields
-/// by name, and builds scene objects whose unset object references get plain new objects.</summary>
+/// by name, and builds scene objects through the engine stand-in, which fills their unset
+/// references as a scene file would.</summary>
 public static class GameplaySupport
 {
     const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -35,17 +36,14 @@ public static class GameplaySupport
         throw new MissingFieldException(o.GetType().Name, name);
     }
 
-    /// <summary>A scene object with T on it, awoken after its empty references are filled, as a
-    /// scene built in the editor would have them.</summary>
+    /// <summary>A scene object with T on it, awoken after its empty references are filled.</summary>
     public static T Build<T>(string name = null, Transform parent = null) where T : Component
     {
-        var go = new GameObject(name ?? typeof(T).Name);
-        go.SetActive(false);
-        go.transform.SetParent(parent, false);
-        var c = go.AddComponent<T>();
-        Fill(c);
-        go.SetActive(true);
-        return c;
+        return (T)Engine.CreateSceneObjects(new[] { typeof(T) }, c =>
+        {
+            c.name = name ?? typeof(T).Name;
+            c.transform.SetParent(parent, false);
+        })[0];
     }
 
     static GameObject prefabs;
@@ -117,42 +115,5 @@ public static class GameplaySupport
         new GameObject("body collider").AddComponent<PolygonCollider2D>().transform.SetParent(plane.transform, false);
         Persistence.SelectedPlane = plane;
         return Prefab<PlaneController>();
-    }
-
-    public static void Fill(object o, int depth = 3, Component owner = null)
-    {
-        owner = o as Component ?? owner;
-        if (depth == 0) return;
-        for (var t = o.GetType(); t != typeof(MonoBehaviour) && t != typeof(object) && t != null; t = t.BaseType)
-            foreach (var f in t.GetFields(Members).Where(f => f.GetValue(o) == null && !f.Name.EndsWith("Prefab") && (f.IsPublic || f.IsDefined(typeof(SerializeField)))))
-            {
-                var ft = f.FieldType;
-                object value = null;
-                if (ft == typeof(GameObject))
-                    value = Child(owner, f.Name);
-                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
-                    value = Child(owner, f.Name).AddComponent(ft);
-                else if (ft.IsArray)
-                    value = Array.CreateInstance(ft.GetElementType(), 0);
-                else if (typeof(IList).IsAssignableFrom(ft) && !ft.IsAbstract)
-                    value = Activator.CreateInstance(ft);
-                else if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract)
-                    value = ScriptableObject.CreateInstance(ft);
-                else if (ft == typeof(string))
-                    value = "";
-                else if (ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
-                    value = Activator.CreateInstance(ft);
-                if (value == null) continue;
-                f.SetValue(o, value);
-                if (!(value is IList || value is string || value is GameObject))
-                    Fill(value, depth - 1, owner);
-            }
-    }
-
-    static GameObject Child(Component c, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(c.transform, false);
-        return go;
     }
 }
