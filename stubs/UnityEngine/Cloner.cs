@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -46,21 +45,17 @@ namespace UnityEngine
                 Engine.ActivateClone(copy);
                 return map[original];
             }
-            var clone = (Object)New(original.GetType());
+            var clone = (Object)UnitySerialization.New(original.GetType());
             clone.name = original.name + "(Clone)";
             map[original] = clone;
             CopyFields(original, clone, map);
-            if (clone is ScriptableObject)
-            {
-                Engine.SendMessage(clone, "Awake");
-                Engine.SendMessage(clone, "OnEnable");
-            }
+            Engine.WakeAsset(clone);
             return clone;
         }
 
         static GameObject Shell(GameObject source, Dictionary<Object, Object> map)
         {
-            var t = (Transform)New(source.transform.GetType());
+            var t = (Transform)UnitySerialization.New(source.transform.GetType());
             var copy = new GameObject(source.name, t);
             map[source] = copy;
             map[source.transform] = t;
@@ -68,7 +63,7 @@ namespace UnityEngine
             copy.tag = source.tag;
             copy.activeSelfValue = source.activeSelf;
             foreach (var c in source.components.Skip(1))
-                map[c] = copy.AddClonedComponent((Component)New(c.GetType()));
+                map[c] = copy.AddClonedComponent((Component)UnitySerialization.New(c.GetType()));
             foreach (var child in source.transform.children)
             {
                 var childCopy = Shell(child.gameObject, map);
@@ -78,27 +73,13 @@ namespace UnityEngine
             return copy;
         }
 
-        static object New(Type type)
-        {
-            try
-            {
-                return Activator.CreateInstance(type, true);
-            }
-            catch (MissingMethodException)
-            {
-                return RuntimeHelpers.GetUninitializedObject(type);
-            }
-        }
-
-        static bool IsSerialized(FieldInfo f, bool engineType)
+        // An engine type's own state is copied whole; a game type's fields as the engine
+        // serializes them (UnitySerialization.IsSerializedField).
+        static bool IsSerialized(FieldInfo f)
         {
             if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0)
                 return false;
-            if (typeof(Delegate).IsAssignableFrom(f.FieldType))
-                return false;
-            if (engineType)
-                return true;
-            return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+            return !typeof(Delegate).IsAssignableFrom(f.FieldType);
         }
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
@@ -124,7 +105,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == stubs;
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if (!IsSerialized(f, engineType))
+                    if (!(engineType ? IsSerialized(f) : UnitySerialization.IsSerializedField(f)))
                         continue;
                     var value = CopyValue(f.GetValue(from), map, engineType);
                     if (value != NotSerialized)
@@ -163,7 +144,7 @@ namespace UnityEngine
                 return value;
             if ((type.Attributes & TypeAttributes.Serializable) != 0 && !(value is IDictionary))
             {
-                var copy = type.IsValueType ? value : New(type);
+                var copy = type.IsValueType ? value : UnitySerialization.New(type);
                 if (!type.IsValueType)
                     CopyFields(value, copy, map);
                 return copy;

@@ -44,8 +44,7 @@ namespace UnityEngine
         {
             if (!unityLogger.logEnabled)
                 return;
-            Console.Error.WriteLine(exception);
-            Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+            LogUncaught(exception);
         }
 
         // An exception that escaped a script (a message method, a coroutine, a tween callback) is

@@ -97,8 +97,9 @@ namespace UnityEngine
 
         static void StartIfNeeded(MonoBehaviour mb)
         {
-            if (!running.Contains(mb) || !started.Add(mb))
+            if (started.Contains(mb) || !running.Contains(mb))
                 return;
+            started.Add(mb);
             var result = Send(mb, "Start");
             if (result is IEnumerator routine)
                 StartCoroutine(mb, routine, null);
@@ -149,6 +150,16 @@ namespace UnityEngine
         public static void SendMessage(Object target, string message)
         {
             Send(target, message);
+        }
+
+        /// <summary>Wakes an asset as the engine does when it is created or loaded: a
+        /// ScriptableObject gets Awake, then OnEnable.</summary>
+        internal static void WakeAsset(Object o)
+        {
+            if (!(o is ScriptableObject))
+                return;
+            Send(o, "Awake");
+            Send(o, "OnEnable");
         }
 
         /// <summary>Sends a message method with one argument (OnApplicationPause(bool), OnTriggerEnter2D(Collider2D), ...)
@@ -275,6 +286,8 @@ namespace UnityEngine
 
         static void ProcessDestroys()
         {
+            if (pendingDestroys.Count == 0)
+                return;
             var due = pendingDestroys.Where(p => p.Value <= Time.time).ToList();
             foreach (var p in due)
             {

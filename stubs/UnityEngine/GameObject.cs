@@ -91,8 +91,7 @@ namespace UnityEngine
                 rect.owner = this;
                 components[0] = rect;
                 old.owner = null;
-                old.destroyed = true;
-                Object.live.Remove(old);
+                old.DestroyNow();
                 return rect;
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))

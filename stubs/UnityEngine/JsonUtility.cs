@@ -133,14 +133,27 @@ namespace UnityEngine
                 chain.Insert(0, t);
             foreach (var t in chain)
                 foreach (var f in t.GetFields(Fields))
-                {
-                    if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false))
-                        continue;
-                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
-                        continue;
-                    if (IsSerializableType(f.FieldType))
+                    if (IsSerializedField(f))
                         yield return f;
-                }
+        }
+
+        /// <summary>Whether the engine serializes a field of a game type: a public or
+        /// [SerializeField] instance field, not [NonSerialized], of a type it can write.</summary>
+        internal static bool IsSerializedField(FieldInfo f)
+        {
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false))
+                return false;
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
+                return false;
+            return IsSerializableType(f.FieldType);
+        }
+
+        /// <summary>What the engine has for a null string, array or list: "", an empty array, a new list.</summary>
+        internal static object Empty(Type t)
+        {
+            if (t == typeof(string))
+                return "";
+            return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t);
         }
 
         sealed class Resolver : DefaultContractResolver
@@ -207,12 +220,7 @@ namespace UnityEngine
 
             public object GetValue(object target)
             {
-                var value = inner.GetValue(target);
-                if (value != null)
-                    return value;
-                if (type == typeof(string))
-                    return "";
-                return type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type);
+                return inner.GetValue(target) ?? Empty(type);
             }
         }
 

@@ -141,7 +141,7 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            return FindObjectsOfType(type).FirstOrDefault();
+            return live.FirstOrDefault(o => Matches(o, type));
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -151,9 +151,14 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return live.Where(o => type.IsInstanceOfType(o) && !o.destroyed
+            return live.Where(o => Matches(o, type)).ToArray();
+        }
+
+        static bool Matches(Object o, Type type)
+        {
+            return type.IsInstanceOfType(o) && !o.destroyed
                 && (!(o is Component c) || c.gameObject.activeInHierarchy)
-                && (!(o is GameObject g) || g.activeInHierarchy)).ToArray();
+                && (!(o is GameObject g) || g.activeInHierarchy);
         }
     }
 
@@ -288,8 +293,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
-            Engine.SendMessage(so, "Awake");
-            Engine.SendMessage(so, "OnEnable");
+            Engine.WakeAsset(so);
             return so;
         }
     }

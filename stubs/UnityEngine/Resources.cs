@@ -174,21 +174,21 @@ namespace UnityEngine
                 UnitySerialization.Populate(json, so, true);
                 // As the engine reads an asset: no null string, array, list or [Serializable] class.
                 Blanks.Fill(so, null, null, 0, false);
-                Engine.SendMessage(so, "Awake");
-                Engine.SendMessage(so, "OnEnable");
+                Engine.WakeAsset(so);
                 return so;
             }
             else if (extension == ".prefab")
             {
                 string json = File.ReadAllText(file);
-                var type = ScriptType((string)JObject.Parse(json)["m_Script"]);
+                var parsed = JObject.Parse(json);
+                var type = ScriptType((string)parsed["m_Script"]);
                 if (type == null || !typeof(Component).IsAssignableFrom(type) || !(wanted == typeof(Object) || wanted == typeof(GameObject) || wanted.IsAssignableFrom(type)))
                     return null;
                 var component = (Component)Blanks.Prefab(name, type, prefab =>
                 {
                     loaded[file] = prefab;
                     UnitySerialization.Populate(json, prefab, true);
-                    Blanks.AddChildren(JObject.Parse(json));
+                    Blanks.AddChildren(parsed);
                 });
                 return wanted == typeof(GameObject) || wanted == typeof(Object) ? component.gameObject : component;
             }

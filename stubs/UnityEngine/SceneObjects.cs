@@ -140,15 +140,10 @@ namespace UnityEngine
                     continue;
                 var type = f.FieldType;
                 var value = f.GetValue(target);
-                if (type == typeof(string))
+                if (type == typeof(string) || UnitySerialization.ElementType(type) != null)
                 {
                     if (value == null)
-                        f.SetValue(target, "");
-                }
-                else if (UnitySerialization.ElementType(type) != null)
-                {
-                    if (value == null)
-                        f.SetValue(target, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+                        f.SetValue(target, UnitySerialization.Empty(type));
                 }
                 else if (typeof(Object).IsAssignableFrom(type))
                 {
@@ -203,11 +198,7 @@ namespace UnityEngine
             var blank = (Object)New(asset);
             blank.name = name;
             Fill(blank, null, null, depth + 1);
-            if (blank is ScriptableObject)
-            {
-                Engine.SendMessage(blank, "Awake");
-                Engine.SendMessage(blank, "OnEnable");
-            }
+            Engine.WakeAsset(blank);
             return blank;
         }
 
