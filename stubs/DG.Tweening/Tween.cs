@@ -218,16 +218,18 @@ namespace DG.Tweening
     public static class DOTween
     {
         static readonly List<Tween> tweens = new List<Tween>();
-        static Object world;
         static int updatedFrame;
+        static bool newWorld = true;
 
         static DOTween()
         {
             Engine.FrameUpdated += Update;
-        }
-
-        sealed class World : Object
-        {
+            // Engine.Reset ends the old world: its tweens go with it.
+            Engine.WorldReset += () =>
+            {
+                tweens.Clear();
+                newWorld = true;
+            };
         }
 
         public static Tweener To(DG.Tweening.Core.DOGetter<float> getter, DG.Tweening.Core.DOSetter<float> setter, float endValue, float duration)
@@ -259,13 +261,12 @@ namespace DG.Tweening
             return t;
         }
 
-        // Engine.Reset destroys every object, World too: the tweens of the old world go with it.
+        // A new world (the first one, or one after Engine.Reset) counts its frames from where it is first used.
         static void CheckWorld()
         {
-            if (world)
+            if (!newWorld)
                 return;
-            tweens.Clear();
-            world = new World { name = "DOTween" };
+            newWorld = false;
             updatedFrame = Time.frameCount;
         }
 

@@ -144,7 +144,7 @@ namespace GameSparks.Core
 
         public GSRequestData Add(string name, object value)
         {
-            data[name] = value is IDictionary<string, object> d && !(value is GSData) ? new GSData(d) : value;
+            data[name] = value is IDictionary<string, object> d ? new GSData(d) : value;
             return this;
         }
     }

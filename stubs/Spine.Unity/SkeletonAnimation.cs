@@ -1,6 +1,6 @@
 // Stand-in for Spine's Unity components (Spine.Unity: SkeletonRenderer, SkeletonAnimation,
-// SkeletonAnimator). Nothing is drawn; SkeletonAnimation drives its AnimationState (see
-// Spine/AnimationState.cs) with the frame time; SkeletonAnimator hands its Animator on.
+// SkeletonAnimator). Nothing is drawn; SkeletonAnimation.Update(float) hands the time to its
+// AnimationState (see Spine/AnimationState.cs); SkeletonAnimator hands its Animator on.
 using UnityEngine;
 
 namespace Spine.Unity
@@ -22,11 +22,6 @@ namespace Spine.Unity
         {
             AnimationState.Update(deltaTime);
             AnimationState.Apply(skeleton);
-        }
-
-        void Update()
-        {
-            Update(Time.deltaTime);
         }
     }
 }

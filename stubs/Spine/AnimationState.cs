@@ -50,7 +50,6 @@ namespace Spine
         public int TrackIndex { get; }
         public string AnimationName { get; }
         public bool Loop { get; set; }
-        public float TrackTime { get; set; }
 
         /// <summary>The animations have no length here, so every entry is complete.</summary>
         public bool IsComplete => true;
@@ -78,10 +77,9 @@ namespace Spine
             return tracks.TryGetValue(trackIndex, out var entry) ? entry : null;
         }
 
+        // The animations have no length: there is no time to advance.
         public void Update(float delta)
         {
-            foreach (var entry in tracks.Values)
-                entry.TrackTime += delta;
         }
 
         public bool Apply(Skeleton skeleton)

@@ -9,8 +9,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -20,17 +18,6 @@ namespace UnityEngine.Events
         public void RemoveAllListeners()
         {
             listeners.Clear();
-        }
-
-        public int GetListenerCount()
-        {
-            return listeners.Count;
-        }
-
-        protected void Invoke(params object[] args)
-        {
-            foreach (var listener in listeners.ToArray())
-                listener.DynamicInvoke(args);
         }
     }
 

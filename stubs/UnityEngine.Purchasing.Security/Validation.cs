@@ -56,7 +56,7 @@ namespace UnityEngine.Purchasing.Security
                 throw new IAPSecurityException("Receipt is not one this store issued");
             if ((string)purchase["packageName"] != appBundleId)
                 throw new IAPSecurityException("Receipt is for another application");
-            var bought = DateTimeOffset.FromUnixTimeMilliseconds((long)purchase["purchaseTime"]).UtcDateTime;
+            var bought = Receipts.PurchaseTime(purchase);
             return new IPurchaseReceipt[]
             {
                 new GooglePlayReceipt((string)purchase["productId"], (string)purchase["orderId"], appBundleId, bought)

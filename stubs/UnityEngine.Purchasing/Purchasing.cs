@@ -331,6 +331,12 @@ namespace UnityEngine.Purchasing
                 return null;
             }
         }
+
+        /// <summary>When the purchase Read returned was made.</summary>
+        internal static DateTime PurchaseTime(JObject purchase)
+        {
+            return DateTimeOffset.FromUnixTimeMilliseconds((long)purchase["purchaseTime"]).UtcDateTime;
+        }
     }
 
     public class SubscriptionManager
@@ -350,7 +356,7 @@ namespace UnityEngine.Purchasing
             var purchase = product == null || product.definition.type != ProductType.Subscription ? null : Receipts.Read(product.receipt);
             if (purchase == null)
                 return new SubscriptionInfo(product?.definition.storeSpecificId, DateTime.MinValue, DateTime.MinValue);
-            var bought = DateTimeOffset.FromUnixTimeMilliseconds((long)purchase["purchaseTime"]).UtcDateTime;
+            var bought = Receipts.PurchaseTime(purchase);
             return new SubscriptionInfo((string)purchase["productId"], bought, bought.AddMonths(1));
         }
     }

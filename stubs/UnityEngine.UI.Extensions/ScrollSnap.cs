@@ -46,9 +46,9 @@ namespace UnityEngine.UI.Extensions
             CurrentPage = screenIndex;
         }
 
-        protected void AddPage(GameObject go)
+        public void AddChild(GameObject GO)
         {
-            go.transform.SetParent(_screensContainer, false);
+            GO.transform.SetParent(_screensContainer, false);
         }
 
         void Awake()
@@ -74,12 +74,10 @@ namespace UnityEngine.UI.Extensions
 
     public class HorizontalScrollSnap : ScrollSnapBase
     {
-        public void AddChild(GameObject GO) => AddPage(GO);
     }
 
     public class VerticalScrollSnap : ScrollSnapBase
     {
-        public void AddChild(GameObject GO) => AddPage(GO);
     }
 }
 
