@@ -211,11 +211,7 @@ public class AnimatedWidget : MonoBehaviour
 
         restLocalPosition = transform.localPosition - HideOffset * (1f - shownAmount);
 
-        canvasGroup = GetComponent<CanvasGroup>();
-        if (canvasGroup == null)
-        {
-            canvasGroup = gameObject.AddComponent<CanvasGroup>();
-        }
+        canvasGroup = gameObject.AddOrGetComponent<CanvasGroup>();
 
         IsShowing = false;
         SetShownAmount(0f);

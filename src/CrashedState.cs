@@ -83,31 +83,7 @@ public class CrashedState : AbstractStateWithData<CrashedState.StateData>
     }
     private void OnScreenRetry()
     {
-        // Retry goes through the fuel check; the queue delegates pick where to return after the
-        // plane select or shop detours.
-        RunStartParameters startParameters = new RunStartParameters
-        {
-            FuelPrice = Monetization.Instance.LevelFuelCost,
-            SelectedSkin = Persistence.SelectedPlaneSkin,
-            OutOfFuelScreenCategory = Analytics.ScreenCategory.LEVELS,
-            ShopClickOrigin = Analytics.ScreenName.OUT_OF_FUEL_LEVEL_CRASHED,
-            ShopTransition = true,
-            GotoStateAfterSuccess = delegate
-            {
-                Analytics.Service.DispatchRunRestarted(Analytics.PlayMode.LEVEL, stateData.LevelPrefab);
-                fsm.GotoState<LevelGameplayState, LevelGameplayState.StateData>(new LevelGameplayState.StateData(stateData.LevelPrefab, false), true);
-            },
-            QueueStateAfterPlaneSelect = delegate
-            {
-                fsm.GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(stateData.LevelPrefab, null, null, Persistence.SelectedPlaneSkin), true, QueueMode.After);
-            },
-            QueueStateAfterShop = delegate
-            {
-                fsm.GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(stateData.LevelPrefab, null, null, null), true, QueueMode.After);
-            }
-        };
-
-        StateHelper.TryRunStart(this, startParameters);
+        this.TryLevelRetry(stateData.LevelPrefab, Analytics.ScreenName.OUT_OF_FUEL_LEVEL_CRASHED);
     }
     private void OnScreenQuit()
     {
@@ -129,16 +105,7 @@ public class CrashedState : AbstractStateWithData<CrashedState.StateData>
     }
     private void OnTopBarShop(ShopScreen.PageIndex pageIndex)
     {
-        fsm.ClearQueue();
-        // The shop transition destroys the level and restores the default theme, then level info
-        // for this level is queued after the shop.
-        fsm.GotoState<ShopState, ShopState.StateData>(new ShopState.StateData(pageIndex), true, QueueMode.After, false, delegate
-        {
-            Level.DestructLevel();
-            Theme.SetTheme(Theme.GetDefault(), true, true);
-        });
-        fsm.GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(stateData.LevelPrefab, null, null, null), true, QueueMode.After);
-        fsm.ContinueQueue();
+        this.GotoShopFromLevel(stateData.LevelPrefab, pageIndex);
     }
 
     public new class StateData : AbstractStateData

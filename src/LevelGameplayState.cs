@@ -11,17 +11,20 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 	/// ShowLoadingScreen is false when the player starts from the level info or the crashed screen,
 	/// right after paying the fuel: the run follows at once, so the level is built behind a plain
 	/// black screen instead of the full loading screen. Other entries (pause retry, debug) load
-	/// with the full screen.
+	/// with the full screen. IsContinued is set only by the data queued behind the pause state:
+	/// that activation continues the paused run, while a retry comes with new data and starts over.
 	/// </summary>
 	public class StateData : AbstractStateData
 	{
 		public Level LevelPrefab { get; private set; }
 		public bool ShowLoadingScreen { get; private set; }
+		public bool IsContinued { get; private set; }
 
-		public StateData(Level levelPrefab, bool showLoadingScreen = true)
+		public StateData(Level levelPrefab, bool showLoadingScreen = true, bool isContinued = false)
 		{
 			LevelPrefab = levelPrefab;
 			ShowLoadingScreen = showLoadingScreen;
+			IsContinued = isContinued;
 		}
 	}
 
@@ -34,15 +37,9 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 	private bool isFinished;
 	private bool isShopListenerAdded;
 
-	/// <summary>
-	/// The data queued behind the pause state. Only an activation with this very data continues
-	/// the paused run; a retry comes with new data and starts over.
-	/// </summary>
-	private StateData resumeData;
-
 	private bool isStateContinued
 	{
-		get { return resumeData != null && stateData == resumeData; }
+		get { return stateData.IsContinued; }
 	}
 
 	protected override void OnActivate()
@@ -156,11 +153,9 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 
 		RunPerformanceRecorder.Instance.Pause();
 
-		resumeData = new StateData(stateData.LevelPrefab, stateData.ShowLoadingScreen);
-
 		fsm.ClearQueue();
 		fsm.GotoState<PauseState, PauseState.StateData>(new PauseState.StateData(stateData.LevelPrefab), false, QueueMode.After);
-		fsm.GotoState<LevelGameplayState, StateData>(resumeData, false, QueueMode.After);
+		fsm.GotoState<LevelGameplayState, StateData>(new StateData(stateData.LevelPrefab, stateData.ShowLoadingScreen, true), false, QueueMode.After);
 		fsm.ContinueQueue();
 	}
 
@@ -264,7 +259,6 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 	/// </summary>
 	private void StartRun()
 	{
-		resumeData = null;
 		isFinished = false;
 		isRunning = false;
 		isWaitingForThrottle = false;
@@ -457,31 +451,7 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 	/// </summary>
 	private void OnScoreScreenRetry()
 	{
-		Level levelPrefab = stateData.LevelPrefab;
-
-		RunStartParameters startParameters = new RunStartParameters
-		{
-			FuelPrice = Monetization.Instance.LevelFuelCost,
-			SelectedSkin = Persistence.SelectedPlaneSkin,
-			OutOfFuelScreenCategory = Analytics.ScreenCategory.LEVELS,
-			ShopClickOrigin = Analytics.ScreenName.OUT_OF_FUEL_LEVEL_END,
-			ShopTransition = true,
-			GotoStateAfterSuccess = delegate
-			{
-				Analytics.Service.DispatchRunRestarted(Analytics.PlayMode.LEVEL, levelPrefab);
-				fsm.GotoState<LevelGameplayState, StateData>(new StateData(levelPrefab, false), true);
-			},
-			QueueStateAfterPlaneSelect = delegate
-			{
-				fsm.GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(levelPrefab, null, null, Persistence.SelectedPlaneSkin), true, QueueMode.After);
-			},
-			QueueStateAfterShop = delegate
-			{
-				fsm.GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(levelPrefab, null, null, null), true, QueueMode.After);
-			}
-		};
-
-		StateHelper.TryRunStart(this, startParameters);
+		this.TryLevelRetry(stateData.LevelPrefab, Analytics.ScreenName.OUT_OF_FUEL_LEVEL_END);
 	}
 
 	/// <summary>
@@ -513,18 +483,7 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 
 	private void OnTopBarShop(ShopScreen.PageIndex pageIndex)
 	{
-		Level levelPrefab = stateData.LevelPrefab;
-
-		fsm.ClearQueue();
-		// The level is destroyed and the default theme restored during the transition, then the
-		// level info of this level follows the shop.
-		fsm.GotoState<ShopState, ShopState.StateData>(new ShopState.StateData(pageIndex), true, QueueMode.After, false, delegate
-		{
-			AbstractLevel.DestructLevel();
-			Theme.SetTheme(Theme.GetDefault(), true, true);
-		});
-		fsm.GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(levelPrefab, null, null, null), true, QueueMode.After);
-		fsm.ContinueQueue();
+		this.GotoShopFromLevel(stateData.LevelPrefab, pageIndex);
 	}
 
 	/// <summary>
@@ -565,7 +524,7 @@ public class LevelGameplayState : GameplayState<LevelGameplayState.StateData>
 	private int GetRunDistancePercentage()
 	{
 		float spawnPositionX = levelInstance.GetSpawnPosition().x;
-		float distance = levelInstance.GetRoughFinishPositionX() - spawnPositionX;
+		float distance = levelInstance.GetLevelDistance();
 		if (distance <= 0.0f)
 		{
 			return 0;

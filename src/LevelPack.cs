@@ -161,16 +161,7 @@ public class LevelPack : ScriptableObject, IReward
     /// </summary>
     public int GetPackIndex()
     {
-        int index = 0;
-        foreach (LevelPack pack in LevelPackLibrary.Instance.Packs)
-        {
-            if (pack == this)
-            {
-                return index;
-            }
-            index++;
-        }
-        return -1;
+        return LevelPackLibrary.Instance.Packs.IndexOf(this);
     }
 
     public int CompareToLevelPack(LevelPack other)

@@ -9,7 +9,6 @@ public class LevelPackLibrary : ScriptableObject
     [SerializeField] private List<LevelPack> packs;
 
     private static LevelPackLibrary instance;
-    private List<LevelPack> cachedPacks = new List<LevelPack>();
 
     /// <summary>
     /// Loaded lazily from Resources on first access.
@@ -21,7 +20,6 @@ public class LevelPackLibrary : ScriptableObject
             if (instance == null)
             {
                 instance = Resources.Load<LevelPackLibrary>(RESOURCE_PATH);
-                instance.cachedPacks = new List<LevelPack>(instance.packs);
             }
 
             return instance;
@@ -31,5 +29,5 @@ public class LevelPackLibrary : ScriptableObject
     /// <summary>
     /// In library order, which is the order of the pack select pages and of GetPackIndex.
     /// </summary>
-    public IEnumerable<LevelPack> Packs { get { return cachedPacks; } }
+    public List<LevelPack> Packs { get { return packs; } }
 }

@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
 using UnityEngine;
 
 /// <summary>
 /// A recorded run: the plane's sampled frames, the bomb pickups and the path of every dropped bomb.
 /// PlaneRunRecorder fills it, PlaneRunGhost plays it back, and Competitive scores it and sends it to
-/// the game server as the plain text of Serialize. A level's best run is kept in the save.
+/// the game server as the JSON text of Serialize. A level's best run is kept in the save.
 /// </summary>
 [Serializable]
 public class LevelRunRecording {
@@ -41,13 +38,6 @@ public class LevelRunRecording {
 	// Persistence reports when a level has none.
 	const float MAX_SCORED_RUN_TIME = 500f;
 	const float INCOMPLETE_SCORE_BASE = -900f;
-
-	// Serialized form: fields separated by '|', list items by ';' and values by ','.
-	const string FORMAT_VERSION = "1";
-	const char FIELD_SEPARATOR = '|';
-	const char ITEM_SEPARATOR = ';';
-	const char VALUE_SEPARATOR = ',';
-	const int FIELD_COUNT = 9;
 
 	public string PlaneKey;
 	public string PlaneSkinKey;
@@ -112,132 +102,28 @@ public class LevelRunRecording {
 	// Serialization: -------------------------------
 
 	/// <summary>
-	/// Floats are written in invariant round-trip form, so both sides of a match score the same
-	/// numbers. A null recording gives an empty string.
+	/// Written with JsonUtility, as the save is; its floats do not depend on the culture, so both
+	/// sides of a match score the same numbers. A null recording gives an empty string.
 	/// </summary>
 	public static string Serialize (LevelRunRecording recording) {
 		if (recording == null) return string.Empty;
-		var text = new StringBuilder();
-		text.Append(FORMAT_VERSION).Append(FIELD_SEPARATOR);
-		text.Append(WriteKey(recording.PlaneKey)).Append(FIELD_SEPARATOR);
-		text.Append(WriteKey(recording.PlaneSkinKey)).Append(FIELD_SEPARATOR);
-		text.Append(recording.IsCrashed ? '1' : '0').Append(FIELD_SEPARATOR);
-		text.Append(WriteFloat(recording.FlyStartTime)).Append(FIELD_SEPARATOR);
-		text.Append(recording.FlushCount.ToString(CultureInfo.InvariantCulture)).Append(FIELD_SEPARATOR);
-		WriteItems(text, recording.Frames, (item, frame) => {
-			item.Add(frame.Time);
-			item.Add(frame.Position.x);
-			item.Add(frame.Position.y);
-			item.Add(frame.Angle);
-			item.Add(frame.Speed.x);
-			item.Add(frame.Speed.y);
-			item.Add((frame.IsInWater ? 1 : 0) + (frame.IsAccelerating ? 2 : 0));
-		});
-		text.Append(FIELD_SEPARATOR);
-		WriteItems(text, recording.BombGainedTimes, (item, time) => item.Add(time));
-		text.Append(FIELD_SEPARATOR);
-		// A bomb is its drop time followed by time, x and y of each of its frames.
-		WriteItems(text, recording.Bombs, (item, bomb) => {
-			item.Add(bomb.DropTime);
-			if (bomb.Frames == null) return;
-			foreach (var frame in bomb.Frames) {
-				item.Add(frame.Time);
-				item.Add(frame.Position.x);
-				item.Add(frame.Position.y);
-			}
-		});
-		return text.ToString();
+		return JsonUtility.ToJson(recording);
 	}
 
 	/// <summary>
-	/// Returns null for an empty text, and logs and returns null for one it cannot read.
+	/// Returns null for an empty text, and logs and returns null for one it cannot read. JsonUtility
+	/// writes a null key as an empty one; an empty key is read back as null.
 	/// </summary>
 	public static LevelRunRecording Deserialize (string text) {
 		if (string.IsNullOrEmpty(text)) return null;
 		try {
-			var fields = text.Split(FIELD_SEPARATOR);
-			if (fields.Length != FIELD_COUNT || fields[0] != FORMAT_VERSION) {
-				throw new FormatException("Unknown run recording format.");
-			}
-			var recording = new LevelRunRecording();
-			recording.PlaneKey = ReadKey(fields[1]);
-			recording.PlaneSkinKey = ReadKey(fields[2]);
-			recording.IsCrashed = fields[3] == "1";
-			recording.FlyStartTime = ReadFloat(fields[4]);
-			recording.FlushCount = int.Parse(fields[5], NumberStyles.Integer, CultureInfo.InvariantCulture);
-			recording.Frames = ReadItems(fields[6], values => {
-				int flags = (int)values[6];
-				return new PlaneFrameData() {
-					Time = values[0],
-					Position = new Vector2(values[1], values[2]),
-					Angle = values[3],
-					Speed = new Vector2(values[4], values[5]),
-					IsInWater = (flags & 1) != 0,
-					IsAccelerating = (flags & 2) != 0,
-				};
-			});
-			recording.BombGainedTimes = ReadItems(fields[7], values => values[0]);
-			recording.Bombs = ReadItems(fields[8], values => {
-				var frames = new BombData.FrameData[(values.Length - 1) / 3];
-				for (int i = 0; i < frames.Length; i++) {
-					frames[i] = new BombData.FrameData() {
-						Time = values[1 + i * 3],
-						Position = new Vector2(values[2 + i * 3], values[3 + i * 3]),
-					};
-				}
-				return new BombData() { DropTime = values[0], Frames = frames };
-			});
+			var recording = JsonUtility.FromJson<LevelRunRecording>(text);
+			if (recording.PlaneKey == string.Empty) recording.PlaneKey = null;
+			if (recording.PlaneSkinKey == string.Empty) recording.PlaneSkinKey = null;
 			return recording;
 		} catch (Exception exception) {
 			Debug.LogWarning("Could not read run recording: " + exception.Message);
 			return null;
 		}
-	}
-
-	static void WriteItems<T> (StringBuilder text, T[] items, Action<List<float>, T> write) {
-		if (items == null) return;
-		var values = new List<float>();
-		for (int i = 0; i < items.Length; i++) {
-			if (i > 0) text.Append(ITEM_SEPARATOR);
-			values.Clear();
-			write(values, items[i]);
-			for (int j = 0; j < values.Count; j++) {
-				if (j > 0) text.Append(VALUE_SEPARATOR);
-				text.Append(WriteFloat(values[j]));
-			}
-		}
-	}
-
-	static T[] ReadItems<T> (string field, Func<float[], T> read) {
-		if (field.Length == 0) return new T[0];
-		var items = field.Split(ITEM_SEPARATOR);
-		var result = new T[items.Length];
-		for (int i = 0; i < items.Length; i++) {
-			var values = items[i].Split(VALUE_SEPARATOR);
-			var numbers = new float[values.Length];
-			for (int j = 0; j < values.Length; j++) {
-				numbers[j] = ReadFloat(values[j]);
-			}
-			result[i] = read(numbers);
-		}
-		return result;
-	}
-
-	static string WriteFloat (float value) {
-		return value.ToString("R", CultureInfo.InvariantCulture);
-	}
-
-	static float ReadFloat (string text) {
-		return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
-	}
-
-	// Keys are escaped, so separators in a key cannot break the format. A null key is written
-	// empty and read back as null.
-	static string WriteKey (string key) {
-		return key == null ? string.Empty : Uri.EscapeDataString(key);
-	}
-
-	static string ReadKey (string text) {
-		return text.Length == 0 ? null : Uri.UnescapeDataString(text);
 	}
 }

@@ -51,6 +51,54 @@ public static class StateHelper
     }
 
     /// <summary>
+    /// Retry of a level from its crashed or score screen. Retry goes through the fuel check; the
+    /// queue delegates pick where to return after the plane select or shop detours.
+    /// </summary>
+    public static void TryLevelRetry(this AbstractState state, Level levelPrefab, Analytics.ScreenName shopClickOrigin)
+    {
+        RunStartParameters startParameters = new RunStartParameters
+        {
+            FuelPrice = Monetization.Instance.LevelFuelCost,
+            SelectedSkin = Persistence.SelectedPlaneSkin,
+            OutOfFuelScreenCategory = Analytics.ScreenCategory.LEVELS,
+            ShopClickOrigin = shopClickOrigin,
+            ShopTransition = true,
+            GotoStateAfterSuccess = delegate
+            {
+                Analytics.Service.DispatchRunRestarted(Analytics.PlayMode.LEVEL, levelPrefab);
+                state.GetFSM().GotoState<LevelGameplayState, LevelGameplayState.StateData>(new LevelGameplayState.StateData(levelPrefab, false), true);
+            },
+            QueueStateAfterPlaneSelect = delegate
+            {
+                state.GetFSM().GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(levelPrefab, null, null, Persistence.SelectedPlaneSkin), true, QueueMode.After);
+            },
+            QueueStateAfterShop = delegate
+            {
+                state.GetFSM().GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(levelPrefab, null, null, null), true, QueueMode.After);
+            }
+        };
+
+        state.TryRunStart(startParameters);
+    }
+
+    /// <summary>
+    /// The top bar's shop from a level's crashed or score screen.
+    /// </summary>
+    public static void GotoShopFromLevel(this AbstractState state, Level levelPrefab, ShopScreen.PageIndex pageIndex)
+    {
+        state.GetFSM().ClearQueue();
+        // The shop transition destroys the level and restores the default theme, then level info
+        // for this level is queued after the shop.
+        state.GetFSM().GotoState<ShopState, ShopState.StateData>(new ShopState.StateData(pageIndex), true, QueueMode.After, false, delegate
+        {
+            Level.DestructLevel();
+            Theme.SetTheme(Theme.GetDefault(), true, true);
+        });
+        state.GetFSM().GotoState<LevelInfoState, LevelInfoState.StateData>(new LevelInfoState.StateData(levelPrefab, null, null, null), true, QueueMode.After);
+        state.GetFSM().ContinueQueue();
+    }
+
+    /// <summary>
     /// Wraps TryRunStart with the survival fuel cost. Once fuel is paid, a saved checkpoint is
     /// offered before the run starts.
     /// </summary>

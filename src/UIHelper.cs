@@ -19,12 +19,7 @@ public static class UIHelper
     /// <summary>
     /// Lays the group's children out now instead of at the end of the frame.
     /// </summary>
-    public static void ForceUpdateLayout(this VerticalLayoutGroup layoutGroup)
-    {
-        LayoutRebuilder.ForceRebuildLayoutImmediate(layoutGroup.GetComponent<RectTransform>());
-    }
-
-    public static void ForceUpdateLayout(HorizontalLayoutGroup layoutGroup)
+    public static void ForceUpdateLayout(this HorizontalOrVerticalLayoutGroup layoutGroup)
     {
         LayoutRebuilder.ForceRebuildLayoutImmediate(layoutGroup.GetComponent<RectTransform>());
     }
