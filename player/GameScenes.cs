@@ -19,33 +19,28 @@ public static class GameScenes
 	const string LevelPacksPage = "UI/LevelPacksPage";
 	static readonly string[] Hints = { "AccelerateHint", "AccelereToFillHint", "DiveHint", "FireBarHint", "FlushHint", "GoDownHint", "HoldDeviceHint", "PullUpHint", "StabilizeHint" };
 
-	/// <summary>Registers the scenes; setUp sees each scene object before it wakes.</summary>
-	public static void Register(Action<Component> setUp = null)
+	/// <summary>Registers the scenes.</summary>
+	public static void Register()
 	{
 		Type[] initialization = { typeof(GameInitializer), typeof(LoadingScreen) };
 
-		SceneManager.RegisterScene(First, () => Engine.CreateSceneObjects(new[] { typeof(SplashScene) }, c =>
-		{
-			SetField(c, "nextSceneName", Initialization);
-			setUp?.Invoke(c);
-		}));
-		SceneManager.RegisterScene(Initialization, () => Engine.CreateSceneObjects(initialization, setUp));
+		SceneManager.RegisterScene(First, () => Engine.CreateSceneObjects(new[] { typeof(SplashScene) }, c => c.Set("nextSceneName", Initialization)));
+		SceneManager.RegisterScene(Initialization, () => Engine.CreateSceneObjects(initialization));
 		SceneManager.RegisterScene(Main, () => Engine.CreateSceneObjects(
 			new[] { new[] { typeof(GameFSM) }.Concat(States()).ToArray(), MainCamera }.Concat(SceneSingletons().Except(initialization).Select(t => new[] { t })), c =>
 			{
 				if (c is AbstractFSM)
-					SetField(c, "showLog", true);
+					c.Set("showLog", true);
 				// The introduction starts on the introduction's first stage.
 				if (c is IntroductionGameplayState)
-					SetField(c, "startStage", Resources.Load<SurvivalStage>(IntroductionStage));
+					c.Set("startStage", Resources.Load<SurvivalStage>(IntroductionStage));
 				// The level pack pages hold the packs at their locators.
 				if (c is LevelPackSelectScreen)
-					SetField(c, "pagePrefab", Resources.Load<LevelPacksPageWidget>(LevelPacksPage));
+					c.Set("pagePrefab", Resources.Load<LevelPacksPageWidget>(LevelPacksPage));
 				// The hint screen holds one hint widget per hint the game shows, named after it.
 				if (c is HintScreen)
 					foreach (string hint in Hints)
 						UnityEngine.Object.Instantiate(Resources.Load<HintWidget>("UI/Hints/" + hint), c.transform).name = hint;
-				setUp?.Invoke(c);
 			}));
 	}
 
@@ -58,9 +53,7 @@ public static class GameScenes
 	// Every state of the game: they sit on the FSM's object, idle until it enters them.
 	static IEnumerable<Type> States()
 	{
-		return typeof(GameFSM).Assembly.GetTypes()
-			.Where(t => !t.IsAbstract && !t.IsGenericType && typeof(AbstractState).IsAssignableFrom(t) && !typeof(AbstractFSM).IsAssignableFrom(t))
-			.OrderBy(t => t.FullName, StringComparer.Ordinal);
+		return GameTypes(t => typeof(AbstractState).IsAssignableFrom(t) && !typeof(AbstractFSM).IsAssignableFrom(t));
 	}
 
 	// The main camera, whose shaker the game finds with FindObjectOfType.
@@ -74,8 +67,14 @@ public static class GameScenes
 	// of the game.
 	static IEnumerable<Type> SceneSingletons()
 	{
+		return GameTypes(t => !PrefabParts.Contains(t) && (Derives(t, typeof(AbstractScreen<>)) || Derives(t, typeof(SingletonMonoBehaviour<>))));
+	}
+
+	// The game's concrete, non-generic classes that match, in a fixed order.
+	static IEnumerable<Type> GameTypes(Func<Type, bool> match)
+	{
 		return typeof(GameFSM).Assembly.GetTypes()
-			.Where(t => !t.IsAbstract && !t.IsGenericType && !PrefabParts.Contains(t) && (Derives(t, typeof(AbstractScreen<>)) || Derives(t, typeof(SingletonMonoBehaviour<>))))
+			.Where(t => !t.IsAbstract && !t.IsGenericType && match(t))
 			.OrderBy(t => t.FullName, StringComparer.Ordinal);
 	}
 
@@ -85,18 +84,5 @@ public static class GameScenes
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == genericBase)
 				return true;
 		return false;
-	}
-
-	static void SetField(Component c, string name, object value)
-	{
-		for (var t = c.GetType(); t != null; t = t.BaseType)
-		{
-			var field = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				field.SetValue(c, value);
-				return;
-			}
-		}
 	}
 }

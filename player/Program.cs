@@ -58,12 +58,7 @@ public static class Program
 			}
 		};
 
-		GameFSM fsm = null;
-		GameScenes.Register(c =>
-		{
-			if (c is GameFSM f)
-				fsm = f;
-		});
+		GameScenes.Register();
 		GameScenes.Start();
 
 		int printedEvents = 0;
@@ -80,6 +75,7 @@ public static class Program
 				Console.WriteLine("[" + Time.realtimeSinceStartup.ToString("0.00") + " s] analytics: " + events[printedEvents].Key + " " + MiniJSON.Json.Serialize(events[printedEvents].Value));
 		}
 
+		var fsm = UnityEngine.Object.FindObjectOfType<GameFSM>();
 		Console.WriteLine("Stopped after " + frame + " frames (" + Time.realtimeSinceStartup.ToString("0.00") + " s).");
 		Console.WriteLine("Current state: " + (fsm != null && fsm.CurrentState != null ? fsm.CurrentState.GetType().Name : "none"));
 		Console.WriteLine("Screens showing: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<AbstractScreen>().Where(s => s.IsShowing).Select(s => s.GetType().Name)));

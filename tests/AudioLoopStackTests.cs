@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,8 +18,7 @@ public class AudioLoopStackTests : EngineTest
         var go = new GameObject("stack");
         go.SetActive(false);
         var stack = go.AddComponent<AudioLoopStack>();
-        typeof(AudioLoopStack).GetField("sourcePrefabs", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(stack, new List<AudioSource> { Prefab("low"), Prefab("high") });
+        stack.Set("sourcePrefabs", new List<AudioSource> { Prefab("low"), Prefab("high") });
         go.SetActive(true);
 
         var loops = go.GetComponentsInChildren<AudioSource>();

@@ -12,7 +12,7 @@ public abstract class EngineTest : IDisposable
         Engine.Reset();
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Engine.Reset();
     }

@@ -10,7 +10,7 @@ public class LandingGearTests : EngineTest
         go.SetActive(false);
         var gear = go.AddComponent<LandingGear>();
         var visual = new GameObject("visual").transform;
-        typeof(LandingGear).GetField("visual", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(gear, visual);
+        gear.Set("visual", visual);
         go.SetActive(true);
 
         gear.Hide(false);

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static GameplaySupport;
 
-public class LevelGameplayTests : EngineTest
+public class LevelGameplayTests : GameplayTest
 {
     GameFSM fsm;
     Level level;

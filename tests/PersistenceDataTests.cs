@@ -6,42 +6,16 @@ using Xunit;
 
 /// <summary>The save, level packs, recorded runs and plane stats (issue 8), over a test's own
 /// PlayerPrefs and Resources folders. Keys carry a fresh id, since Persistence caches by key.</summary>
-public class PersistenceDataTests : EngineTest, System.IDisposable
+public class PersistenceDataTests : GameDataTest
 {
-    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-    readonly string savedDataPath = Application.persistentDataPath;
     readonly string id = Path.GetRandomFileName();
-
-    public PersistenceDataTests()
-    {
-        Application.persistentDataPath = Path.Combine(folder, "prefs");
-        Resources.rootPath = folder;
-        Asset("Content/Planes/Production/PlaneBundleLibrary", "{\"bundles\":[]}");
-        Asset("Content/Levels/Production/LevelPackLibrary", "{\"packs\":[]}");
-    }
-
-    public new void Dispose()
-    {
-        Application.persistentDataPath = savedDataPath;
-        PlayerPrefs.HasKey(""); // writes this test's values away before the folder goes
-        Resources.rootPath = null;
-        base.Dispose();
-        Directory.Delete(folder, true);
-    }
-
-    void Asset(string path, string json)
-    {
-        string file = Path.Combine(folder, path + ".asset");
-        Directory.CreateDirectory(Path.GetDirectoryName(file));
-        File.WriteAllText(file, json);
-    }
 
     /// <summary>The game quits and starts again: PlayerPrefs is read back from its file.</summary>
     void Restart()
     {
         PlayerPrefs.Save();
         string prefs = Application.persistentDataPath;
-        Application.persistentDataPath = Path.Combine(folder, "elsewhere");
+        Application.persistentDataPath = Path.Combine(Folder, "elsewhere");
         PlayerPrefs.HasKey("");
         Application.persistentDataPath = prefs;
     }
@@ -78,7 +52,7 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
         Assert.Contains(save.Ints, x => x.Key.Contains(id) && x.Value == 2);
 
         // The save restored on another device reads back through Persistence.
-        Application.persistentDataPath = Path.Combine(folder, "device2");
+        Application.persistentDataPath = Path.Combine(Folder, "device2");
         Persistence.LoadSaveObject(save);
         Assert.Equal(2, Persistence.GetLevelAchievedStarCount(id));
     }
@@ -161,7 +135,7 @@ public class PersistenceDataTests : EngineTest, System.IDisposable
     [Fact]
     public void PlaneSettingsAddTheSkinsAndUpgradesStats()
     {
-        Asset("Other/PlaneControllerSettings", "{\"m_Script\":\"PlaneControllerSettings\",\"maxEngineSpeed\":10,\"steerSpeed\":2}");
+        Asset("Other/PlaneControllerSettings.asset", "{\"m_Script\":\"PlaneControllerSettings\",\"maxEngineSpeed\":10,\"steerSpeed\":2}");
         PlaneControllerSettings.Initialize();
         var plane = Make<Plane>("Plane");
         plane.Stats = Stats(PlaneStatistic.MaxEngineSpeed, 1f);

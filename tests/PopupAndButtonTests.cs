@@ -1,24 +1,14 @@
 using System;
-using System.IO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class PopupAndButtonTests : EngineTest, IDisposable
+public class PopupAndButtonTests : GameDataTest
 {
-    readonly string savedDataPath = Application.persistentDataPath;
-
     public PopupAndButtonTests()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         UiSupport.ClearAnimating();
-    }
-
-    public new void Dispose()
-    {
-        Application.persistentDataPath = savedDataPath;
-        base.Dispose();
     }
 
     static void PressEscape()

@@ -1,30 +1,13 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The game's data read from a Resources folder of the test's own.</summary>
-public class ResourcesDataTests : EngineTest, System.IDisposable
+public class ResourcesDataTests : GameDataTest
 {
-    readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-    void Write(string path, string text)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, path)));
-        File.WriteAllText(Path.Combine(root, path), text);
-        Resources.rootPath = root;
-    }
-
-    public new void Dispose()
-    {
-        Resources.rootPath = null;
-        Directory.Delete(root, true);
-        base.Dispose();
-    }
-
     [Fact]
     public void WaterCurveAssetLoadsAndItsCurvesInterpolate()
     {
-        Write("Creation/Other/WaterCurves/Standard.asset",
+        Asset("Creation/Other/WaterCurves/Standard.asset",
             "{\"m_Script\":\"WaterCurve\",\"EdgeWaterCurve\":{\"m_Curve\":[{\"time\":0,\"value\":0},{\"time\":2,\"value\":1}]}}");
 
         var curves = WaterCurve.GetDefault();
@@ -40,7 +23,7 @@ public class ResourcesDataTests : EngineTest, System.IDisposable
     [Fact]
     public void LocalizationFollowsTheSystemLanguageColumn()
     {
-        Write("Generated/Localization.txt", "2\nEnglish\nDutch\nmission-progress\n{progress} of {target}\n{progress} van {target}\n");
+        Asset("Generated/Localization.txt", "2\nEnglish\nDutch\nmission-progress\n{progress} of {target}\n{progress} van {target}\n");
         Application.systemLanguage = SystemLanguage.Dutch;
         try
         {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static GameplaySupport;
 
-public class SurvivalFireMeterTests : EngineTest
+public class SurvivalFireMeterTests : GameplayTest
 {
     [Fact]
     public void FireMeterFillsThenCrashesThePlane()

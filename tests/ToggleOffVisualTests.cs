@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,8 +12,7 @@ public class ToggleOffVisualTests : EngineTest
         var toggle = go.AddComponent<Toggle>();
         var offVisual = go.AddComponent<ToggleOffVisual>();
         var visual = new GameObject("visual");
-        foreach (var (name, value) in new (string, object)[] { ("toggle", toggle), ("visual", visual) })
-            typeof(ToggleOffVisual).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(offVisual, value);
+        offVisual.Set("toggle", toggle).Set("visual", visual);
         go.SetActive(true);
         Assert.True(visual.activeSelf);
 

@@ -7,18 +7,7 @@ using UnityEngine;
 /// and an empty static animating registry.</summary>
 static class UiSupport
 {
-    static FieldInfo Field(Type type, string name)
-    {
-        for (var t = type; t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f;
-        }
-        throw new MissingFieldException(type.Name, name);
-    }
-
-    public static AnimatedButton Button(this Component o, string field) => (AnimatedButton)Field(o.GetType(), field).GetValue(o);
+    public static AnimatedButton Button(this Component o, string field) => (AnimatedButton)o.Get(field);
 
     public static T Child<T>(this Component parent, string name) where T : Component
     {
