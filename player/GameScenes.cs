@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,8 +8,9 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// What each scene the game loads holds, as its scene file would: the first scene's SplashScene
 /// (with the name of the next scene), then GameInitializer with the loading screen, then "Main"
-/// with GameFSM and every screen and scene singleton the states look up. The stand-in fills the
-/// rest of each object's serialized fields (Engine.CreateSceneObjects).
+/// with GameFSM and every screen and scene singleton the states look up. An object's values that
+/// the scene file sets are in Scenes/<scene>/<class>.json (Engine.SetSceneValues), or set below;
+/// the stand-in fills the rest of its serialized fields (Engine.CreateSceneObjects).
 /// </summary>
 public static class GameScenes
 {
@@ -25,10 +27,11 @@ public static class GameScenes
 		Type[] initialization = { typeof(GameInitializer), typeof(LoadingScreen) };
 
 		SceneManager.RegisterScene(First, () => Engine.CreateSceneObjects(new[] { typeof(SplashScene) }, c => c.Set("nextSceneName", Initialization)));
-		SceneManager.RegisterScene(Initialization, () => Engine.CreateSceneObjects(initialization));
+		SceneManager.RegisterScene(Initialization, () => Engine.CreateSceneObjects(initialization, c => SceneValues(Initialization, c)));
 		SceneManager.RegisterScene(Main, () => Engine.CreateSceneObjects(
 			new[] { new[] { typeof(GameFSM) }.Concat(States()).ToArray(), MainCamera }.Concat(SceneSingletons().Except(initialization).Select(t => new[] { t })), c =>
 			{
+				SceneValues(Main, c);
 				if (c is AbstractFSM)
 					c.Set("showLog", true);
 				// The introduction starts on the introduction's first stage.
@@ -42,6 +45,14 @@ public static class GameScenes
 					foreach (string hint in Hints)
 						UnityEngine.Object.Instantiate(Resources.Load<HintWidget>("UI/Hints/" + hint), c.transform).name = hint;
 			}));
+	}
+
+	// The values that the scene file sets on an object, if it sets any.
+	static void SceneValues(string scene, Component c)
+	{
+		string file = Path.Combine(AppContext.BaseDirectory, "Scenes", scene, c.GetType().Name + ".json");
+		if (File.Exists(file))
+			Engine.SetSceneValues(c, File.ReadAllText(file));
 	}
 
 	/// <summary>Loads the first scene, as the engine does at launch.</summary>

@@ -203,7 +203,7 @@ namespace UnityEngine
                 return null;
             if (!scripts.TryGetValue(name, out var type))
             {
-                type = AppDomain.CurrentDomain.GetAssemblies()
+                type = Engine.Assemblies
                     .Select(a => a.GetType(name, false))
                     .FirstOrDefault(t => t != null);
                 scripts[name] = type;

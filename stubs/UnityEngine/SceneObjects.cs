@@ -19,6 +19,8 @@ namespace UnityEngine
 {
     public static partial class Engine
     {
+        static readonly Assembly stubs = typeof(Object).Assembly;
+
         /// <summary>Creates the objects of the current scene, one root object per type, as the
         /// scene file would: setUp may set each component's own values (the scene's settings), then
         /// the serialized fields left unset are filled (see above), then the objects wake.</summary>
@@ -53,6 +55,23 @@ namespace UnityEngine
                 go.SetActive(true);
             return made.ToArray();
         }
+
+        /// <summary>The assemblies loaded beside the stand-in: the game's scripts are looked up
+        /// there (a test may load the game, the stand-in and the player anew, beside another copy).</summary>
+        internal static IEnumerable<Assembly> Assemblies => System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(stubs).Assemblies;
+
+        /// <summary>Sets a scene object's values as its scene file holds them, written as a prefab
+        /// file is (Resources.cs): its fields, a reference to an asset as its Resources path, and its
+        /// parts inline (more under "m_Children") as children of the object. What the values leave
+        /// unset, in the object and in its parts, is filled as for any scene object.</summary>
+        public static void SetSceneValues(Component component, string json)
+        {
+            Blanks.ReadParts(component.gameObject, true, () =>
+            {
+                UnitySerialization.Populate(json, component, true);
+                Blanks.AddChildren(Newtonsoft.Json.Linq.JObject.Parse(json));
+            });
+        }
     }
 
     static class Blanks
@@ -74,18 +93,7 @@ namespace UnityEngine
                 return root;
             var component = AddComponent(root, type);
             if (read != null)
-            {
-                var outer = prefabOwner;
-                prefabOwner = root;
-                try
-                {
-                    read(component);
-                }
-                finally
-                {
-                    prefabOwner = outer;
-                }
-            }
+                ReadParts(root, false, () => read(component));
             // A prefab written in a file holds what the file says; a missing one is all blank.
             foreach (var c in root.GetComponents<Component>())
                 Fill(c, root, null, depth + 1, read == null);
@@ -94,6 +102,23 @@ namespace UnityEngine
 
         // The prefab object whose file is being read: a part written inline in it becomes its child.
         [ThreadStatic] static GameObject prefabOwner;
+        // Whether that object is in a scene, whose parts get blanks for the references left unset.
+        [ThreadStatic] static bool sceneParts;
+
+        /// <summary>Reads a file's values into owner: the parts written inline become its children.</summary>
+        internal static void ReadParts(GameObject owner, bool inScene, Action read)
+        {
+            var outer = (prefabOwner, sceneParts);
+            (prefabOwner, sceneParts) = (owner, inScene);
+            try
+            {
+                read();
+            }
+            finally
+            {
+                (prefabOwner, sceneParts) = outer;
+            }
+        }
 
         /// <summary>A part written inline in a prefab file ({"m_Script": ..., fields}): a child of
         /// the object being read, with that component and those fields.</summary>
@@ -105,19 +130,13 @@ namespace UnityEngine
             child.AddComponent<RectTransform>();
             child.transform.SetParent(prefabOwner.transform, false);
             var component = AddComponent(child, type);
-            var outer = prefabOwner;
-            prefabOwner = child;
-            try
+            ReadParts(child, sceneParts, () =>
             {
                 UnitySerialization.Populate(json.ToString(), component, true);
                 AddChildren(json);
                 foreach (var c in child.GetComponents<Component>())
-                    Fill(c, child, null, 1, false);
-            }
-            finally
-            {
-                prefabOwner = outer;
-            }
+                    Fill(c, child, null, 1, sceneParts);
+            });
             if (wanted == typeof(GameObject))
                 return child;
             return wanted.IsInstanceOfType(component) ? component : child.GetComponent(wanted);
@@ -144,6 +163,11 @@ namespace UnityEngine
                 {
                     if (value == null)
                         f.SetValue(target, UnitySerialization.Empty(type));
+                    // The elements of a list of [Serializable] classes are read as whole as a field of one.
+                    else if (UnitySerialization.IsCustomSerializable(UnitySerialization.ElementType(type) ?? type) && depth < MaxDepth)
+                        foreach (var element in (System.Collections.IList)value)
+                            if (element != null)
+                                Fill(element, owner, inScene, depth + 1, references);
                 }
                 else if (typeof(Object).IsAssignableFrom(type))
                 {
@@ -218,7 +242,7 @@ namespace UnityEngine
                 return type;
             if (!concrete.TryGetValue(type, out var found))
             {
-                found = AppDomain.CurrentDomain.GetAssemblies()
+                found = Engine.Assemblies
                     .OrderBy(a => a == type.Assembly ? 0 : 1)
                     .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
                     .Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters)

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A job test's run of the game, from the player's start: its scenes and Resources/, a copy of a
+/// save, frames of 1/60 s, and a finger. Each run loads the game, the stand-ins, the player and
+/// these tests anew (the game's static state starts fresh, as on a device); the body given to
+/// InFreshGame runs there, so it captures nothing.
+/// </summary>
+public static class PlayerRun
+{
+    const float FrameSeconds = 1f / 60f;
+    static readonly string[] Isolated = { "Game", "Stubs", "Player", "Tests" };
+
+    /// <summary>The exceptions and errors the game logged in this run.</summary>
+    public static List<string> Logged { get; } = new List<string>();
+
+    public static void InFreshGame(Action body)
+    {
+        var context = new Run();
+        var tests = context.LoadFromAssemblyPath(typeof(PlayerRun).Assembly.Location);
+        var method = tests.ManifestModule.ResolveMethod(body.Method.MetadataToken);
+        try
+        {
+            method.Invoke(method.IsStatic ? null : Activator.CreateInstance(method.DeclaringType, true), null);
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+    }
+
+    // The game's own assemblies loaded anew; the libraries (xunit, Json.NET) shared.
+    sealed class Run : AssemblyLoadContext
+    {
+        public Run() : base("run")
+        {
+        }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            return Isolated.Contains(name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+    }
+
+    /// <summary>Starts the player on a copy of the save in player/Saves/&lt;save&gt; (null: a fresh
+    /// save) and runs frames until the FSM is in the given state.</summary>
+    public static void Start(string save, string state)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "job-save-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        if (save != null)
+            foreach (var file in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Resources.rootPath), "player", "Saves", save)))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+        Application.persistentDataPath = folder;
+        Application.logMessageReceived += (condition, stackTrace, type) =>
+        {
+            if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert)
+                Logged.Add(condition + "\n" + stackTrace);
+        };
+        GameScenes.Register();
+        GameScenes.Start();
+        Until(state);
+    }
+
+    public static void Frames(int count)
+    {
+        Engine.RunFrames(count, FrameSeconds);
+        // The splash turns the game's log off, as in a release build: the tests read it.
+        Debug.unityLogger.logEnabled = true;
+    }
+
+    /// <summary>Runs frames until the FSM is in the named state (at most 20 s of game time).</summary>
+    public static void Until(string state)
+    {
+        for (int i = 0; i < 1200 && State != state; i++)
+            Frames(1);
+        Assert.True(State == state, "In " + State + ", not " + state + "\n" + string.Join("\n", Logged));
+    }
+
+    public static string State => UnityEngine.Object.FindObjectOfType<GameFSM>()?.CurrentState?.GetType().Name;
+
+    /// <summary>A finger touching the screen for a frame.</summary>
+    public static void Touch()
+    {
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        Frames(1);
+    }
+
+    /// <summary>A tap on the button, then the frames its press animation takes.</summary>
+    public static void Press(this AnimatedButton button)
+    {
+        button.Tap();
+        Frames(30);
+    }
+
+    public static T Screen<T>() where T : AbstractScreen<T> => AbstractScreen<T>.Instance;
+
+    /// <summary>No exception or error was logged.</summary>
+    public static void AssertClean() => Assert.True(Logged.Count == 0, string.Join("\n", Logged));
+}
