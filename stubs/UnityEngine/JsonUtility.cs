@@ -260,6 +260,9 @@ namespace UnityEngine
                 var token = Newtonsoft.Json.Linq.JToken.Load(reader);
                 if (token is Newtonsoft.Json.Linq.JObject part && part["m_Script"] != null)
                     return Blanks.InlinePart(part, objectType, Resources.ScriptType((string)part["m_Script"]));
+                // "." is the object being read itself: its component of the field's type.
+                if (token.Type == Newtonsoft.Json.Linq.JTokenType.String && (string)token == ".")
+                    return Blanks.Own(objectType);
                 return token.Type == Newtonsoft.Json.Linq.JTokenType.String ? Resources.Load((string)token, objectType) : null;
             }
         }

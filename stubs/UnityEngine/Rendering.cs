@@ -223,8 +223,9 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         Mesh instance;
+        [SerializeField] Mesh m_Mesh;
 
-        public Mesh sharedMesh { get; set; }
+        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
 
         public Mesh mesh
         {

@@ -142,10 +142,30 @@ namespace UnityEngine
             return wanted.IsInstanceOfType(component) ? component : child.GetComponent(wanted);
         }
 
+        /// <summary>The object being read, or its component of the type (added if it has none).</summary>
+        internal static Object Own(Type type)
+        {
+            if (prefabOwner == null)
+                return null;
+            if (type == typeof(GameObject))
+                return prefabOwner;
+            return prefabOwner.GetComponent(type) ?? AddComponent(prefabOwner, type);
+        }
+
         /// <summary>The parts listed under "m_Children" in a prefab file (each {"m_Script": ...,
-        /// fields}), made children of the object being read.</summary>
+        /// fields}), made children of the object being read; "m_Layer" names the object's layer and
+        /// "m_Components" lists more components of the object itself, written the same way.</summary>
         internal static void AddChildren(Newtonsoft.Json.Linq.JObject json)
         {
+            if (json["m_Layer"] != null)
+                prefabOwner.layer = LayerMask.NameToLayer((string)json["m_Layer"]);
+            if (json["m_Components"] is Newtonsoft.Json.Linq.JArray components)
+                foreach (var part in components.OfType<Newtonsoft.Json.Linq.JObject>())
+                {
+                    var component = (Component)Own(Resources.ScriptType((string)part["m_Script"]));
+                    UnitySerialization.Populate(part.ToString(), component, true);
+                    Fill(component, prefabOwner, null, 1, sceneParts);
+                }
             if (json["m_Children"] is Newtonsoft.Json.Linq.JArray children)
                 foreach (var child in children.OfType<Newtonsoft.Json.Linq.JObject>())
                     InlinePart(child, typeof(GameObject), Resources.ScriptType((string)child["m_Script"]));
