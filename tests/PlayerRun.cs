@@ -17,6 +17,9 @@ using Xunit;
 public static class PlayerRun
 {
     const float FrameSeconds = 1f / 60f;
+    const string SaveKey = "PlayerRun.Save";
+    /// <summary>Start's save: the one that the test's previous run left, as the app starts again.</summary>
+    public const string Again = "";
     static readonly string[] Isolated = { "Game", "Stubs", "Player", "Tests" };
 
     /// <summary>The exceptions and errors the game logged in this run.</summary>
@@ -35,6 +38,11 @@ public static class PlayerRun
         {
             ExceptionDispatchInfo.Capture(e.InnerException).Throw();
         }
+        finally
+        {
+            // The app quits: the engine writes the player's prefs away.
+            context.Assemblies.First(a => a.GetName().Name == "Stubs").GetType("UnityEngine.PlayerPrefs").GetMethod("Save").Invoke(null, null);
+        }
     }
 
     // The game's own assemblies loaded anew; the libraries (xunit, Json.NET) shared.
@@ -51,12 +59,13 @@ public static class PlayerRun
     }
 
     /// <summary>Starts the player on a copy of the save in player/Saves/&lt;save&gt; (null: a fresh
-    /// save) and runs frames until the FSM is in the given state.</summary>
+    /// save; Again: the save the previous run left) and runs frames until the FSM is in the given state.</summary>
     public static void Start(string save, string state)
     {
-        string folder = Path.Combine(Path.GetTempPath(), "job-save-" + Guid.NewGuid().ToString("N"));
+        string folder = save == Again ? (string)AppContext.GetData(SaveKey) : Path.Combine(Path.GetTempPath(), "job-save-" + Guid.NewGuid().ToString("N"));
+        AppContext.SetData(SaveKey, folder);
         Directory.CreateDirectory(folder);
-        if (save != null)
+        if (save != null && save != Again)
             foreach (var file in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Resources.rootPath), "player", "Saves", save)))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
         Application.persistentDataPath = folder;
