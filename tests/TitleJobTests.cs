@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 using static PlayerRun;
 
@@ -10,6 +11,48 @@ public class TitleJobTests
         Start("Returning", "EnterState");
         Touch();
         Until("MenuState");
+        AssertClean();
+    });
+
+    [Fact]
+    public void TheQueueShowsEachPopupThatIsDueThenTheMenu() => InFreshGame(() =>
+    {
+        Start("SessionQueue", "EnterState");
+        Touch();
+        Until("ReportRewardState");
+        Screen<ReportRewardScreen>().Button("continueButton").Press();
+        Until("CloudSaveReminderState");
+        Screen<CloudSaveReminderScreen>().Button("skipButton").Press();
+        Until("ShopOfferState");
+        Screen<BackScreen>().Button("backButton").Press();
+        Until("CompetitiveSeasonEndedState");
+        Frames(45);
+        Screen<CompetitiveSeasonEndedScreen>().Button("tapToContinueButton").Press();
+        Until("RewardState");
+        Screen<RewardScreen>().Button("continueButton").Press();
+        Until("CompetitiveSeasonStartedState");
+        Frames(45);
+        Screen<CompetitiveSeasonEndedScreen>().Button("tapToContinueButton").Press();
+        Until("MenuState");
+        Assert.Equal(48, Persistence.Coins);
+        Assert.True(Persistence.IsQuestCompleted(Quest.SeenCloudSaveReminder));
+        Assert.False(Competitive.IsSeasonEnded || Competitive.IsNewSeasonPending);
+        AssertClean();
+    });
+
+    [Fact]
+    public void AnOutdatedBuildShowsTheForcedUpdate() => InFreshGame(() =>
+    {
+        // The valid builds as the remote settings would send them once a newer build is out.
+        Resources.Load<Game>("Other/Game").Set("validBuildVersions", "2.0.0");
+        Start("Returning", "EnterState");
+        Touch();
+        Assert.True(Screen<ForceUpdateScreen>().gameObject.activeSelf);
+        Assert.False(((GameObject)Screen<EnterScreen>().Get("continueVisual")).activeSelf);
+        Screen<ForceUpdateScreen>().Button("updateButton").Press();
+        Screen<BackScreen>().Button("backButton").Press();
+        Assert.True(((GameObject)Screen<EnterScreen>().Get("continueVisual")).activeSelf);
+        Assert.Equal("EnterState", State);
         AssertClean();
     });
 }
