@@ -22,7 +22,9 @@ public class TitleJobTests
         Until("ReportRewardState");
         Screen<ReportRewardScreen>().Button("continueButton").Press();
         Until("CloudSaveReminderState");
-        Screen<CloudSaveReminderScreen>().Button("skipButton").Press();
+        Screen<CloudSaveReminderScreen>().Button("connectButton").Press();
+        Frames(90);
+        ((System.Collections.Generic.List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
         Until("ShopOfferState");
         Screen<BackScreen>().Button("backButton").Press();
         Until("CompetitiveSeasonEndedState");
