@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>The main menu's buttons, and the out-of-fuel popup, from the player's start.</summary>
+public class MenuJobTests
+{
+    [Fact]
+    public void EachMenuButtonGoesToItsStateAndBack() => InFreshGame(() =>
+    {
+        ToMenu("Returning");
+        MenuButton("settingsButton").Press();
+        Until("SettingsState");
+        Back();
+        Until("MenuState");
+        MenuButton("missionsButton").Press();
+        Until("MissionsState");
+        Back();
+        Until("MenuState");
+        Screen<ProfileScreen>().Button("titleButton").Press();
+        Until("ProfileEditState");
+        Frames(30);
+        Back();
+        Until("MenuState");
+        AssertClean();
+    });
+
+    [Fact]
+    public void FollowUsPaysItsCoinsOnce() => InFreshGame(() =>
+    {
+        ToMenu("Returning");
+        int coins = Persistence.Coins;
+        MenuButton("followUsButton").Press();
+        Frames(200);
+        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+        Assert.Equal(coins + Monetization.Instance.ShopVisitFacebookCoinReward, Persistence.Coins);
+        MenuButton("followUsButton").Press();
+        Frames(200);
+        Assert.False(Screen<PendingScreen>().IsShowing);
+        Assert.Equal(coins + Monetization.Instance.ShopVisitFacebookCoinReward, Persistence.Coins);
+        AssertClean();
+    });
+
+    [Fact]
+    public void LockedModesShowTheirAlerts() => InFreshGame(() =>
+    {
+        ToMenu("Returning");
+        var alert = Screen<AlertScreen>();
+        Assert.True(((List<GameObject>)Screen<MenuScreen>().Get("survivalLockedVisuals"))[0].activeSelf);
+        MenuButton("lockedSurvivalButton").Press();
+        Assert.Equal("Survival is locked", Text(alert, "titleText"));
+        Assert.Equal("Collect 3 stars in the levels to unlock survival.", Text(alert, "infoText"));
+        Back();
+        Frames(60);
+        Assert.False(alert.IsShowing);
+        MenuButton("lockedCompetitiveButton").Press();
+        Assert.True(alert.IsShowing);
+        Assert.Equal("Competitive is locked", Text(alert, "titleText"));
+        Assert.Equal("Reach level 5.", Text(alert, "infoText"));
+        Assert.Equal("1/5", Text(alert, "progressText"));
+        Assert.Equal("MenuState", State);
+        AssertClean();
+    });
+
+    [Fact]
+    public void OutOfFuelRefuelsWithAnAd() => InFreshGame(() =>
+    {
+        ToMenu(SaveWithNoFuel());
+        MenuButton("survivalButton").Press();
+        Until("SurvivalStartState");
+        var start = Screen<RunStartScreen>().Button("startButton");
+        start.Press();
+        start.Press();
+        var screen = Screen<OutOfFuelScreen>();
+        var states = (VisualStateMachine)screen.Get("visualStateMachine");
+        Assert.Equal("out-of-fuel", states.CurrentStateId);
+        screen.Button("adButton").Press();
+        Assert.Equal("loading", states.CurrentStateId);
+        Frames(60);
+        Assert.Equal("failed", states.CurrentStateId);
+        IronSource.Agent.StandInAdAvailable = true;
+        Frames(2);
+        screen.Button("adButton").Press();
+        Frames(90);
+        Assert.Equal("refueled", states.CurrentStateId);
+        Assert.Equal(Monetization.Instance.GetMaxFuel(), Persistence.GetFuel(true));
+        screen.Button("continueButton").Press();
+        Assert.False(screen.IsShowing);
+        AssertClean();
+    });
+
+    static void ToMenu(string save)
+    {
+        Start(save, "EnterState");
+        Touch();
+        Until("MenuState");
+        Frames(60);
+    }
+
+    static AnimatedButton MenuButton(string field) => Screen<MenuScreen>().Button(field);
+
+    static void Back() => Screen<BackScreen>().Button("backButton").Press();
+
+    static string Text(Component screen, string field) => ((TextMeshProUGUI)screen.Get(field)).text;
+
+    // The Returning save of a player who has the level's three stars (survival unlocked, its
+    // reward seen) and has just spent all the fuel (full again in 2.5 hours), in a folder of its
+    // own (Start takes a folder's path as well as a name).
+    static string SaveWithNoFuel()
+    {
+        string root = Path.GetDirectoryName(Resources.rootPath);
+        var save = JObject.Parse(File.ReadAllText(Path.Combine(root, "player", "Saves", "Returning", "PlayerPrefs.json")));
+        save["ints"]["Level Forest-1 Score"] = 3;
+        save["ints"]["Reward Shown: reward-survival"] = 1;
+        save["strings"]["TimeTillFullFuel"] = System.DateTime.Now.AddHours(2.5).ToString("o");
+        string folder = Path.Combine(Path.GetTempPath(), "no-fuel-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "PlayerPrefs.json"), save.ToString());
+        return folder;
+    }
+}
