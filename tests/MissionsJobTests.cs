@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DeltaDNA;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>The missions screen, from the player's start. The save MissionsDue stands for a player
+/// whose first start was days ago: the slots' respawn times have passed.</summary>
+public class MissionsJobTests
+{
+    [Fact]
+    public void SlotsStartTheDayAfterTheFirstStart() => InFreshGame(() =>
+    {
+        Start("Returning", "EnterState");
+        Touch();
+        Until("MenuState");
+        Assert.All(MissionSlot.Slots, slot => Assert.False(slot.IsActive));
+        Assert.Equal(new[] { 1, 2, 3 }, MissionSlot.Slots.Select(slot => (slot.GetRespawnTime() - DateTime.Today).Days));
+        AssertClean();
+    });
+
+    [Fact]
+    public void ARunCompletesMissionsAndTheirClaimPays() => InFreshGame(() =>
+    {
+        Start("MissionsDue", "EnterState");
+        Touch();
+        Until("MenuState");
+        Assert.Equal(new[] { "FlushFires", "GatherBombs", "FlyDistance" }, MissionSlot.Slots.Select(slot => slot.MissionType.Key));
+        OpenMissions();
+        Screen<BackScreen>().Button("backButton").Press();
+        Until("MenuState");
+
+        // A run's data, processed as the score screens do after a run (no run is played here).
+        var run = LevelRunData.Instance;
+        run.ResetRun();
+        for (int i = 0; i < 20; i++)
+            run.NotifyWaterGain();
+        run.NotifyFlyDistance(1000);
+        MissionSlot.ProcessAll(run);
+
+        OpenMissions();
+        foreach (var widget in Widgets().Where(widget => widget.Slot.IsComplete).ToList())
+            ((List<AnimatedButton>)widget.Get("collectButtons"))[0].Press();
+
+        Assert.Equal(15 + 20, Persistence.Coins);
+        Assert.Equal(new[] { "GatherBombs", "FlyDistance" }, DDNA.Instance.RecordedEvents.Where(e => e.Key == "missionCollect").Select(e => e.Value["missionName"]));
+        Assert.Equal(new[] { true, false, false }, MissionSlot.Slots.Select(slot => slot.IsActive));
+        AssertClean();
+    });
+
+    [Fact]
+    public void SkipByAdGivesTheSlotTheNextMission() => InFreshGame(() =>
+    {
+        Start("MissionsDue", "EnterState");
+        Touch();
+        Until("MenuState");
+        OpenMissions();
+        var next = MissionsLibrary.GetQueuedMission(0);
+        IronSource.Agent.StandInAdAvailable = true;
+        Widgets()[0].Button("skipButton").Press();
+        Frames(120);
+        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+
+        Assert.Same(next, MissionSlot.Slots.First().MissionType);
+        AssertClean();
+    });
+
+    [Fact]
+    public void SkipWithNoAdFillKeepsTheMission() => InFreshGame(() =>
+    {
+        Start("MissionsDue", "EnterState");
+        Touch();
+        Until("MenuState");
+        OpenMissions();
+        Widgets()[0].Button("skipButton").Press();
+        Frames(120);
+        Assert.Equal("Can't skip", ((TMPro.TextMeshProUGUI)Screen<PendingScreen>().Get("titleText")).text);
+        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+
+        Assert.Equal("FlushFires", MissionSlot.Slots.First().MissionType.Key);
+        AssertClean();
+    });
+
+    static void OpenMissions()
+    {
+        Screen<MenuScreen>().Button("missionsButton").Press();
+        Until("MissionsState");
+    }
+
+    static List<MissionSlotWidget> Widgets() => (List<MissionSlotWidget>)Screen<MissionsScreen>().Get("slotWidgets");
+}

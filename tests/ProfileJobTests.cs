@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>Profile edit, from the player's start. The save Coins is a returning player with 300
+/// coins.</summary>
+public class ProfileJobTests
+{
+    [Fact]
+    public void ChooseAndBuyATitleThenLeave() => InFreshGame(() =>
+    {
+        Start("Coins", "EnterState");
+        Touch();
+        Until("MenuState");
+        Screen<ProfileScreen>().Button("titleButton").Press();
+        Until("ProfileEditState");
+        Frames(30);
+        var cards = (List<ProfileCustomizationWidget>)Screen<ProfileEditScreen>().Get("customizationWidgets");
+        cards.First(card => card.Title.Key == "title-firefighter").Button("selectButton").Press();
+        Assert.Equal("title-firefighter", LocalProfileData.Instance.TitleKey);
+
+        cards.First(card => card.Title.Key == "title-veteran").Button("buyButton").Press();
+        Screen<RewardScreen>().Button("continueButton").Press();
+        Assert.Equal(300 - 150, Persistence.Coins);
+        Assert.True(ProfileTitle.Load("title-veteran").IsUnlocked());
+
+        Screen<ProfileEditScreen>().Button("overlayButton").Press();
+        Until("MenuState");
+        AssertClean();
+    });
+
+    [Fact]
+    public void ChooseAndBuyAnAvatar() => InFreshGame(() =>
+    {
+        Start("Coins", "EnterState");
+        Touch();
+        Until("MenuState");
+        OpenAvatars();
+        var inventory = (ProfileEditAvatarInventoryWidget)Screen<ProfileEditScreen>().Get("avatarInventoryWidget");
+        ((AnimatedButton)inventory.Items[1].Get("button")).Press();
+        Assert.Equal("avatar-smokejumper", LocalProfileData.Instance.AvatarKey);
+
+        Deals()[0].Button("buyButton").Press();
+        Screen<RewardScreen>().Button("continueButton").Press();
+        Assert.Equal(300 - 100, Persistence.Coins);
+        Assert.Equal(new[] { "avatar-pilot", "avatar-smokejumper", "avatar-captain" },
+            inventory.Items.Where(item => item.gameObject.activeSelf).Select(item => ((ProfileAvatar)item.Get("avatar")).Key));
+        AssertClean();
+    });
+
+    [Fact]
+    public void TooFewCoinsOpensOutOfCoins() => InFreshGame(() =>
+    {
+        Start("Coins", "EnterState");
+        Touch();
+        Until("MenuState");
+        OpenAvatars();
+        Deals()[1].Button("buyButton").Press();
+
+        Assert.True(Screen<OutOfCoinsScreen>().IsShowing);
+        Assert.Equal(300, Persistence.Coins);
+        Assert.False(ProfileAvatar.Load("avatar-ace").IsUnlocked());
+        AssertClean();
+    });
+
+    static void OpenAvatars()
+    {
+        Screen<ProfileScreen>().Button("avatarButton").Press();
+        Until("ProfileEditState");
+        Frames(30);
+    }
+
+    static List<ProfileEditAvatarDealWidget> Deals() =>
+        (List<ProfileEditAvatarDealWidget>)Screen<ProfileEditScreen>().Get("avatarDealsWidget").Get("activeDealWidgets");
+}
