@@ -36,7 +36,7 @@ public class MenuJobTests
         int coins = Persistence.Coins;
         MenuButton("followUsButton").Press();
         Frames(200);
-        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+        ContinuePending();
         Assert.Equal(coins + Monetization.Instance.ShopVisitFacebookCoinReward, Persistence.Coins);
         MenuButton("followUsButton").Press();
         Frames(200);
@@ -93,17 +93,7 @@ public class MenuJobTests
         AssertClean();
     });
 
-    static void ToMenu(string save)
-    {
-        Start(save, "EnterState");
-        Touch();
-        Until("MenuState");
-        Frames(60);
-    }
-
     static AnimatedButton MenuButton(string field) => Screen<MenuScreen>().Button(field);
-
-    static void Back() => Screen<BackScreen>().Button("backButton").Press();
 
     static string Text(Component screen, string field) => ((TextMeshProUGUI)screen.Get(field)).text;
 

@@ -12,9 +12,7 @@ public class MissionsJobTests
     [Fact]
     public void SlotsStartTheDayAfterTheFirstStart() => InFreshGame(() =>
     {
-        Start("Returning", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("Returning");
         Assert.All(MissionSlot.Slots, slot => Assert.False(slot.IsActive));
         Assert.Equal(new[] { 1, 2, 3 }, MissionSlot.Slots.Select(slot => (slot.GetRespawnTime() - DateTime.Today).Days));
         AssertClean();
@@ -23,12 +21,10 @@ public class MissionsJobTests
     [Fact]
     public void ARunCompletesMissionsAndTheirClaimPays() => InFreshGame(() =>
     {
-        Start("MissionsDue", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("MissionsDue");
         Assert.Equal(new[] { "FlushFires", "GatherBombs", "FlyDistance" }, MissionSlot.Slots.Select(slot => slot.MissionType.Key));
         OpenMissions();
-        Screen<BackScreen>().Button("backButton").Press();
+        Back();
         Until("MenuState");
 
         // A run's data, processed as the score screens do after a run (no run is played here).
@@ -52,15 +48,13 @@ public class MissionsJobTests
     [Fact]
     public void SkipByAdGivesTheSlotTheNextMission() => InFreshGame(() =>
     {
-        Start("MissionsDue", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("MissionsDue");
         OpenMissions();
         var next = MissionsLibrary.GetQueuedMission(0);
         IronSource.Agent.StandInAdAvailable = true;
         Widgets()[0].Button("skipButton").Press();
         Frames(120);
-        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+        ContinuePending();
 
         Assert.Same(next, MissionSlot.Slots.First().MissionType);
         AssertClean();
@@ -69,14 +63,12 @@ public class MissionsJobTests
     [Fact]
     public void SkipWithNoAdFillKeepsTheMission() => InFreshGame(() =>
     {
-        Start("MissionsDue", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("MissionsDue");
         OpenMissions();
         Widgets()[0].Button("skipButton").Press();
         Frames(120);
         Assert.Equal("Can't skip", ((TMPro.TextMeshProUGUI)Screen<PendingScreen>().Get("titleText")).text);
-        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+        ContinuePending();
 
         Assert.Equal("FlushFires", MissionSlot.Slots.First().MissionType.Key);
         AssertClean();

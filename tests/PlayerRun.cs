@@ -114,6 +114,20 @@ public static class PlayerRun
 
     public static T Screen<T>() where T : AbstractScreen<T> => AbstractScreen<T>.Instance;
 
+    /// <summary>Starts on the save, touches the title and waits for the menu (after the queue).</summary>
+    public static void ToMenu(string save)
+    {
+        Start(save, "EnterState");
+        Touch();
+        Until("MenuState");
+    }
+
+    /// <summary>A tap on the back button.</summary>
+    public static void Back() => Screen<BackScreen>().Button("backButton").Press();
+
+    /// <summary>A tap on the pending popup's continue button (its success or failure shown).</summary>
+    public static void ContinuePending() => ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+
     /// <summary>No exception or error was logged.</summary>
     public static void AssertClean() => Assert.True(Logged.Count == 0, string.Join("\n", Logged));
 }

@@ -10,9 +10,7 @@ public class ProfileJobTests
     [Fact]
     public void ChooseAndBuyATitleThenLeave() => InFreshGame(() =>
     {
-        Start("Coins", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("Coins");
         Screen<ProfileScreen>().Button("titleButton").Press();
         Until("ProfileEditState");
         Frames(30);
@@ -33,9 +31,7 @@ public class ProfileJobTests
     [Fact]
     public void ChooseAndBuyAnAvatar() => InFreshGame(() =>
     {
-        Start("Coins", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("Coins");
         OpenAvatars();
         var inventory = (ProfileEditAvatarInventoryWidget)Screen<ProfileEditScreen>().Get("avatarInventoryWidget");
         ((AnimatedButton)inventory.Items[1].Get("button")).Press();
@@ -52,9 +48,7 @@ public class ProfileJobTests
     [Fact]
     public void TooFewCoinsOpensOutOfCoins() => InFreshGame(() =>
     {
-        Start("Coins", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("Coins");
         OpenAvatars();
         Deals()[1].Button("buyButton").Press();
 

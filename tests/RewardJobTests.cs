@@ -17,7 +17,7 @@ public class RewardJobTests
         report.Button("adButton").Press();
         Screen<DoubleCoinsScreen>().Button("adButton").Press();
         Frames(90);
-        ((System.Collections.Generic.List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+        ContinuePending();
         Assert.Equal(80, report.CoinReward);
         report.Button("continueButton").Press();
         Until("MenuState");

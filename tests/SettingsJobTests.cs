@@ -64,7 +64,7 @@ public class SettingsJobTests
         Tap(facebook);
         Frames(120);
         Assert.Equal("Not connected", ((TMPro.TextMeshProUGUI)Screen<PendingScreen>().Get("titleText")).text);
-        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+        ContinuePending();
         Assert.False(Screen<PendingScreen>().IsShowing);
         Assert.False(facebook.IsOn);
         AssertClean();
@@ -94,7 +94,7 @@ public class SettingsJobTests
         string refueled = Localization.GetTranslation("local-notification-refueled-title");
         string mission = Localization.GetTranslation("local-notification-mission-respawn-title");
         Assert.Equal(new[] { report, refueled, mission }, NotificationManager.Pending.Select(n => n.Title).Distinct());
-        Assert.All(NotificationManager.Pending.Where(n => n.Title != mission), n => Assert.NotEmpty(n.Message));
+        Assert.All(NotificationManager.Pending, n => Assert.NotEmpty(n.Message));
         Tap(Widget<SettingsToggle>(page, "settings-notifications-refueled"));
         Assert.DoesNotContain(refueled, NotificationManager.Pending.Select(n => n.Title));
         Tap(Widget<SettingsToggle>(page, "settings-notifications-report"));
@@ -108,9 +108,7 @@ public class SettingsJobTests
     // The menu's settings button, then the tab with the id: its page.
     static SettingsPage OpenSettings(string save, string tabId)
     {
-        Start(save, "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu(save);
         Screen<MenuScreen>().Button("settingsButton").Press();
         Until("SettingsState");
         var tab = Screen<SettingsScreen>().GetComponentsInChildren<AnimatedTab>(true).First(t => t.Id == tabId);

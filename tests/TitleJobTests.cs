@@ -6,15 +6,6 @@ using static PlayerRun;
 public class TitleJobTests
 {
     [Fact]
-    public void ATouchOnTheTitleGoesToTheMenu() => InFreshGame(() =>
-    {
-        Start("Returning", "EnterState");
-        Touch();
-        Until("MenuState");
-        AssertClean();
-    });
-
-    [Fact]
     public void TheQueueShowsEachPopupThatIsDueThenTheMenu() => InFreshGame(() =>
     {
         Start("SessionQueue", "EnterState");
@@ -24,9 +15,9 @@ public class TitleJobTests
         Until("CloudSaveReminderState");
         Screen<CloudSaveReminderScreen>().Button("connectButton").Press();
         Frames(90);
-        ((System.Collections.Generic.List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+        ContinuePending();
         Until("ShopOfferState");
-        Screen<BackScreen>().Button("backButton").Press();
+        Back();
         Until("CompetitiveSeasonEndedState");
         Frames(45);
         Screen<CompetitiveSeasonEndedScreen>().Button("tapToContinueButton").Press();
@@ -52,7 +43,7 @@ public class TitleJobTests
         Assert.True(Screen<ForceUpdateScreen>().gameObject.activeSelf);
         Assert.False(((GameObject)Screen<EnterScreen>().Get("continueVisual")).activeSelf);
         Screen<ForceUpdateScreen>().Button("updateButton").Press();
-        Screen<BackScreen>().Button("backButton").Press();
+        Back();
         Assert.True(((GameObject)Screen<EnterScreen>().Get("continueVisual")).activeSelf);
         Assert.Equal("EnterState", State);
         AssertClean();
