@@ -7,7 +7,8 @@
 //   P.prefab a prefab whose root holds one of the game's components: a JSON object of that
 //            component's serialized fields, with "m_Script" naming its class. A reference to a
 //            part of the prefab is written inline, as an object with its own "m_Script" and fields
-//            (a child object with that component); "m_Children" lists more parts the same way.
+//            (a child object with that component); "m_Children" lists more parts the same way;
+//            "m_IsActive": false in a part holds it inactive.
 //            A reference not written is None, as in an asset. It is in no scene and wakes only
 //            when instantiated.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.

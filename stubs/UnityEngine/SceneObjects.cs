@@ -129,6 +129,9 @@ namespace UnityEngine
             var child = new GameObject(type.Name);
             child.AddComponent<RectTransform>();
             child.transform.SetParent(prefabOwner.transform, false);
+            // "m_IsActive": false holds the part inactive, as a scene or prefab holds a template.
+            if ((bool?)json["m_IsActive"] == false)
+                child.activeSelfValue = false;
             var component = AddComponent(child, type);
             ReadParts(child, sceneParts, () =>
             {

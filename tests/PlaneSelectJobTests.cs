@@ -1,0 +1,89 @@
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>Plane select from the menu: selecting an owned plane, buying planes and skins with
+/// coins, and what a locked plane offers.</summary>
+public class PlaneSelectJobTests
+{
+    [Fact]
+    public void AnOwnedPlaneIsSelected() => InFreshGame(() =>
+    {
+        OpenPlaneSelect("Returning");
+        Screen<PlaneSelectScreen>().Button("selectButton").Press();
+        Until("MenuState");
+        Assert.Equal("plane-firefly", Persistence.SelectedPlane.Title.Keyword);
+        AssertClean();
+    });
+
+    [Fact]
+    public void APlaneAndThenItsSkinAreBoughtWithEnoughCoins() => InFreshGame(() =>
+    {
+        OpenPlaneSelect("Savings");
+        Plane scooper = TapPlane("plane-scooper");
+        Screen<PlaneSelectScreen>().Button("buyButton").Press();
+        Assert.True(scooper.IsUnlocked());
+        Assert.Equal(500, Persistence.Coins);
+
+        PlaneSkin sunset = scooper.Skins.Last();
+        TapSkin(sunset);
+        Screen<PlaneSelectScreen>().Button("buyButton").Press();
+        Assert.True(sunset.IsUnlocked());
+        Assert.Equal(0, Persistence.Coins);
+        Assert.Same(sunset, Persistence.SelectedPlaneSkin);
+        AssertClean();
+    });
+
+    [Fact]
+    public void TooFewCoinsShowOutOfCoinsAndALockedBundleOffersNeitherBuyNorSelect() => InFreshGame(() =>
+    {
+        OpenPlaneSelect("Returning");
+        var screen = Screen<PlaneSelectScreen>();
+        Plane hornet = TapPlane("plane-hornet");
+        Assert.False(((GameObject)screen.Get("buyButtonContainer")).activeSelf);
+        Assert.False(((GameObject)screen.Get("selectButtonContainer")).activeSelf);
+
+        Plane scooper = TapPlane("plane-scooper");
+        screen.Button("buyButton").Press();
+        Assert.True(Screen<OutOfCoinsScreen>().IsShowing);
+        Assert.False(scooper.IsUnlocked());
+        Assert.False(hornet.IsUnlocked());
+        AssertClean();
+    });
+
+    static void OpenPlaneSelect(string save)
+    {
+        Start(save, "EnterState");
+        Touch();
+        Until("MenuState");
+        Screen<MenuScreen>().Button("planeSelectButton").Press();
+        Until("PlaneSelectState");
+    }
+
+    // A tap on the plane's icon in the scroll, then the time the scroll takes to settle on it.
+    static Plane TapPlane(string title)
+    {
+        var scroll = (PlaneIconScroll)Screen<PlaneSelectScreen>().Get("planeIconScroll");
+        foreach (var icon in (IList)scroll.Get("planeIcons"))
+        {
+            var plane = (Plane)icon.Get("Plane");
+            if (plane.Title.Keyword == title)
+            {
+                ((Component)icon.Get("VisualIcon")).Button("animatedButton").Press();
+                Frames(30);
+                Assert.Same(plane, scroll.CenteredPlane);
+                return plane;
+            }
+        }
+        throw new System.ArgumentException(title);
+    }
+
+    static void TapSkin(PlaneSkin skin)
+    {
+        foreach (var button in (IList)Screen<PlaneSelectScreen>().Get("skinButtons"))
+            if (((PlaneSkinButton)button).Skin == skin)
+                ((PlaneSkinButton)button).Button("animatedButton").Press();
+    }
+}

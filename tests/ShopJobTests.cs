@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Purchasing;
+using UnityEngine.UI.Extensions;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>The shop from the menu, the start-of-session offer, purchases and ads.</summary>
+public class ShopJobTests
+{
+    [Fact]
+    public void TheShopShowsItsPagesInOrder() => InFreshGame(() =>
+    {
+        OpenShop();
+        var tabs = (List<ShopPageButton>)Screen<ShopScreen>().Get("pagination");
+        Assert.Equal(new[] { "shop-page-starter", "shop-page-perks", "shop-page-subscription", "shop-page-coins", "shop-page-free-stuff" },
+            tabs.Select(t => t.Page.PageKey));
+        Assert.Equal(1, Snap().CurrentPage);
+
+        tabs[3].Button("button").Press();
+        Assert.Equal(3, Snap().CurrentPage);
+        AssertClean();
+    });
+
+    [Fact]
+    public void TheOfferQueuedAfterSurvivalIsRefusedByTheStoreAndGrantsNothing() => InFreshGame(() =>
+    {
+        Start("SurvivalPlayed", "EnterState");
+        Touch();
+        Until("ShopOfferState");
+        Assert.True(Screen<ShopOfferScreen>().IsShowing);
+
+        Offered().Button("button").Press();
+        ContinuePending();
+        Until("MenuState");
+        Assert.False(Screen<PendingScreen>().IsShowing);
+        Assert.False(Persistence.IsQuestCompleted(Quest.BuyStarterPack));
+        Assert.Equal(0, Persistence.Coins);
+        AssertClean();
+    });
+
+    [Fact]
+    public void WithTheStoreSwitchEachProductIsGranted() => InFreshGame(() =>
+    {
+        OpenShop();
+        StandardPurchasingModule.Instance().useFakeStoreAlways = true;
+        var buttons = (List<ShopButton>)Screen<ShopScreen>().Get("buttons");
+        Buy(1, buttons[1]);
+        Buy(1, buttons[2]);
+        Buy(1, buttons[3]);
+        Buy(3, buttons[5]);
+        Buy(3, buttons[6]);
+        Buy(3, buttons[7]);
+        Tab(2);
+        buttons[4].Button("button").Press();
+        Screen<SubscriptionInfoScreen>().Button("buyButton").Press();
+        ContinuePending();
+        Buy(0, buttons[0]);
+        Until("MenuState");
+
+        // A product is granted only once its receipt is validated (InAppPurchases.ProcessPurchase).
+        Assert.All(new[] { Quest.BuyUnlimitedFuel, Quest.BuyDoubleCoins, Quest.BuyFirstReviveFree, Quest.Subscribe, Quest.BuyStarterPack },
+            q => Assert.True(Persistence.IsQuestCompleted(q), q.ToString()));
+        Assert.Equal(10000 + 50000 + 500000 + 1000, Persistence.Coins);
+        Assert.Equal(8, Persistence.InAppPurchasesCount);
+        AssertClean();
+    });
+
+    [Fact]
+    public void AnAdWithNoFillFailsAndWithTheAdSwitchPays() => InFreshGame(() =>
+    {
+        OpenShop();
+        var freeCoins = ((List<ShopButton>)Screen<ShopScreen>().Get("buttons"))[8];
+        Buy(4, freeCoins);
+        Assert.Equal(0, Persistence.Coins);
+
+        IronSource.Agent.StandInAdAvailable = true;
+        Frames(2);
+        Buy(4, freeCoins);
+        Assert.Equal(Monetization.Instance.ShopAdwatchCoinReward, Persistence.Coins);
+        AssertClean();
+    });
+
+    static void OpenShop()
+    {
+        Start("Returning", "EnterState");
+        Touch();
+        Until("MenuState");
+        Screen<MenuScreen>().Button("shopButton").Press();
+        Until("ShopState");
+    }
+
+    // The offer's button, in the popup's button container.
+    static ShopButton Offered() => ((UnityEngine.Transform)Screen<ShopOfferScreen>().Get("buttonContainer")).GetComponentInChildren<ShopButton>();
+
+    static HorizontalScrollSnap Snap() => (HorizontalScrollSnap)Screen<ShopScreen>().Get("scrollSnap");
+
+    static void Tab(int page) => ((List<ShopPageButton>)Screen<ShopScreen>().Get("pagination"))[page].Button("button").Press();
+
+    // A tap on the page's tab, on the button, and on the pending popup's continue once it finished.
+    static void Buy(int page, ShopButton button)
+    {
+        Tab(page);
+        button.Button("button").Press();
+        ContinuePending();
+    }
+
+    static void ContinuePending()
+    {
+        Frames(60);
+        Assert.True(Screen<PendingScreen>().IsShowing);
+        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+    }
+}
