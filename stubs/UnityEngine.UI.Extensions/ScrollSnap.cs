@@ -1,11 +1,11 @@
 // Stand-in for the scroll-snap classes of the Unity UI extensions (UnityEngine.UI.Extensions):
 // ScrollSnapBase, HorizontalScrollSnap and VerticalScrollSnap. The pages are the children of
-// _screensContainer, the scroll rect's content (made when the scroll rect has none). They are laid
-// out as the extension does: each the size of the scroll snap's rect, one page step (its width, or
-// height) after the other, left to right or top to bottom; the content sits so that the current page
-// fills the scroll snap's rect. The current page changes at once (there is no scroll animation):
-// the content moves to it and the change fires OnSelectionPageChangedEvent. Dragging needs input,
-// which is not rebuilt, so OnDragStart is never raised and _pointerDown stays as set.
+// _screensContainer (unless set, the scroll rect's content, made when the scroll rect has none).
+// They are laid out each the size of the scroll snap's rect, one page step (its width, or height)
+// after the other, left to right or top to bottom; the content sits so that the current page fills
+// the scroll snap's rect. The current page changes at once (there is no scroll animation): the
+// content moves to it and the change fires OnSelectionPageChangedEvent. Dragging needs input, which
+// is not rebuilt, so OnDragStart is never raised and _pointerDown stays as set.
 using System;
 using UnityEngine.Events;
 
