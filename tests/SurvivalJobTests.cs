@@ -71,14 +71,36 @@ public class SurvivalJobTests
         AssertClean();
     });
 
-    // From the title to a survival run with the throttle held.
-    static void StartRun()
+    [Fact]
+    public void AnUpgradeActivatedForAnAdAppliesInTheRun() => InFreshGame(() =>
     {
-        Start("Survivor", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToSurvivalStart();
+        var widget = Object.FindObjectsOfType<UpgradeWidget>().First(w => w.Upgrade.name == "ExtraBombs");
+        widget.Button("getButton").Press();
+        IronSource.Agent.StandInAdAvailable = true;
+        Frames(2);
+        Screen<UpgradeInfoScreen>().Button("activateButton").Press();
+        Frames(60);
+        ContinuePending();
+        Assert.True(widget.Upgrade.IsActive());
+        StartRun(false);
+        Assert.Equal(2, PlaneController.Instance.WaterTank.AmmoCount);
+        AssertClean();
+    });
+
+    // From the title to the survival start screen.
+    static void ToSurvivalStart()
+    {
+        ToMenu("Survivor");
         Screen<MenuScreen>().Button("survivalButton").Press();
         Until("SurvivalStartState");
+    }
+
+    // From the title (or the survival start screen) to a survival run with the throttle held.
+    static void StartRun(bool fromTitle = true)
+    {
+        if (fromTitle)
+            ToSurvivalStart();
         var start = Screen<RunStartScreen>().Button("startButton");
         start.Press();
         start.Press();
@@ -100,8 +122,9 @@ public class SurvivalJobTests
     // Flies on towards a point ahead, descending to just above it.
     static void DescendTo(Vector3 target)
     {
-        for (int i = 0; i < 1200 && PlaneController.Instance.transform.position.x < target.x - 5; i++)
-            Fly(target.y + 2);
+        var plane = PlaneController.Instance;
+        for (int i = 0; i < 1200 && (plane.transform.position.x < target.x - 5 || plane.Speed.y > 0 || plane.transform.position.y < target.y + 1); i++)
+            Fly(target.y + 4);
         Input.SetAxis("Steer", 0);
     }
 
