@@ -88,6 +88,26 @@ public class SurvivalJobTests
         AssertClean();
     });
 
+    [Fact]
+    public void PauseContinuesTheRunAndGoesBack() => InFreshGame(() =>
+    {
+        StartRun();
+        Screen<PauseButtonScreen>().Button("pauseButton").Press();
+        Until("PauseState");
+        Assert.Equal(0, Time.timeScale);
+        Screen<PauseScreen>().Button("continueButton").Press();
+        Until("SurvivalGameplayState");
+        float x = PlaneController.Instance.transform.position.x;
+        Frames(30);
+        Assert.True(PlaneController.Instance.transform.position.x > x);
+        Screen<PauseButtonScreen>().Button("pauseButton").Press();
+        Until("PauseState");
+        Screen<PauseScreen>().Button("backButton").Press();
+        Until("SurvivalStartState");
+        Assert.Equal(1, Time.timeScale);
+        AssertClean();
+    });
+
     // From the title to the survival start screen.
     static void ToSurvivalStart()
     {
@@ -111,7 +131,7 @@ public class SurvivalJobTests
         Assert.True(Screen<PauseButtonScreen>().IsShowing);
     }
 
-    static T FlyUntil<T>(System.Func<T> found) where T : class
+    internal static T FlyUntil<T>(System.Func<T> found) where T : class
     {
         for (int i = 0; i < 3600 && found() == null; i++)
             Fly(0);
@@ -120,7 +140,7 @@ public class SurvivalJobTests
     }
 
     // Flies on towards a point ahead, descending to just above it.
-    static void DescendTo(Vector3 target)
+    internal static void DescendTo(Vector3 target)
     {
         var plane = PlaneController.Instance;
         for (int i = 0; i < 1200 && (plane.transform.position.x < target.x - 5 || plane.Speed.y > 0 || plane.transform.position.y < target.y + 1); i++)
@@ -129,7 +149,7 @@ public class SurvivalJobTests
     }
 
     // A frame of flight, the finger steering towards the altitude.
-    static void Fly(float altitude)
+    internal static void Fly(float altitude)
     {
         var plane = PlaneController.Instance;
         float wanted = Mathf.Clamp((altitude - plane.transform.position.y) * 2, -20, 20);
@@ -140,9 +160,7 @@ public class SurvivalJobTests
     // The plane hits the ground under it, and the revive offer shows.
     static void Crash()
     {
-        float x = PlaneController.Instance.transform.position.x;
-        var ground = Object.FindObjectsOfType<Surface>().First(g => g.transform.position.x <= x && x < g.transform.position.x + 40);
-        Contact(PlaneCollider(), ground.GetComponent<Collider2D>());
+        Contact(PlaneCollider(), GroundUnderPlane());
         Until("SurvivalReviveOfferState");
         Frames(30);
     }
@@ -158,7 +176,7 @@ public class SurvivalJobTests
             Fly(0);
     }
 
-    static void Contact(Collider2D a, Collider2D b)
+    internal static void Contact(Collider2D a, Collider2D b)
     {
         Physics2D.FireTriggerEnter(a, b);
         Frames(30);
@@ -166,10 +184,17 @@ public class SurvivalJobTests
         Frames(1);
     }
 
-    static Collider2D PlaneCollider() => Object.FindObjectOfType<PlanePhysics>().GetComponentsInChildren<PolygonCollider2D>().First();
+    // The ground of the level chunk under the plane.
+    internal static Collider2D GroundUnderPlane()
+    {
+        float x = PlaneController.Instance.transform.position.x;
+        return Object.FindObjectsOfType<Surface>().First(g => g.transform.position.x <= x && x < g.transform.position.x + 40).GetComponent<Collider2D>();
+    }
+
+    internal static Collider2D PlaneCollider() => Object.FindObjectOfType<PlanePhysics>().GetComponentsInChildren<PolygonCollider2D>().First();
 
     // The water fillers skim a lake ahead until the tank is full.
-    static void Scoop()
+    internal static void Scoop()
     {
         var water = FlyUntil(() => Object.FindObjectsOfType<Collider2D>().FirstOrDefault(c => c.gameObject.layer == LayerMask.NameToLayer("Water") && c.transform.position.x > PlaneController.Instance.transform.position.x));
         var fillers = Object.FindObjectOfType<PlanePhysics>().GetComponentsInChildren<CircleCollider2D>().Where(c => c.name == "WaterFiller").ToList();
@@ -180,10 +205,10 @@ public class SurvivalJobTests
         Assert.True(PlaneController.Instance.WaterTank.IsFull);
     }
 
-    static Fire FireAhead() => FlyUntil(() => Fire.ActiveInstances.FirstOrDefault(f => f.gameObject.activeInHierarchy && !f.IsFlushed && f.transform.position.x > PlaneController.Instance.transform.position.x + 20));
+    internal static Fire FireAhead() => FlyUntil(() => Fire.ActiveInstances.FirstOrDefault(f => f.gameObject.activeInHierarchy && !f.IsFlushed && f.transform.position.x > PlaneController.Instance.transform.position.x + 20));
 
     // Over the fire a bomb drops on the ground by it, and its splash puts the fire out.
-    static void Flush(Fire fire)
+    internal static void Flush(Fire fire)
     {
         while (PlaneController.Instance.transform.position.x < fire.transform.position.x - 5)
             Fly(0);
