@@ -55,9 +55,7 @@ public class PlaneSelectJobTests
 
     static void OpenPlaneSelect(string save)
     {
-        Start(save, "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu(save);
         Screen<MenuScreen>().Button("planeSelectButton").Press();
         Until("PlaneSelectState");
     }

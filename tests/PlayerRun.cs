@@ -125,8 +125,13 @@ public static class PlayerRun
     /// <summary>A tap on the back button.</summary>
     public static void Back() => Screen<BackScreen>().Button("backButton").Press();
 
-    /// <summary>A tap on the pending popup's continue button (its success or failure shown).</summary>
-    public static void ContinuePending() => ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+    /// <summary>Once the pending popup shows its success or failure, a tap on its continue button.</summary>
+    public static void ContinuePending()
+    {
+        Frames(60);
+        Assert.True(Screen<PendingScreen>().IsShowing);
+        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+    }
 
     /// <summary>No exception or error was logged.</summary>
     public static void AssertClean() => Assert.True(Logged.Count == 0, string.Join("\n", Logged));

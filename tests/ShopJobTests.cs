@@ -83,9 +83,7 @@ public class ShopJobTests
 
     static void OpenShop()
     {
-        Start("Returning", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("Returning");
         Screen<MenuScreen>().Button("shopButton").Press();
         Until("ShopState");
     }
@@ -103,12 +101,5 @@ public class ShopJobTests
         Tab(page);
         button.Button("button").Press();
         ContinuePending();
-    }
-
-    static void ContinuePending()
-    {
-        Frames(60);
-        Assert.True(Screen<PendingScreen>().IsShowing);
-        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
     }
 }
