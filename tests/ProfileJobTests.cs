@@ -3,14 +3,14 @@ using System.Linq;
 using Xunit;
 using static PlayerRun;
 
-/// <summary>Profile edit, from the player's start. The save Coins is a returning player with 300
+/// <summary>Profile edit, from the player's start. The save Savings is a returning player with 1500
 /// coins.</summary>
 public class ProfileJobTests
 {
     [Fact]
     public void ChooseAndBuyATitleThenLeave() => InFreshGame(() =>
     {
-        ToMenu("Coins");
+        ToMenu("Savings");
         Screen<ProfileScreen>().Button("titleButton").Press();
         Until("ProfileEditState");
         Frames(30);
@@ -20,7 +20,7 @@ public class ProfileJobTests
 
         cards.First(card => card.Title.Key == "title-veteran").Button("buyButton").Press();
         Screen<RewardScreen>().Button("continueButton").Press();
-        Assert.Equal(300 - 150, Persistence.Coins);
+        Assert.Equal(1500 - 150, Persistence.Coins);
         Assert.True(ProfileTitle.Load("title-veteran").IsUnlocked());
 
         Screen<ProfileEditScreen>().Button("overlayButton").Press();
@@ -31,7 +31,7 @@ public class ProfileJobTests
     [Fact]
     public void ChooseAndBuyAnAvatar() => InFreshGame(() =>
     {
-        ToMenu("Coins");
+        ToMenu("Savings");
         OpenAvatars();
         var inventory = (ProfileEditAvatarInventoryWidget)Screen<ProfileEditScreen>().Get("avatarInventoryWidget");
         ((AnimatedButton)inventory.Items[1].Get("button")).Press();
@@ -39,7 +39,7 @@ public class ProfileJobTests
 
         Deals()[0].Button("buyButton").Press();
         Screen<RewardScreen>().Button("continueButton").Press();
-        Assert.Equal(300 - 100, Persistence.Coins);
+        Assert.Equal(1500 - 100, Persistence.Coins);
         Assert.Equal(new[] { "avatar-pilot", "avatar-smokejumper", "avatar-captain" },
             inventory.Items.Where(item => item.gameObject.activeSelf).Select(item => ((ProfileAvatar)item.Get("avatar")).Key));
         AssertClean();
@@ -48,12 +48,12 @@ public class ProfileJobTests
     [Fact]
     public void TooFewCoinsOpensOutOfCoins() => InFreshGame(() =>
     {
-        ToMenu("Coins");
+        ToMenu("Savings");
         OpenAvatars();
         Deals()[1].Button("buyButton").Press();
 
         Assert.True(Screen<OutOfCoinsScreen>().IsShowing);
-        Assert.Equal(300, Persistence.Coins);
+        Assert.Equal(1500, Persistence.Coins);
         Assert.False(ProfileAvatar.Load("avatar-ace").IsUnlocked());
         AssertClean();
     });

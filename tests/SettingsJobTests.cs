@@ -23,18 +23,28 @@ public class SettingsJobTests
     });
 
     [Fact]
-    public void TheAudioTogglesAreStored() => InFreshGame(() =>
+    public void TheAudioTogglesAreStoredAndReadOnTheNextStart()
     {
-        var page = OpenSettings("Returning", "AUDIO");
-        var music = Widget<SettingsToggle>(page, "settings-music-toggle");
-        Assert.True(music.IsOn);
-        Tap(music);
-        Tap(Widget<SettingsToggle>(page, "settings-sfx-toggle"));
-        Assert.False(music.IsOn);
-        Assert.Equal(0, PlayerPrefs.GetInt("MusicEnabled", 1));
-        Assert.Equal(0, PlayerPrefs.GetInt("SFXEnabled", 1));
-        AssertClean();
-    });
+        InFreshGame(() =>
+        {
+            var page = OpenSettings("Returning", "AUDIO");
+            var music = Widget<SettingsToggle>(page, "settings-music-toggle");
+            Assert.True(music.IsOn);
+            Tap(music);
+            Tap(Widget<SettingsToggle>(page, "settings-sfx-toggle"));
+            Assert.False(music.IsOn);
+            Assert.Equal(0, PlayerPrefs.GetInt("MusicEnabled", 1));
+            Assert.Equal(0, PlayerPrefs.GetInt("SFXEnabled", 1));
+            AssertClean();
+        });
+        InFreshGame(() =>
+        {
+            var page = OpenSettings(Again, "AUDIO");
+            Assert.False(Widget<SettingsToggle>(page, "settings-music-toggle").IsOn);
+            Assert.False(Widget<SettingsToggle>(page, "settings-sfx-toggle").IsOn);
+            AssertClean();
+        });
+    }
 
     [Fact]
     public void TheControlsPageInvertsSteeringAndItsSlidersResizeTheButtons() => InFreshGame(() =>
