@@ -59,20 +59,6 @@ public class ServicesTests : GameDataTest
     }
 
     [Fact]
-    public void RenameTheServerDoesNotAnswerKeepsTheOldName()
-    {
-        Authentication.Initialize();
-        Engine.RunFrames(3, 0.02f);
-        string before = Persistence.DisplayName;
-        bool failed = false;
-
-        Authentication.Service.ChangeDisplayName("Ace", null, () => failed = true);
-
-        Assert.True(failed);
-        Assert.Equal(before, Persistence.DisplayName);
-    }
-
-    [Fact]
     public void CloudSaveErrorsLeaveTheLocalSaveAsItWas()
     {
         Authentication.Initialize();

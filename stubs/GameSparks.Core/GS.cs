@@ -1,21 +1,31 @@
 // Stand-in for the GameSparks SDK's core (GameSparks.Core: GS, GSTypedRequest, GSTypedResponse), a
-// game's server, which is not rebuilt and serves no game data. No server is reachable: GS.Available
-// stays false. Device authentication answers, through its callback, with a user id made on this
-// machine; every other request answers with an error response (HasErrors, error "timeout"), as an
-// unreachable server would. Requests sent are kept in GS.SentRequests (as JSON) and logged.
+// game's server, which is not rebuilt: it serves no game data, keeps no scores and finds no
+// opponents, but answers as a reachable server with no other players. GS.Available is true once a
+// device authentication has answered. Device authentication answers one user id per device and the
+// display name last set for it (by this request or ChangeUserDetailsRequest, which answers success),
+// both kept across starts in GameSparksDevice.json beside the save (Application.persistentDataPath).
+// Log events: GET_SERVER_TIME answers this machine's time (scriptData "time", ISO 8601 UTC);
+// FIND_COMPETITIVE_RUN answers no run data (a solo match); SUBMIT_SCORE answers percentage "0" (the
+// only player tops the board); the other submissions, GET_RANK_INFO and GET_COMPETITIVE_RANK answer
+// empty script data (no rank), REDEEM_GIFTS too (no gifts). AroundMeLeaderboardRequest answers the
+// error NO_ENTRY (the player has no rank) with entryCount 0, LeaderboardDataRequest a list with no
+// entries. The save events, the Facebook connection and anything else answer an error (error
+// "timeout"), as an unreachable server would. Requests sent are kept in GS.SentRequests (as JSON)
+// and logged.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 
 namespace GameSparks.Core
 {
     public static class GS
     {
-        static string deviceUserId;
-        static string deviceDisplayName;
+        const string DeviceFile = "GameSparksDevice.json";
         static readonly List<string> sent = new List<string>();
 
-        /// <summary>Whether the SDK holds a connection to a server: never, here.</summary>
-        public static bool Available => false;
+        /// <summary>Whether the SDK holds a connection to a server: once a device login answered.</summary>
+        public static bool Available { get; private set; }
 
         /// <summary>True after a device authentication answered, until Reset.</summary>
         public static bool Authenticated { get; private set; }
@@ -33,28 +43,52 @@ namespace GameSparks.Core
             sent.Add(request.JSON);
             UnityEngine.Debug.Log("GameSparks: " + request.JSON);
             var kind = request.GetString("@class");
-            if (kind == ".DeviceAuthenticationRequest")
+            var answer = new Dictionary<string, object> { ["@class"] = kind == null ? null : kind.Replace("Request", "Response") };
+            string folder = UnityEngine.Application.persistentDataPath;
+            string path = Path.Combine(folder, DeviceFile);
+            var device = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+            switch (kind == ".LogEventRequest" ? request.GetString("eventKey") : kind)
             {
-                // The player of this device is made here, once per run.
-                if (deviceUserId == null)
-                    deviceUserId = Guid.NewGuid().ToString("N").Substring(0, 24);
-                var name = request.GetString("displayName");
-                if (!string.IsNullOrEmpty(name))
-                    deviceDisplayName = name;
-                Authenticated = true;
-                return new GSData(new Dictionary<string, object>
-                {
-                    ["@class"] = ".AuthenticationResponse",
-                    ["userId"] = deviceUserId,
-                    ["displayName"] = deviceDisplayName,
-                    ["newPlayer"] = false
-                });
+                case ".DeviceAuthenticationRequest":
+                    if (!device.ContainsKey("userId"))
+                        device["userId"] = Guid.NewGuid().ToString("N").Substring(0, 24);
+                    if (!string.IsNullOrEmpty(request.GetString("displayName")))
+                        device["displayName"] = request.GetString("displayName");
+                    Directory.CreateDirectory(folder);
+                    File.WriteAllText(path, JsonConvert.SerializeObject(device));
+                    Authenticated = Available = true;
+                    answer["userId"] = device["userId"];
+                    answer["displayName"] = device.TryGetValue("displayName", out var name) ? name : null;
+                    answer["newPlayer"] = false;
+                    return new GSData(answer);
+                case ".ChangeUserDetailsRequest":
+                    device["displayName"] = request.GetString("displayName");
+                    File.WriteAllText(path, JsonConvert.SerializeObject(device));
+                    return new GSData(answer);
+                case "GET_SERVER_TIME":
+                    answer["scriptData"] = new GSData(new Dictionary<string, object> { ["time"] = DateTime.UtcNow.ToString("o") });
+                    return new GSData(answer);
+                case "SUBMIT_SCORE":
+                    answer["scriptData"] = new GSData(new Dictionary<string, object> { ["percentage"] = "0" });
+                    return new GSData(answer);
+                case "FIND_COMPETITIVE_RUN":
+                case "SUBMIT_COMPETITIVE_RUN":
+                case "SUBMIT_SCORE_DAILY":
+                case "GET_RANK_INFO":
+                case "GET_COMPETITIVE_RANK":
+                case "REDEEM_GIFTS":
+                    answer["scriptData"] = new GSData();
+                    return new GSData(answer);
+                case ".AroundMeLeaderboardRequest":
+                    answer["error"] = new GSData(new Dictionary<string, object> { ["leaderboardShortCode"] = "NO_ENTRY" });
+                    answer["scriptData"] = new GSData(new Dictionary<string, object> { ["entryCount"] = 0L });
+                    return new GSData(answer);
+                case ".LeaderboardDataRequest":
+                    answer["data"] = new List<object>();
+                    return new GSData(answer);
             }
-            return new GSData(new Dictionary<string, object>
-            {
-                ["@class"] = kind == null ? null : kind.Replace("Request", "Response"),
-                ["error"] = new GSData(new Dictionary<string, object> { ["error"] = "timeout" })
-            });
+            answer["error"] = new GSData(new Dictionary<string, object> { ["error"] = "timeout" });
+            return new GSData(answer);
         }
     }
 

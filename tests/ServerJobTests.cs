@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>The game server's jobs (sign-in, competitive, leaderboards), from the player's start.
+/// The server's stand-in answers as a reachable server with no other players.</summary>
+public class ServerJobTests
+{
+    [Fact]
+    public void CompetitiveGoesFromTheMenuThroughRegisterToSearching() => InFreshGame(() =>
+    {
+        Start("Competitor", "EnterState");
+        Touch();
+        Until("MenuState");
+        Screen<MenuScreen>().Button("competitiveButton").Press();
+        Frames(60);
+        var register = Screen<RegisterScreen>();
+        register.Button("submitButton").Press();
+        Assert.Equal("Your name needs at least 3 characters", Text(register, "displayNameWarningText"));
+        Register("Ace");
+        Until("CompetitiveStartState");
+        Assert.Equal("Ace", Persistence.DisplayName);
+
+        Screen<CompetitiveStartScreen>().Button("leagueButton").Press();
+        Until("CompetitiveLeaguesState");
+        Assert.True(Screen<CompetitiveLeaguesScreen>().IsShowing);
+        Screen<BackScreen>().Button("backButton").Press();
+        Until("CompetitiveStartState");
+        Screen<CompetitiveStartScreen>().Button("careerButton").Press();
+        Until("CompetitiveCareerState");
+        Assert.Equal(Competitive.ServerDate.ToString("MMMM yyy"), Text(Screen<CompetitiveCareerScreen>(), "monthText"));
+        Screen<BackScreen>().Button("backButton").Press();
+        Until("CompetitiveStartState");
+        AssertClean();
+
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Until("CompetitiveSearchingState");
+        Assert.True(Screen<CompetitiveSearchingScreen>().IsShowing);
+        // The league has no levels yet: the search can't pick one (NRE at Competitive.cs:844).
+    });
+
+    [Fact]
+    public void ARegisteredNameSurvivesASecondStart()
+    {
+        AppContext.SetData(FolderKey, Path.Combine(Path.GetTempPath(), "job-save-" + Guid.NewGuid().ToString("N")));
+        InFreshGame(() =>
+        {
+            StartInFolder("Competitor");
+            Screen<MenuScreen>().Button("competitiveButton").Press();
+            Frames(60);
+            Register("Ace");
+            Until("CompetitiveStartState");
+            // The engine saves the player's prefs on quit.
+            PlayerPrefs.Save();
+        });
+        InFreshGame(() =>
+        {
+            StartInFolder(null);
+            Assert.Equal("Ace", Persistence.DisplayName);
+            Screen<MenuScreen>().Button("competitiveButton").Press();
+            Until("CompetitiveStartState");
+            Assert.False(Screen<RegisterScreen>().IsShowing);
+            AssertClean();
+        });
+    }
+
+    [Fact]
+    public void ARenameInTheProfileIsKept() => InFreshGame(() =>
+    {
+        Start("Returning", "EnterState");
+        Touch();
+        Until("MenuState");
+        Screen<ProfileScreen>().Button("titleButton").Press();
+        Until("ProfileEditState");
+        ((AnimatedButton)Screen<ProfileScreen>().ProfileWidget.Get("editUsernameButton").Get("button")).Press();
+        ((TMP_InputField)Screen<RegisterScreen>().Get("displayNameInputField")).text = "Maverick";
+        Screen<RegisterScreen>().Button("submitButton").Press();
+        Frames(60);
+        Assert.Equal("rename-success", ((VisualStateMachine)Screen<RegisterScreen>().Get("visualStateMachine")).CurrentStateId);
+        Screen<RegisterScreen>().Button("continueButton").Press();
+        Assert.Equal("Maverick", Persistence.DisplayName);
+        AssertClean();
+    });
+
+    /// <summary>The level select doesn't open yet (LevelPackSelectScreen.cs:229): the FSM goes to the
+    /// leaderboard of the first level as its info state's leaderboard button does.</summary>
+    [Fact]
+    public void TheLevelLeaderboardShowsAnEmptyBoard() => InFreshGame(() =>
+    {
+        Start("Returning", "EnterState");
+        Touch();
+        Until("MenuState");
+        var level = Resources.Load<Level>("Content/Levels/Forest/Forest-1");
+        UnityEngine.Object.FindObjectOfType<GameFSM>().GotoState<LevelLeaderboardState, LevelLeaderboardState.StateData>(new LevelLeaderboardState.StateData(level, null), false);
+        Frames(60);
+        Register("Ace");
+        Frames(10);
+        var board = (LeaderboardWidget)Screen<LevelLeaderboardScreen>().Get("leaderboardWidget");
+        Assert.True(Screen<LevelLeaderboardScreen>().IsShowing);
+        Assert.False(((GameObject)board.Get("loadingVisuals")).activeSelf);
+        Assert.False(((GameObject)board.Get("failedVisuals")).activeSelf);
+        Assert.Empty((System.Collections.IList)board.Get("entryWidgets"));
+        AssertClean();
+    });
+
+    /// <summary>Types the name in the register popup, submits it and continues.</summary>
+    static void Register(string name)
+    {
+        var register = Screen<RegisterScreen>();
+        ((TMP_InputField)register.Get("displayNameInputField")).text = name;
+        register.Button("submitButton").Press();
+        Frames(60);
+        register.Button("continueButton").Press();
+    }
+
+    static string Text(Component screen, string field) => ((TMP_Text)screen.Get(field)).text;
+
+    const string FolderKey = "ServerJobTests.SaveFolder";
+
+    /// <summary>As PlayerRun.Start to the menu, over the save folder this test keeps across starts
+    /// (the save is copied into it first when given).</summary>
+    static void StartInFolder(string save)
+    {
+        string folder = (string)AppContext.GetData(FolderKey);
+        Directory.CreateDirectory(folder);
+        if (save != null)
+            foreach (var file in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Resources.rootPath), "player", "Saves", save)))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+        Application.persistentDataPath = folder;
+        Application.logMessageReceived += (condition, stackTrace, type) =>
+        {
+            if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert)
+                Logged.Add(condition + "\n" + stackTrace);
+        };
+        GameScenes.Register();
+        GameScenes.Start();
+        Until("EnterState");
+        Touch();
+        Until("MenuState");
+    }
+}
