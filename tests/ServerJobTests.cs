@@ -23,6 +23,8 @@ public class ServerJobTests
         Register("Ace");
         Until("CompetitiveStartState");
         Assert.Equal("Ace", Persistence.DisplayName);
+        // The server's time is this machine's.
+        Assert.Equal(DateTime.Now.ToString("MMMM yyy") + " season", Text(Screen<CompetitiveStartScreen>(), "currentSeasonText"));
 
         Screen<CompetitiveStartScreen>().Button("leagueButton").Press();
         Until("CompetitiveLeaguesState");
@@ -31,7 +33,7 @@ public class ServerJobTests
         Until("CompetitiveStartState");
         Screen<CompetitiveStartScreen>().Button("careerButton").Press();
         Until("CompetitiveCareerState");
-        Assert.Equal(Competitive.ServerDate.ToString("MMMM yyy"), Text(Screen<CompetitiveCareerScreen>(), "monthText"));
+        Assert.Equal(DateTime.Now.ToString("MMMM yyy"), Text(Screen<CompetitiveCareerScreen>(), "monthText"));
         Screen<BackScreen>().Button("backButton").Press();
         Until("CompetitiveStartState");
         AssertClean();
