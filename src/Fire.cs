@@ -23,7 +23,8 @@ public class Fire : MonoBehaviour
 	[SerializeField]
 	private List<GameObject> activateOnFlush;
 
-	private CameraTarget cameraTarget;
+	// Found when asked: the level's Awake can set its fires active before their own Awake has run.
+	private CameraTarget cameraTarget => base.gameObject.GetOrCreateComponent<CameraTarget>();
 
 	private bool isOutOfScreen;
 
@@ -96,7 +97,7 @@ public class Fire : MonoBehaviour
 	private void Awake()
 	{
 		instances.Add(this);
-		cameraTarget = base.gameObject.GetOrCreateComponent<CameraTarget>();
+		base.gameObject.GetOrCreateComponent<CameraTarget>();
 	}
 
 	private void OnDestroy()

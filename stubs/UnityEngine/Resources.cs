@@ -8,6 +8,7 @@
 //            component's serialized fields, with "m_Script" naming its class. A reference to a
 //            part of the prefab is written inline, as an object with its own "m_Script" and fields
 //            (a child object with that component); "m_Children" lists more parts the same way.
+//            An object's "m_Layer" names its layer; "m_Components" lists more components on it.
 //            A reference not written is None, as in an asset. It is in no scene and wakes only
 //            when instantiated.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.

@@ -143,9 +143,15 @@ namespace UnityEngine
         }
 
         /// <summary>The parts listed under "m_Children" in a prefab file (each {"m_Script": ...,
-        /// fields}), made children of the object being read.</summary>
+        /// fields}), made children of the object being read; and that object's layer ("m_Layer":
+        /// its name) and more components on it ("m_Components": [{"m_Script": ..., fields}]).</summary>
         internal static void AddChildren(Newtonsoft.Json.Linq.JObject json)
         {
+            if (json["m_Layer"] != null)
+                prefabOwner.layer = LayerMask.NameToLayer((string)json["m_Layer"]);
+            if (json["m_Components"] is Newtonsoft.Json.Linq.JArray components)
+                foreach (var c in components.OfType<Newtonsoft.Json.Linq.JObject>())
+                    UnitySerialization.Populate(c.ToString(), AddComponent(prefabOwner, Resources.ScriptType((string)c["m_Script"])), true);
             if (json["m_Children"] is Newtonsoft.Json.Linq.JArray children)
                 foreach (var child in children.OfType<Newtonsoft.Json.Linq.JObject>())
                     InlinePart(child, typeof(GameObject), Resources.ScriptType((string)child["m_Script"]));

@@ -1,0 +1,89 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>The levels, from pack select to the score screen, from the player's start.</summary>
+public class LevelJobTests
+{
+    /// <summary>With time trials open: a finish shows stars, time, medal, coins and experience, and
+    /// a retry plays the best run as a ghost.</summary>
+    [Fact]
+    public void AFinishedLevelScoresAndItsRetryPlaysTheGhost() => InFreshGame(() =>
+    {
+        ToLevelInfo("TimeTrials", 0);
+        float fuel = Persistence.GetFuel();
+        int coins = Persistence.Coins;
+        Play();
+        Assert.Equal(fuel - 1, Persistence.GetFuel(), 2);
+        FlushAndFinish();
+
+        var screen = Screen<LevelScoreScreen>();
+        var score = (LevelScoreInfo)screen.Get("scoreInfo");
+        Assert.True(screen.IsShowing);
+        Assert.Equal(3, score.StarCount);
+        Assert.Equal(TimeMedal.Gold, ((TimeMedalWidget)screen.LevelVisualWidget.Get("timeMedal")).Medal);
+        Assert.Equal(StringHelper.GetTimerText(score.Duration, 3), ((TMPro.TextMeshProUGUI)((System.Collections.Generic.List<LevelScoreStatisticWidget>)screen.Get("statisticWidgets")).Last().Get("valueText")).text);
+        Assert.Equal(coins + score.CoinReward, Persistence.Coins);
+        Assert.True(score.CoinReward > 0 && Persistence.ExperienceInLevel > 0);
+        Assert.Equal(3, PlayerPrefs.GetInt("Level Forest-1 Score"));
+        Assert.Equal(score.Duration, PlayerPrefs.GetFloat("Level Forest-1 Time"));
+
+        screen.Button("tapToContinueButton").Press();
+        screen.Button("retryButton").Press();
+        Until("LevelGameplayState");
+        Frames(60);
+        Assert.Equal(fuel - 2, Persistence.GetFuel(), 2);
+        Assert.NotNull(Object.FindObjectOfType<PlaneRunGhost>());
+        AssertClean();
+    });
+
+    // Menu → levels → a pack → its first level → level info.
+    static void ToLevelInfo(string save, int pack)
+    {
+        Start(save, "EnterState");
+        Touch();
+        // A player past survival is offered the shop's offer first.
+        if (Persistence.IsQuestCompleted(Quest.PlaySurvival))
+        {
+            Until("ShopOfferState");
+            Screen<BackScreen>().Button("backButton").Press();
+        }
+        Until("MenuState");
+        Screen<MenuScreen>().Button("levelsButton").Press();
+        Until("LevelPackSelectState");
+        Screen<LevelPackSelectScreen>().ActivePageWidget.PackWidgets[pack].Button("button").Press();
+        Until("LevelSelectState");
+        Frames(60);
+        Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
+        Until("LevelInfoState");
+    }
+
+    // The run-start screen's start (the first tap opens the plane slider), then the throttle.
+    static void Play()
+    {
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Until("LevelGameplayState");
+        Frames(60);
+        Input.SetButton("Accelerate", true);
+        Frames(30);
+    }
+
+    // A water bomb's splash on each fire, then the plane through the finish.
+    static void FlushAndFinish()
+    {
+        var level = Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
+        foreach (var fire in level.FiresInInstance)
+            Physics2D.FireTriggerEnter(fire.GetComponent<Collider2D>(), Splash());
+        Frames(30);
+        var finish = level.GetComponentsInChildren<Collider2D>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Finish"));
+        Physics2D.FireTriggerEnter(finish, PlaneBody());
+        Frames(300);
+    }
+
+    static Collider2D PlaneBody() => PlaneController.Instance.PlanePhysics.GetComponentInChildren<PolygonCollider2D>();
+
+    // A water bomb's splash, with the collider that the physics stand-in leaves to the run.
+    static Collider2D Splash() => PooledEffect.Play(Resources.Load<WaterBombExplosion>("Effects/WaterBomb/WaterBombExplosion"), Vector3.zero).gameObject.AddComponent<CircleCollider2D>();
+}
