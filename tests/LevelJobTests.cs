@@ -16,6 +16,8 @@ public class LevelJobTests
         int coins = Persistence.Coins;
         Play();
         Assert.Equal(fuel - 1, Persistence.GetFuel(), 2);
+        var timerTexts = (TMPro.TextMeshProUGUI[])Screen<TimerScreen>().Get("timerWidget").Get("timerTexts");
+        Assert.Equal(StringHelper.GetTimerText(LevelRunData.Instance.RunDuration), timerTexts[0].text);
         FlushAndFinish();
 
         var screen = Screen<LevelScoreScreen>();
@@ -38,8 +40,83 @@ public class LevelJobTests
         AssertClean();
     });
 
+    /// <summary>A crash goes to CrashedState: retry takes fuel again, quit goes back to level select.</summary>
+    [Fact]
+    public void ACrashRetriesForFuelOrQuitsToLevelSelect() => InFreshGame(() =>
+    {
+        ToLevelInfo("Returning", 0);
+        Play();
+        Crash();
+        float fuel = Persistence.GetFuel();
+        Screen<CrashedScreen>().Button("retryButton").Press();
+        Until("LevelGameplayState");
+        Assert.Equal(fuel - 1, Persistence.GetFuel(), 2);
+        Frames(60);
+        Input.SetButton("Accelerate", true);
+        Frames(30);
+        Crash();
+        Screen<CrashedScreen>().Button("quitButton").Press();
+        Until("LevelSelectState");
+        AssertClean();
+    });
+
+    /// <summary>Pause continues the run, or goes back to level select.</summary>
+    [Fact]
+    public void PauseContinuesOrGoesBack() => InFreshGame(() =>
+    {
+        ToLevelInfo("Returning", 0);
+        Play();
+        Screen<PauseButtonScreen>().Button("pauseButton").Press();
+        Until("PauseState");
+        Screen<PauseScreen>().Button("continueButton").Press();
+        Until("LevelGameplayState");
+        Frames(30);
+        Screen<PauseButtonScreen>().Button("pauseButton").Press();
+        Until("PauseState");
+        Screen<PauseScreen>().Button("backButton").Press();
+        Until("LevelSelectState");
+        AssertClean();
+    });
+
+    /// <summary>A locked pack's buyout with too few coins opens the out-of-coins screen and
+    /// leaves the pack locked and the coins as they were.</summary>
+    [Fact]
+    public void ALockedPackRefusesABuyoutWithTooFewCoins() => InFreshGame(() =>
+    {
+        ToLevelSelect("TimeTrials", 1);
+        var pack = (LevelPack)Screen<LevelSelectScreen>().Get("levelPack");
+        int coins = Persistence.Coins;
+        Assert.True(coins < Monetization.Instance.GetLevelPackBuyoutPrice(pack));
+        Screen<LevelSelectScreen>().Button("buyoutPackButton").Press();
+        Assert.True(Screen<OutOfCoinsScreen>().IsShowing);
+        Assert.Equal(coins, Persistence.Coins);
+        Assert.False(RewardHelper.IsUnlocked(pack));
+        Assert.False(pack.IsAirstripConstructed());
+        AssertClean();
+    });
+
+    /// <summary>While time trials are locked the leaderboard is refused with an alert.</summary>
+    [Fact]
+    public void TheLeaderboardIsRefusedWhileTimeTrialsAreLocked() => InFreshGame(() =>
+    {
+        ToLevelInfo("Returning", 0);
+        Screen<LevelInfoScreen>().Button("leaderboardLockedButton").Press();
+        Assert.True(Screen<AlertScreen>().IsShowing);
+        Frames(30);
+        Assert.Equal("LevelInfoState", State);
+        AssertClean();
+    });
+
     // Menu → levels → a pack → its first level → level info.
     static void ToLevelInfo(string save, int pack)
+    {
+        ToLevelSelect(save, pack);
+        Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
+        Until("LevelInfoState");
+    }
+
+    // Menu → levels → a pack.
+    static void ToLevelSelect(string save, int pack)
     {
         Start(save, "EnterState");
         Touch();
@@ -55,8 +132,6 @@ public class LevelJobTests
         Screen<LevelPackSelectScreen>().ActivePageWidget.PackWidgets[pack].Button("button").Press();
         Until("LevelSelectState");
         Frames(60);
-        Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
-        Until("LevelInfoState");
     }
 
     // The run-start screen's start (the first tap opens the plane slider), then the throttle.
@@ -80,6 +155,16 @@ public class LevelJobTests
         var finish = level.GetComponentsInChildren<Collider2D>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Finish"));
         Physics2D.FireTriggerEnter(finish, PlaneBody());
         Frames(300);
+    }
+
+    // The plane against the ground, then the crash's wait.
+    static void Crash()
+    {
+        var ground = new GameObject("ground").AddComponent<BoxCollider2D>();
+        ground.gameObject.layer = LayerMask.NameToLayer("Ground");
+        Physics2D.FireTriggerEnter(ground, PlaneBody());
+        Until("CrashedState");
+        Frames(60);
     }
 
     static Collider2D PlaneBody() => PlaneController.Instance.PlanePhysics.GetComponentInChildren<PolygonCollider2D>();
