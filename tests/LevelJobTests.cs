@@ -40,6 +40,22 @@ public class LevelJobTests
         AssertClean();
     });
 
+    /// <summary>With ghosts off in the settings, a retry after a best run plays no ghost.</summary>
+    [Fact]
+    public void ARetryPlaysNoGhostWhenGhostsAreOff() => InFreshGame(() =>
+    {
+        ToLevelInfo("TimeTrialsNoGhosts", 0);
+        Play();
+        FlushAndFinish();
+        Assert.NotNull(Persistence.GetLevelRunRecording("Forest-1_1"));
+        Screen<LevelScoreScreen>().Button("tapToContinueButton").Press();
+        Screen<LevelScoreScreen>().Button("retryButton").Press();
+        Until("LevelGameplayState");
+        Frames(60);
+        Assert.Null(Object.FindObjectOfType<PlaneRunGhost>());
+        AssertClean();
+    });
+
     /// <summary>A crash goes to CrashedState: retry takes fuel again, quit goes back to level select.</summary>
     [Fact]
     public void ACrashRetriesForFuelOrQuitsToLevelSelect() => InFreshGame(() =>
