@@ -7,9 +7,9 @@ using static PlayerRun;
 public class LevelJobTests
 {
     /// <summary>With time trials open: a finish shows stars, time, medal, coins and experience, and
-    /// a retry plays the best run as a ghost.</summary>
+    /// the next run plays the best run as a ghost.</summary>
     [Fact]
-    public void AFinishedLevelScoresAndItsRetryPlaysTheGhost() => InFreshGame(() =>
+    public void AFinishedLevelScoresAndItsNextRunPlaysTheGhost() => InFreshGame(() =>
     {
         ToLevelInfo("TimeTrials", 0);
         float fuel = Persistence.GetFuel();
@@ -32,15 +32,18 @@ public class LevelJobTests
         Assert.Equal(score.Duration, PlayerPrefs.GetFloat("Level Forest-1 Time"));
 
         screen.Button("tapToContinueButton").Press();
-        screen.Button("retryButton").Press();
-        Until("LevelGameplayState");
+        screen.Button("continueButton").Press();
+        Until("LevelSelectState");
         Frames(60);
-        Assert.Equal(fuel - 2, Persistence.GetFuel(), 2);
+        Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
+        Until("LevelInfoState");
+        Play();
         Assert.NotNull(Object.FindObjectOfType<PlaneRunGhost>());
         AssertClean();
     });
 
-    /// <summary>With ghosts off in the settings, a retry after a best run plays no ghost.</summary>
+    /// <summary>The score screen's retry takes fuel again; with ghosts off in the settings it plays no
+    /// ghost of the best run.</summary>
     [Fact]
     public void ARetryPlaysNoGhostWhenGhostsAreOff() => InFreshGame(() =>
     {
@@ -49,9 +52,11 @@ public class LevelJobTests
         FlushAndFinish();
         Assert.NotNull(Persistence.GetLevelRunRecording("Forest-1_1"));
         Screen<LevelScoreScreen>().Button("tapToContinueButton").Press();
+        float fuel = Persistence.GetFuel();
         Screen<LevelScoreScreen>().Button("retryButton").Press();
         Until("LevelGameplayState");
         Frames(60);
+        Assert.Equal(fuel - 1, Persistence.GetFuel(), 2);
         Assert.Null(Object.FindObjectOfType<PlaneRunGhost>());
         AssertClean();
     });
@@ -76,7 +81,8 @@ public class LevelJobTests
         AssertClean();
     });
 
-    /// <summary>Pause continues the run, or goes back to level select.</summary>
+    /// <summary>Pause continues the run, or goes back to level select; back from there goes to pack
+    /// select and the menu.</summary>
     [Fact]
     public void PauseContinuesOrGoesBack() => InFreshGame(() =>
     {
@@ -91,6 +97,12 @@ public class LevelJobTests
         Until("PauseState");
         Screen<PauseScreen>().Button("backButton").Press();
         Until("LevelSelectState");
+        Frames(60);
+        Screen<BackScreen>().Button("backButton").Press();
+        Until("LevelPackSelectState");
+        Frames(60);
+        Screen<BackScreen>().Button("backButton").Press();
+        Until("MenuState");
         AssertClean();
     });
 
