@@ -11,9 +11,7 @@ public class ServerJobTests
     [Fact]
     public void CompetitiveGoesFromTheMenuThroughRegisterToSearching() => InFreshGame(() =>
     {
-        Start("Competitor", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("Competitor");
         Screen<MenuScreen>().Button("competitiveButton").Press();
         Frames(60);
         var register = Screen<RegisterScreen>();
@@ -28,20 +26,21 @@ public class ServerJobTests
         Screen<CompetitiveStartScreen>().Button("leagueButton").Press();
         Until("CompetitiveLeaguesState");
         Assert.True(Screen<CompetitiveLeaguesScreen>().IsShowing);
-        Screen<BackScreen>().Button("backButton").Press();
+        Back();
         Until("CompetitiveStartState");
         Screen<CompetitiveStartScreen>().Button("careerButton").Press();
         Until("CompetitiveCareerState");
         Assert.Equal(DateTime.Now.ToString("MMMM yyy"), Text(Screen<CompetitiveCareerScreen>(), "monthText"));
-        Screen<BackScreen>().Button("backButton").Press();
+        Back();
         Until("CompetitiveStartState");
-        AssertClean();
 
         Screen<RunStartScreen>().Button("startButton").Press();
         Screen<RunStartScreen>().Button("startButton").Press();
         Until("CompetitiveSearchingState");
         Assert.True(Screen<CompetitiveSearchingScreen>().IsShowing);
-        // The league has no levels yet: the search can't pick one (NRE at Competitive.cs:844).
+        // No opponent: the match is the solo run.
+        Until("CompetitiveGameplayState");
+        AssertClean();
     });
 
     [Fact]
@@ -69,9 +68,7 @@ public class ServerJobTests
     [Fact]
     public void ARenameInTheProfileIsKept() => InFreshGame(() =>
     {
-        Start("Returning", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("Returning");
         Screen<ProfileScreen>().Button("titleButton").Press();
         Until("ProfileEditState");
         ((AnimatedButton)Screen<ProfileScreen>().ProfileWidget.Get("editUsernameButton").Get("button")).Press();
@@ -89,9 +86,7 @@ public class ServerJobTests
     [Fact]
     public void TheLevelLeaderboardShowsAnEmptyBoard() => InFreshGame(() =>
     {
-        Start("Returning", "EnterState");
-        Touch();
-        Until("MenuState");
+        ToMenu("Returning");
         var level = Resources.Load<Level>("Content/Levels/Forest/Forest-1");
         UnityEngine.Object.FindObjectOfType<GameFSM>().GotoState<LevelLeaderboardState, LevelLeaderboardState.StateData>(new LevelLeaderboardState.StateData(level, null), false);
         Frames(60);

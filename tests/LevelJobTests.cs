@@ -1,0 +1,213 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>The levels, from pack select to the score screen, from the player's start.</summary>
+public class LevelJobTests
+{
+    /// <summary>With time trials open: a finish shows stars, time, medal, coins and experience, and
+    /// the next run plays the best run as a ghost.</summary>
+    [Fact]
+    public void AFinishedLevelScoresAndItsNextRunPlaysTheGhost() => InFreshGame(() =>
+    {
+        ToLevelInfo("TimeTrials", 0);
+        float fuel = Persistence.GetFuel();
+        int coins = Persistence.Coins;
+        Play();
+        Assert.Equal(fuel - 1, Persistence.GetFuel(), 2);
+        var timerTexts = (TMPro.TextMeshProUGUI[])Screen<TimerScreen>().Get("timerWidget").Get("timerTexts");
+        Assert.Equal(StringHelper.GetTimerText(LevelRunData.Instance.RunDuration), timerTexts[0].text);
+        FlushAndFinish();
+
+        var screen = Screen<LevelScoreScreen>();
+        var score = (LevelScoreInfo)screen.Get("scoreInfo");
+        Assert.True(screen.IsShowing);
+        Assert.Equal(3, score.StarCount);
+        Assert.Equal(TimeMedal.Gold, ((TimeMedalWidget)screen.LevelVisualWidget.Get("timeMedal")).Medal);
+        Assert.Equal(StringHelper.GetTimerText(score.Duration, 3), ((TMPro.TextMeshProUGUI)((System.Collections.Generic.List<LevelScoreStatisticWidget>)screen.Get("statisticWidgets")).Last().Get("valueText")).text);
+        Assert.Equal(coins + score.CoinReward, Persistence.Coins);
+        Assert.True(score.CoinReward > 0 && Persistence.ExperienceInLevel > 0);
+        Assert.Equal(3, PlayerPrefs.GetInt("Level Forest-1 Score"));
+        Assert.Equal(score.Duration, PlayerPrefs.GetFloat("Level Forest-1 Time"));
+
+        screen.Button("tapToContinueButton").Press();
+        screen.Button("continueButton").Press();
+        Until("LevelSelectState");
+        Frames(60);
+        Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
+        Until("LevelInfoState");
+        Play();
+        Assert.NotNull(Object.FindObjectOfType<PlaneRunGhost>());
+        AssertClean();
+    });
+
+    /// <summary>The score screen's retry takes fuel again; with ghosts off in the settings it plays no
+    /// ghost of the best run.</summary>
+    [Fact]
+    public void ARetryPlaysNoGhostWhenGhostsAreOff() => InFreshGame(() =>
+    {
+        ToLevelInfo("TimeTrialsNoGhosts", 0);
+        Play();
+        FlushAndFinish();
+        Assert.NotNull(Persistence.GetLevelRunRecording("Forest-1_1"));
+        Screen<LevelScoreScreen>().Button("tapToContinueButton").Press();
+        float fuel = Persistence.GetFuel();
+        Screen<LevelScoreScreen>().Button("retryButton").Press();
+        Until("LevelGameplayState");
+        Frames(60);
+        Assert.Equal(fuel - 1, Persistence.GetFuel(), 2);
+        Assert.Null(Object.FindObjectOfType<PlaneRunGhost>());
+        AssertClean();
+    });
+
+    /// <summary>A crash goes to CrashedState: retry takes fuel again, quit goes back to level select.</summary>
+    [Fact]
+    public void ACrashRetriesForFuelOrQuitsToLevelSelect() => InFreshGame(() =>
+    {
+        ToLevelInfo("Returning", 0);
+        Play();
+        Crash();
+        float fuel = Persistence.GetFuel();
+        Screen<CrashedScreen>().Button("retryButton").Press();
+        Until("LevelGameplayState");
+        Assert.Equal(fuel - 1, Persistence.GetFuel(), 2);
+        Frames(60);
+        Input.SetButton("Accelerate", true);
+        Frames(30);
+        Crash();
+        Screen<CrashedScreen>().Button("quitButton").Press();
+        Until("LevelSelectState");
+        AssertClean();
+    });
+
+    /// <summary>Pause continues the run, or goes back to level select; back from there goes to pack
+    /// select and the menu.</summary>
+    [Fact]
+    public void PauseContinuesOrGoesBack() => InFreshGame(() =>
+    {
+        ToLevelInfo("Returning", 0);
+        Play();
+        Screen<PauseButtonScreen>().Button("pauseButton").Press();
+        Until("PauseState");
+        Screen<PauseScreen>().Button("continueButton").Press();
+        Until("LevelGameplayState");
+        Frames(30);
+        Screen<PauseButtonScreen>().Button("pauseButton").Press();
+        Until("PauseState");
+        Screen<PauseScreen>().Button("backButton").Press();
+        Until("LevelSelectState");
+        Frames(60);
+        Back();
+        Until("LevelPackSelectState");
+        Frames(60);
+        Back();
+        Until("MenuState");
+        AssertClean();
+    });
+
+    /// <summary>A locked pack's buyout with too few coins opens the out-of-coins screen and
+    /// leaves the pack locked and the coins as they were.</summary>
+    [Fact]
+    public void ALockedPackRefusesABuyoutWithTooFewCoins() => InFreshGame(() =>
+    {
+        ToLevelSelect("TimeTrials", 1);
+        var pack = (LevelPack)Screen<LevelSelectScreen>().Get("levelPack");
+        int coins = Persistence.Coins;
+        Assert.True(coins < Monetization.Instance.GetLevelPackBuyoutPrice(pack));
+        Screen<LevelSelectScreen>().Button("buyoutPackButton").Press();
+        Assert.True(Screen<OutOfCoinsScreen>().IsShowing);
+        Assert.Equal(coins, Persistence.Coins);
+        Assert.False(RewardHelper.IsUnlocked(pack));
+        Assert.False(pack.IsAirstripConstructed());
+        AssertClean();
+    });
+
+    /// <summary>While time trials are locked the leaderboard is refused with an alert.</summary>
+    [Fact]
+    public void TheLeaderboardIsRefusedWhileTimeTrialsAreLocked() => InFreshGame(() =>
+    {
+        ToLevelInfo("Returning", 0);
+        Screen<LevelInfoScreen>().Button("leaderboardLockedButton").Press();
+        Assert.True(Screen<AlertScreen>().IsShowing);
+        Frames(30);
+        Assert.Equal("LevelInfoState", State);
+        AssertClean();
+    });
+
+    /// <summary>With time trials open, the leaderboard asks a player with no name to register.</summary>
+    [Fact]
+    public void TheLeaderboardOpensThroughTheRegisterScreen() => InFreshGame(() =>
+    {
+        ToLevelInfo("TimeTrials", 0);
+        Screen<LevelInfoScreen>().Button("leaderboardUnlockedButton").Press();
+        Until("LevelLeaderboardState");
+        Assert.True(Screen<RegisterScreen>().IsShowing);
+        AssertClean();
+    });
+
+    // Menu → levels → a pack → its first level → level info.
+    static void ToLevelInfo(string save, int pack)
+    {
+        ToLevelSelect(save, pack);
+        Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
+        Until("LevelInfoState");
+    }
+
+    // Menu → levels → a pack.
+    static void ToLevelSelect(string save, int pack)
+    {
+        Start(save, "EnterState");
+        Touch();
+        // A player past survival is offered the shop's offer first.
+        if (Persistence.IsQuestCompleted(Quest.PlaySurvival))
+        {
+            Until("ShopOfferState");
+            Back();
+        }
+        Until("MenuState");
+        Screen<MenuScreen>().Button("levelsButton").Press();
+        Until("LevelPackSelectState");
+        Screen<LevelPackSelectScreen>().ActivePageWidget.PackWidgets[pack].Button("button").Press();
+        Until("LevelSelectState");
+        Frames(60);
+    }
+
+    // The run-start screen's start (the first tap opens the plane slider), then the throttle.
+    static void Play()
+    {
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Until("LevelGameplayState");
+        Frames(60);
+        Input.SetButton("Accelerate", true);
+        Frames(30);
+    }
+
+    // A water bomb's splash on each fire, then the plane through the finish.
+    static void FlushAndFinish()
+    {
+        var level = Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
+        foreach (var fire in level.FiresInInstance)
+            Physics2D.FireTriggerEnter(fire.GetComponent<Collider2D>(), Splash());
+        Frames(30);
+        var finish = level.GetComponentsInChildren<Collider2D>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Finish"));
+        Physics2D.FireTriggerEnter(finish, PlaneBody());
+        Frames(300);
+    }
+
+    // The plane against the ground, then the crash's wait.
+    static void Crash()
+    {
+        var ground = new GameObject("ground").AddComponent<BoxCollider2D>();
+        ground.gameObject.layer = LayerMask.NameToLayer("Ground");
+        Physics2D.FireTriggerEnter(ground, PlaneBody());
+        Until("CrashedState");
+        Frames(60);
+    }
+
+    static Collider2D PlaneBody() => PlaneController.Instance.PlanePhysics.GetComponentInChildren<PolygonCollider2D>();
+
+    // A water bomb's splash, with the collider that the physics stand-in leaves to the run.
+    static Collider2D Splash() => PooledEffect.Play(Resources.Load<WaterBombExplosion>("Effects/WaterBomb/WaterBombExplosion"), Vector3.zero).gameObject.AddComponent<CircleCollider2D>();
+}
