@@ -135,14 +135,30 @@ public class LevelJobTests
         AssertClean();
     });
 
-    /// <summary>With time trials open, the leaderboard asks a player with no name to register.</summary>
+    /// <summary>With time trials open, the leaderboard asks a player with no name to register, then
+    /// shows the board, empty on a server with no other players; a finished run then sends its time.</summary>
     [Fact]
-    public void TheLeaderboardOpensThroughTheRegisterScreen() => InFreshGame(() =>
+    public void TheLeaderboardOpensThroughTheRegisterScreenAndAFinishSendsTheTime() => InFreshGame(() =>
     {
         ToLevelInfo("TimeTrials", 0);
         Screen<LevelInfoScreen>().Button("leaderboardUnlockedButton").Press();
         Until("LevelLeaderboardState");
         Assert.True(Screen<RegisterScreen>().IsShowing);
+        Register("Ace");
+        Frames(10);
+        var board = (LeaderboardWidget)Screen<LevelLeaderboardScreen>().Get("leaderboardWidget");
+        Assert.True(Screen<LevelLeaderboardScreen>().IsShowing);
+        Assert.False(((GameObject)board.Get("loadingVisuals")).activeSelf);
+        Assert.False(((GameObject)board.Get("failedVisuals")).activeSelf);
+        Assert.Empty((System.Collections.IList)board.Get("entryWidgets"));
+
+        Back();
+        Until("LevelInfoState");
+        var sent = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (condition, stackTrace, type) => sent.Add(condition);
+        Play();
+        FlushAndFinish();
+        Assert.Contains(sent, line => line.StartsWith("GameSparks:") && line.Contains("\"SUBMIT_SCORE\""));
         AssertClean();
     });
 

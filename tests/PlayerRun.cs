@@ -125,6 +125,16 @@ public static class PlayerRun
     /// <summary>A tap on the back button.</summary>
     public static void Back() => Screen<BackScreen>().Button("backButton").Press();
 
+    /// <summary>Types the name in the register popup, submits it and continues.</summary>
+    public static void Register(string name)
+    {
+        var register = Screen<RegisterScreen>();
+        ((TMPro.TMP_InputField)register.Get("displayNameInputField")).text = name;
+        register.Button("submitButton").Press();
+        Frames(60);
+        register.Button("continueButton").Press();
+    }
+
     /// <summary>Once the pending popup shows its success or failure, a tap on its continue button.</summary>
     public static void ContinuePending()
     {

@@ -81,34 +81,5 @@ public class ServerJobTests
         AssertClean();
     });
 
-    /// <summary>The level select doesn't open yet (LevelPackSelectScreen.cs:229): the FSM goes to the
-    /// leaderboard of the first level as its info state's leaderboard button does.</summary>
-    [Fact]
-    public void TheLevelLeaderboardShowsAnEmptyBoard() => InFreshGame(() =>
-    {
-        ToMenu("Returning");
-        var level = Resources.Load<Level>("Content/Levels/Forest/Forest-1");
-        UnityEngine.Object.FindObjectOfType<GameFSM>().GotoState<LevelLeaderboardState, LevelLeaderboardState.StateData>(new LevelLeaderboardState.StateData(level, null), false);
-        Frames(60);
-        Register("Ace");
-        Frames(10);
-        var board = (LeaderboardWidget)Screen<LevelLeaderboardScreen>().Get("leaderboardWidget");
-        Assert.True(Screen<LevelLeaderboardScreen>().IsShowing);
-        Assert.False(((GameObject)board.Get("loadingVisuals")).activeSelf);
-        Assert.False(((GameObject)board.Get("failedVisuals")).activeSelf);
-        Assert.Empty((System.Collections.IList)board.Get("entryWidgets"));
-        AssertClean();
-    });
-
-    /// <summary>Types the name in the register popup, submits it and continues.</summary>
-    static void Register(string name)
-    {
-        var register = Screen<RegisterScreen>();
-        ((TMP_InputField)register.Get("displayNameInputField")).text = name;
-        register.Button("submitButton").Press();
-        Frames(60);
-        register.Button("continueButton").Press();
-    }
-
     static string Text(Component screen, string field) => ((TMP_Text)screen.Get(field)).text;
 }
