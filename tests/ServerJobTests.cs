@@ -1,0 +1,85 @@
+using System;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using static PlayerRun;
+
+/// <summary>The game server's jobs (sign-in, competitive, leaderboards), from the player's start.
+/// The server's stand-in answers as a reachable server with no other players.</summary>
+public class ServerJobTests
+{
+    [Fact]
+    public void CompetitiveGoesFromTheMenuThroughRegisterToSearching() => InFreshGame(() =>
+    {
+        ToMenu("Competitor");
+        Screen<MenuScreen>().Button("competitiveButton").Press();
+        Frames(60);
+        var register = Screen<RegisterScreen>();
+        register.Button("submitButton").Press();
+        Assert.Equal("Your name needs at least 3 characters", Text(register, "displayNameWarningText"));
+        Register("Ace");
+        Until("CompetitiveStartState");
+        Assert.Equal("Ace", Persistence.DisplayName);
+        // The server's time is this machine's.
+        Assert.Equal(DateTime.Now.ToString("MMMM yyy") + " season", Text(Screen<CompetitiveStartScreen>(), "currentSeasonText"));
+
+        Screen<CompetitiveStartScreen>().Button("leagueButton").Press();
+        Until("CompetitiveLeaguesState");
+        Assert.True(Screen<CompetitiveLeaguesScreen>().IsShowing);
+        Back();
+        Until("CompetitiveStartState");
+        Screen<CompetitiveStartScreen>().Button("careerButton").Press();
+        Until("CompetitiveCareerState");
+        Assert.Equal(DateTime.Now.ToString("MMMM yyy"), Text(Screen<CompetitiveCareerScreen>(), "monthText"));
+        Back();
+        Until("CompetitiveStartState");
+
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Until("CompetitiveSearchingState");
+        Assert.True(Screen<CompetitiveSearchingScreen>().IsShowing);
+        // No opponent: the match is the solo run.
+        Until("CompetitiveGameplayState");
+        AssertClean();
+    });
+
+    [Fact]
+    public void ARegisteredNameSurvivesASecondStart()
+    {
+        InFreshGame(() =>
+        {
+            ToMenu("Competitor");
+            Screen<MenuScreen>().Button("competitiveButton").Press();
+            Frames(60);
+            Register("Ace");
+            Until("CompetitiveStartState");
+        });
+        InFreshGame(() =>
+        {
+            ToMenu(Again);
+            Assert.Equal("Ace", Persistence.DisplayName);
+            Screen<MenuScreen>().Button("competitiveButton").Press();
+            Until("CompetitiveStartState");
+            Assert.False(Screen<RegisterScreen>().IsShowing);
+            AssertClean();
+        });
+    }
+
+    [Fact]
+    public void ARenameInTheProfileIsKept() => InFreshGame(() =>
+    {
+        ToMenu("Returning");
+        Screen<ProfileScreen>().Button("titleButton").Press();
+        Until("ProfileEditState");
+        ((AnimatedButton)Screen<ProfileScreen>().ProfileWidget.Get("editUsernameButton").Get("button")).Press();
+        ((TMP_InputField)Screen<RegisterScreen>().Get("displayNameInputField")).text = "Maverick";
+        Screen<RegisterScreen>().Button("submitButton").Press();
+        Frames(60);
+        Assert.Equal("rename-success", ((VisualStateMachine)Screen<RegisterScreen>().Get("visualStateMachine")).CurrentStateId);
+        Screen<RegisterScreen>().Button("continueButton").Press();
+        Assert.Equal("Maverick", Persistence.DisplayName);
+        AssertClean();
+    });
+
+    static string Text(Component screen, string field) => ((TMP_Text)screen.Get(field)).text;
+}
