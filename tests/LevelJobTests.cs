@@ -201,7 +201,7 @@ public class LevelJobTests
     }
 
     // A water bomb's splash on each fire, then the plane through the finish.
-    static void FlushAndFinish()
+    internal static void FlushAndFinish()
     {
         var level = Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
         foreach (var fire in level.FiresInInstance)
@@ -224,6 +224,6 @@ public class LevelJobTests
 
     static Collider2D PlaneBody() => PlaneController.Instance.PlanePhysics.GetComponentInChildren<PolygonCollider2D>();
 
-    // A water bomb's splash, with the collider that the physics stand-in leaves to the run.
-    static Collider2D Splash() => PooledEffect.Play(Resources.Load<WaterBombExplosion>("Effects/WaterBomb/WaterBombExplosion"), Vector3.zero).gameObject.AddComponent<CircleCollider2D>();
+    // A water bomb's splash (the water bomb's explosion, with its collider).
+    static Collider2D Splash() => PooledEffect.Play(Resources.Load<WaterBomb>("Other/Components/WaterBomb").Get("explosionPrefab") as WaterBombExplosion, Vector3.zero).GetComponent<Collider2D>();
 }
