@@ -208,21 +208,17 @@ public class LevelJobTests
             Physics2D.FireTriggerEnter(fire.GetComponent<Collider2D>(), Splash());
         Frames(30);
         var finish = level.GetComponentsInChildren<Collider2D>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Finish"));
-        Physics2D.FireTriggerEnter(finish, PlaneBody());
+        Physics2D.FireTriggerEnter(finish, SurvivalJobTests.PlaneCollider());
         Frames(300);
     }
 
-    // The plane against the ground, then the crash's wait.
+    // The plane against the ground under it, then the crash's wait.
     static void Crash()
     {
-        var ground = new GameObject("ground").AddComponent<BoxCollider2D>();
-        ground.gameObject.layer = LayerMask.NameToLayer("Ground");
-        Physics2D.FireTriggerEnter(ground, PlaneBody());
+        Physics2D.FireTriggerEnter(SurvivalJobTests.GroundUnderPlane(), SurvivalJobTests.PlaneCollider());
         Until("CrashedState");
         Frames(60);
     }
-
-    static Collider2D PlaneBody() => PlaneController.Instance.PlanePhysics.GetComponentInChildren<PolygonCollider2D>();
 
     // A water bomb's splash (the water bomb's explosion, with its collider).
     static Collider2D Splash() => PooledEffect.Play(Resources.Load<WaterBomb>("Other/Components/WaterBomb").Get("explosionPrefab") as WaterBombExplosion, Vector3.zero).GetComponent<Collider2D>();
