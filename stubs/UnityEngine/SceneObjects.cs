@@ -19,8 +19,6 @@ namespace UnityEngine
 {
     public static partial class Engine
     {
-        static readonly Assembly stubs = typeof(Object).Assembly;
-
         /// <summary>Creates the objects of the current scene, one root object per type, as the
         /// scene file would: setUp may set each component's own values (the scene's settings), then
         /// the serialized fields left unset are filled (see above), then the objects wake.</summary>
@@ -58,7 +56,7 @@ namespace UnityEngine
 
         /// <summary>The assemblies loaded beside the stand-in: the game's scripts are looked up
         /// there (a test may load the game, the stand-in and the player anew, beside another copy).</summary>
-        internal static IEnumerable<Assembly> Assemblies => System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(stubs).Assemblies;
+        internal static IEnumerable<Assembly> Assemblies => System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly).Assemblies;
 
         /// <summary>Sets a scene object's values as its scene file holds them, written as a prefab
         /// file is (Resources.cs): its fields, a reference to an asset as its Resources path, and its
