@@ -142,8 +142,9 @@ public class CompetitiveGameplayState : GameplayState<CompetitiveGameplayState.S
             }
         };
 
-        // Only the first round shows the full loading screen, which covers the searching screen;
-        // later rounds use a plain black load.
+        // Time is frozen above, and every load type but Black waits its show fade in scaled time
+        // first, so each round loads at once (the original skipped that wait: skipPreload). The
+        // first round also hides the searching screen.
         if(stateData.RunData.CurrentRoundIndex == 0) {
             bool versus = stateData.RunData.IsSoloRun == false; 
 
@@ -151,7 +152,7 @@ public class CompetitiveGameplayState : GameplayState<CompetitiveGameplayState.S
                 CompetitiveSearchingScreen.Instance.ShowVersusHint();
             }
 
-            LoadingScreen.Load(LoadingScreen.ScreenType.Default, generateMap);
+            LoadingScreen.Load(LoadingScreen.ScreenType.Black, generateMap);
             CompetitiveSearchingScreen.Instance.Hide(false);
         } else {
             LoadingScreen.Load(LoadingScreen.ScreenType.Black, generateMap);

@@ -9,7 +9,7 @@ using static PlayerRun;
 public class ServerJobTests
 {
     [Fact]
-    public void CompetitiveGoesFromTheMenuThroughRegisterToSearching() => InFreshGame(() =>
+    public void ACompetitiveMatchGoesFromTheMenuThroughRegisterAndThreeSoloRoundsToPromotion() => InFreshGame(() =>
     {
         ToMenu("Competitor");
         Screen<MenuScreen>().Button("competitiveButton").Press();
@@ -34,14 +34,52 @@ public class ServerJobTests
         Back();
         Until("CompetitiveStartState");
 
-        Screen<RunStartScreen>().Button("startButton").Press();
-        Screen<RunStartScreen>().Button("startButton").Press();
+        StartRun();
         Until("CompetitiveSearchingState");
         Assert.True(Screen<CompetitiveSearchingScreen>().IsShowing);
-        // No opponent: the match is the solo run.
-        Until("CompetitiveGameplayState");
+        // No opponent: the match is the solo run, three rounds.
+        int coins = Persistence.Coins;
+        Round();
+        StartRun();
+        Round();
+        StartRun();
+        Round();
+        var roundEnd = Screen<CompetitiveRoundEndScreen>();
+        Assert.True(roundEnd.IsShowing);
+        Assert.True(((GameObject)roundEnd.Get("matchResultWinVisual")).activeSelf);
+        roundEnd.Button("tapToContinueButton").Press();
+        Until("CompetitivePromotionState");
+        Frames(60);
+        // A won solo match earns a star in the Bronze league and the win's coins.
+        var promotion = Screen<CompetitivePromotionScreen>();
+        Assert.Equal(1, Persistence.CompetitiveLeagueStars);
+        Assert.Equal("Star earned!", Text(promotion, "bigChangeText"));
+        Assert.Equal("Bronze league", Text(promotion, "leagueTitleText"));
+        Assert.Equal(coins + 10, Persistence.Coins);
+        promotion.Button("tapToContinueButton").Press();
+        Until("CompetitiveStartState");
         AssertClean();
     });
+
+    // The run-start screen's start (the first tap opens the plane slider).
+    static void StartRun()
+    {
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Screen<RunStartScreen>().Button("startButton").Press();
+    }
+
+    // A round as a finger flies it: the throttle, every fire splashed, the finish, the round end.
+    static void Round()
+    {
+        Until("CompetitiveGameplayState");
+        Frames(60);
+        Input.SetButton("Accelerate", true);
+        Frames(30);
+        LevelJobTests.FlushAndFinish();
+        Input.SetButton("Accelerate", false);
+        Until("CompetitiveRoundEndState");
+        Frames(60);
+    }
 
     [Fact]
     public void ARegisteredNameSurvivesASecondStart()
