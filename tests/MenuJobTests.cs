@@ -97,15 +97,13 @@ public class MenuJobTests
 
     static string Text(Component screen, string field) => ((TextMeshProUGUI)screen.Get(field)).text;
 
-    // The Returning save of a player who has the level's three stars (survival unlocked, its
-    // reward seen) and has just spent all the fuel (full again in 2.5 hours), in a folder of its
-    // own (Start takes a folder's path as well as a name).
+    // The Survivor save (survival unlocked) of a player who has just spent all the fuel (full
+    // again in 2.5 hours: the fuel is kept as a time), in a folder of its own (Start takes a
+    // folder's path as well as a name).
     static string SaveWithNoFuel()
     {
         string root = Path.GetDirectoryName(Resources.rootPath);
-        var save = JObject.Parse(File.ReadAllText(Path.Combine(root, "player", "Saves", "Returning", "PlayerPrefs.json")));
-        save["ints"]["Level Forest-1 Score"] = 3;
-        save["ints"]["Reward Shown: survival-reward"] = 1;
+        var save = JObject.Parse(File.ReadAllText(Path.Combine(root, "player", "Saves", "Survivor", "PlayerPrefs.json")));
         save["strings"]["TimeTillFullFuel"] = System.DateTime.Now.AddHours(2.5).ToString("o");
         string folder = Path.Combine(Path.GetTempPath(), "no-fuel-" + System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
