@@ -23,6 +23,21 @@ public class ShopJobTests
     });
 
     [Fact]
+    public void TheTopBarsCoinAndFuelButtonsOpenTheirShopPages() => InFreshGame(() =>
+    {
+        ToMenu("Returning");
+        Screen<TopBarScreen>().Button("coinShopButton").Press();
+        Until("ShopState");
+        Assert.Equal(3, Snap().CurrentPage);
+        Back();
+        Until("MenuState");
+        Screen<TopBarScreen>().Button("fuelShopButton").Press();
+        Until("ShopState");
+        Assert.Equal(1, Snap().CurrentPage);
+        AssertClean();
+    });
+
+    [Fact]
     public void TheOfferQueuedAfterSurvivalIsRefusedByTheStoreAndGrantsNothing() => InFreshGame(() =>
     {
         Start("SurvivalPlayed", "EnterState");
