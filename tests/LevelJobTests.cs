@@ -189,11 +189,10 @@ public class LevelJobTests
         Frames(60);
     }
 
-    // The run-start screen's start (the first tap opens the plane slider), then the throttle.
+    // The run-start screen's start, then the throttle.
     static void Play()
     {
-        Screen<RunStartScreen>().Button("startButton").Press();
-        Screen<RunStartScreen>().Button("startButton").Press();
+        PressStart();
         Until("LevelGameplayState");
         Frames(60);
         Input.SetButton("Accelerate", true);

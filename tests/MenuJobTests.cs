@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json.Linq;
-using TMPro;
 using UnityEngine;
 using Xunit;
 using static PlayerRun;
@@ -72,9 +71,7 @@ public class MenuJobTests
         ToMenu(SaveWithNoFuel());
         MenuButton("survivalButton").Press();
         Until("SurvivalStartState");
-        var start = Screen<RunStartScreen>().Button("startButton");
-        start.Press();
-        start.Press();
+        PressStart();
         var screen = Screen<OutOfFuelScreen>();
         var states = (VisualStateMachine)screen.Get("visualStateMachine");
         Assert.Equal("out-of-fuel", states.CurrentStateId);
@@ -94,8 +91,6 @@ public class MenuJobTests
     });
 
     static AnimatedButton MenuButton(string field) => Screen<MenuScreen>().Button(field);
-
-    static string Text(Component screen, string field) => ((TextMeshProUGUI)screen.Get(field)).text;
 
     // The Survivor save (survival unlocked) of a player who has just spent all the fuel (full
     // again in 2.5 hours: the fuel is kept as a time), in a folder of its own (Start takes a

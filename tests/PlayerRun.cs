@@ -125,6 +125,15 @@ public static class PlayerRun
     /// <summary>A tap on the back button.</summary>
     public static void Back() => Screen<BackScreen>().Button("backButton").Press();
 
+    /// <summary>The run-start screen's start: the first tap opens the plane slider, the second starts.</summary>
+    public static void PressStart()
+    {
+        Screen<RunStartScreen>().Button("startButton").Press();
+        Screen<RunStartScreen>().Button("startButton").Press();
+    }
+
+    public static string Text(Component screen, string field) => ((TMPro.TMP_Text)screen.Get(field)).text;
+
     /// <summary>Types the name in the register popup, submits it and continues.</summary>
     public static void Register(string name)
     {

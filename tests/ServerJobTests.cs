@@ -34,15 +34,15 @@ public class ServerJobTests
         Back();
         Until("CompetitiveStartState");
 
-        StartRun();
+        PressStart();
         Until("CompetitiveSearchingState");
         Assert.True(Screen<CompetitiveSearchingScreen>().IsShowing);
         // No opponent: the match is the solo run, three rounds.
         int coins = Persistence.Coins;
         Round();
-        StartRun();
+        PressStart();
         Round();
-        StartRun();
+        PressStart();
         Round();
         var roundEnd = Screen<CompetitiveRoundEndScreen>();
         Assert.True(roundEnd.IsShowing);
@@ -60,13 +60,6 @@ public class ServerJobTests
         Until("CompetitiveStartState");
         AssertClean();
     });
-
-    // The run-start screen's start (the first tap opens the plane slider).
-    static void StartRun()
-    {
-        Screen<RunStartScreen>().Button("startButton").Press();
-        Screen<RunStartScreen>().Button("startButton").Press();
-    }
 
     // A round as a finger flies it: the throttle, every fire splashed, the finish, the round end.
     static void Round()
@@ -119,5 +112,4 @@ public class ServerJobTests
         AssertClean();
     });
 
-    static string Text(Component screen, string field) => ((TMP_Text)screen.Get(field)).text;
 }

@@ -121,9 +121,7 @@ public class SurvivalJobTests
     {
         if (fromTitle)
             ToSurvivalStart();
-        var start = Screen<RunStartScreen>().Button("startButton");
-        start.Press();
-        start.Press();
+        PressStart();
         Until("SurvivalGameplayState");
         Input.SetButton("Accelerate", true);
         Frames(60);
