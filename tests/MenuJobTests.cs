@@ -49,7 +49,9 @@ public class MenuJobTests
     {
         ToMenu("Returning");
         var alert = Screen<AlertScreen>();
-        Assert.True(((List<GameObject>)Screen<MenuScreen>().Get("survivalLockedVisuals"))[0].activeSelf);
+        // The modes' own buttons hide with their unlocked visuals: a finger finds only the locked ones.
+        Assert.ThrowsAny<Xunit.Sdk.XunitException>(() => MenuButton("survivalButton").Press());
+        Assert.False(MenuButton("competitiveButton").gameObject.activeInHierarchy);
         MenuButton("lockedSurvivalButton").Press();
         Assert.Equal("Survival is locked", Text(alert, "titleText"));
         Assert.Equal("Collect 3 stars in the levels to unlock survival.", Text(alert, "infoText"));

@@ -105,10 +105,17 @@ public static class PlayerRun
         Frames(1);
     }
 
+    /// <summary>A part that a finger reaches: it touches only what shows.</summary>
+    public static T Shown<T>(T part) where T : Component
+    {
+        Assert.True(part.gameObject.activeInHierarchy, part.name + " is hidden");
+        return part;
+    }
+
     /// <summary>A tap on the button, then the frames its press animation takes.</summary>
     public static void Press(this AnimatedButton button)
     {
-        button.Tap();
+        Shown(button).Tap();
         Frames(30);
     }
 
@@ -138,7 +145,7 @@ public static class PlayerRun
     public static void Register(string name)
     {
         var register = Screen<RegisterScreen>();
-        ((TMPro.TMP_InputField)register.Get("displayNameInputField")).text = name;
+        Shown((TMPro.TMP_InputField)register.Get("displayNameInputField")).text = name;
         register.Button("submitButton").Press();
         Frames(60);
         register.Button("continueButton").Press();

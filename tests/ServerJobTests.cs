@@ -103,7 +103,7 @@ public class ServerJobTests
         Screen<ProfileScreen>().Button("titleButton").Press();
         Until("ProfileEditState");
         ((AnimatedButton)Screen<ProfileScreen>().ProfileWidget.Get("editUsernameButton").Get("button")).Press();
-        ((TMP_InputField)Screen<RegisterScreen>().Get("displayNameInputField")).text = "Maverick";
+        Shown((TMP_InputField)Screen<RegisterScreen>().Get("displayNameInputField")).text = "Maverick";
         Screen<RegisterScreen>().Button("submitButton").Press();
         Frames(60);
         Assert.Equal("rename-success", ((VisualStateMachine)Screen<RegisterScreen>().Get("visualStateMachine")).CurrentStateId);

@@ -55,8 +55,8 @@ public class SettingsJobTests
         Tap(Widget<SettingsButton>(page, "settings-controls-settings-button"));
         Until("ControlsSettingsState");
         var controls = Screen<ControlsSettingsScreen>();
-        ((UnityEngine.UI.Slider)controls.Get("sizeSlider")).value = 1f;
-        ((UnityEngine.UI.Slider)controls.Get("spacingSlider")).value = 0.5f;
+        Shown((UnityEngine.UI.Slider)controls.Get("sizeSlider")).value = 1f;
+        Shown((UnityEngine.UI.Slider)controls.Get("spacingSlider")).value = 0.5f;
         Assert.Equal(350, PlayerPrefs.GetInt("GameButtonSize"));
         Assert.Equal(95, PlayerPrefs.GetInt("GameButtonSpacing"));
         controls.Button("sizeResetButton").Press();

@@ -263,6 +263,9 @@ namespace UnityEngine
                 // "." is the object being read itself: its component of the field's type.
                 if (token.Type == Newtonsoft.Json.Linq.JTokenType.String && (string)token == ".")
                     return Blanks.Own(objectType);
+                // "./a/b" is a part of it: the part named b in the part named a.
+                if (token.Type == Newtonsoft.Json.Linq.JTokenType.String && ((string)token).StartsWith("./"))
+                    return Blanks.Part(((string)token).Substring(2), objectType);
                 return token.Type == Newtonsoft.Json.Linq.JTokenType.String ? Resources.Load((string)token, objectType) : null;
             }
         }

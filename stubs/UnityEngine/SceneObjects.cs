@@ -66,8 +66,8 @@ namespace UnityEngine
         {
             Blanks.ReadParts(component.gameObject, true, () =>
             {
-                UnitySerialization.Populate(json, component, true);
                 Blanks.AddChildren(Newtonsoft.Json.Linq.JObject.Parse(json));
+                UnitySerialization.Populate(json, component, true);
             });
         }
     }
@@ -124,7 +124,8 @@ namespace UnityEngine
         {
             if (prefabOwner == null || type == null || !typeof(Component).IsAssignableFrom(type))
                 return null;
-            var child = new GameObject(type.Name);
+            // "m_Name" names the part's object, so that a reference may find it (Part).
+            var child = new GameObject((string)json["m_Name"] ?? type.Name);
             child.AddComponent<RectTransform>();
             child.transform.SetParent(prefabOwner.transform, false);
             // "m_IsActive": false holds the part inactive, as a scene or prefab holds a template.
@@ -133,8 +134,8 @@ namespace UnityEngine
             var component = AddComponent(child, type);
             ReadParts(child, sceneParts, () =>
             {
-                UnitySerialization.Populate(json.ToString(), component, true);
                 AddChildren(json);
+                UnitySerialization.Populate(json.ToString(), component, true);
                 foreach (var c in child.GetComponents<Component>())
                     Fill(c, child, null, 1, sceneParts);
             });
@@ -151,6 +152,16 @@ namespace UnityEngine
             if (type == typeof(GameObject))
                 return prefabOwner;
             return prefabOwner.GetComponent(type) ?? AddComponent(prefabOwner, type);
+        }
+
+        /// <summary>A part of the object being read at the path of names ("a/b": the part b in the
+        /// part a), written before the reference: its object, or its component of the type.</summary>
+        internal static Object Part(string path, Type type)
+        {
+            var found = prefabOwner?.transform.Find(path);
+            if (found == null)
+                return null;
+            return type == typeof(GameObject) ? found.gameObject : found.GetComponent(type);
         }
 
         /// <summary>The parts listed under "m_Children" in a prefab file (each {"m_Script": ...,

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Transform and RectTransform: the parent and child hierarchy,
 // sibling order, local and world position, rotation and scale.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -193,12 +194,17 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
+        /// <summary>The child of that name; a path "a/b" goes down through children by name.</summary>
         public Transform Find(string n)
         {
-            foreach (var c in children)
-                if (c.name == n)
-                    return c;
-            return null;
+            var t = this;
+            foreach (var step in n.Split('/'))
+            {
+                t = t.children.FirstOrDefault(c => c.name == step);
+                if (t == null)
+                    return null;
+            }
+            return t;
         }
 
         public bool IsChildOf(Transform p)
