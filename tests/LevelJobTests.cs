@@ -18,6 +18,12 @@ public class LevelJobTests
         Assert.Equal(fuel - 1, Persistence.GetFuel(), 2);
         var timerTexts = (TMPro.TextMeshProUGUI[])Screen<TimerScreen>().Get("timerWidget").Get("timerTexts");
         Assert.Equal(StringHelper.GetTimerText(LevelRunData.Instance.RunDuration), timerTexts[0].text);
+        // The chunks' ground runs end to end from the spawn to the finish chunk, 500 m on.
+        var level = Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
+        var chunks = level.MainSection.ChunkSpawners.Select(s => s.GetSpawnedLevelChunk()).ToList();
+        Assert.Equal(level.GetSpawnPosition().x, chunks[0].AnchorLeft.x);
+        Assert.All(chunks.Zip(chunks.Skip(1)), pair => Assert.Equal(pair.First.AnchorRight, pair.Second.AnchorLeft));
+        Assert.Equal(level.StartFinishDistance, level.GetFinishPositionX());
         FlushAndFinish();
 
         var screen = Screen<LevelScoreScreen>();

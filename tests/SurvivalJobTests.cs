@@ -186,7 +186,7 @@ public class SurvivalJobTests
     internal static Collider2D GroundUnderPlane()
     {
         float x = PlaneController.Instance.transform.position.x;
-        return Object.FindObjectsOfType<Surface>().First(g => g.transform.position.x <= x && x < g.transform.position.x + 40).GetComponent<Collider2D>();
+        return Object.FindObjectsOfType<LevelChunk>().First(c => c.AnchorLeft.x <= x && x < c.AnchorRight.x).GetComponentInChildren<Surface>().GetComponent<Collider2D>();
     }
 
     internal static Collider2D PlaneCollider() => Object.FindObjectOfType<PlanePhysics>().GetComponentsInChildren<PolygonCollider2D>().First();
