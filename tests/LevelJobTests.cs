@@ -12,6 +12,7 @@ public class LevelJobTests
     public void AFinishedLevelScoresAndItsNextRunPlaysTheGhost() => InFreshGame(() =>
     {
         ToLevelInfo("TimeTrials", 0);
+        Assert.Equal("500 m", Text(Screen<LevelInfoScreen>().Get("levelInfoMetadata") as Component, "distanceText"));
         float fuel = Persistence.GetFuel();
         int coins = Persistence.Coins;
         Play();

@@ -8,7 +8,7 @@
 //            component's serialized fields, with "m_Script" naming its class. A reference to a
 //            part of the prefab is written inline, as an object with its own "m_Script" and fields
 //            (a child object with that component); "m_Children" lists more parts the same way;
-//            "m_IsActive": false in a part holds it inactive; "m_Components" lists more components
+//            "m_IsActive": false in a part holds it inactive, "m_LocalPosition" places it; "m_Components" lists more components
 //            of the same object, "m_Layer" names its layer, "m_Name" names its object, a reference
 //            written "." is the object itself (its component of the field's type), and one written
 //            "./a/b" is the part named b inside the part named a, written before it (the parts

@@ -131,6 +131,9 @@ namespace UnityEngine
             // "m_IsActive": false holds the part inactive, as a scene or prefab holds a template.
             if ((bool?)json["m_IsActive"] == false)
                 child.activeSelfValue = false;
+            // "m_LocalPosition" places it in its parent, as the prefab saved it.
+            if (json["m_LocalPosition"] is Newtonsoft.Json.Linq.JObject at)
+                child.transform.localPosition = new Vector3((float?)at["x"] ?? 0, (float?)at["y"] ?? 0, (float?)at["z"] ?? 0);
             var component = AddComponent(child, type);
             ReadParts(child, sceneParts, () =>
             {
