@@ -90,6 +90,7 @@ public class LevelJobTests
         Play();
         Screen<PauseButtonScreen>().Button("pauseButton").Press();
         Until("PauseState");
+        Shown(Screen<PauseScreen>().Button("retryButton"));
         Screen<PauseScreen>().Button("continueButton").Press();
         Until("LevelGameplayState");
         Frames(30);

@@ -95,6 +95,7 @@ public class SurvivalJobTests
         Screen<PauseButtonScreen>().Button("pauseButton").Press();
         Until("PauseState");
         Assert.Equal(0, Time.timeScale);
+        Assert.False(Screen<PauseScreen>().Button("retryButton").gameObject.activeInHierarchy);
         Screen<PauseScreen>().Button("continueButton").Press();
         Until("SurvivalGameplayState");
         float x = PlaneController.Instance.transform.position.x;
