@@ -79,6 +79,7 @@ public class MenuJobTests
         Assert.Equal("out-of-fuel", states.CurrentStateId);
         screen.Button("adButton").Press();
         Assert.Equal("loading", states.CurrentStateId);
+        Assert.False(screen.Button("adButton").gameObject.activeInHierarchy);
         Frames(60);
         Assert.Equal("failed", states.CurrentStateId);
         IronSource.Agent.StandInAdAvailable = true;
