@@ -42,8 +42,8 @@ public class PlaneSelectJobTests
         OpenPlaneSelect("Returning");
         var screen = Screen<PlaneSelectScreen>();
         Plane hornet = TapPlane("plane-hornet");
-        Assert.False(((GameObject)screen.Get("buyButtonContainer")).activeSelf);
-        Assert.False(((GameObject)screen.Get("selectButtonContainer")).activeSelf);
+        Assert.False(screen.Button("buyButton").gameObject.activeInHierarchy);
+        Assert.False(screen.Button("selectButton").gameObject.activeInHierarchy);
 
         Plane scooper = TapPlane("plane-scooper");
         screen.Button("buyButton").Press();
