@@ -18,10 +18,12 @@ public class ProfileJobTests
         cards.First(card => card.Title.Key == "title-firefighter").Button("selectButton").Press();
         Assert.Equal("title-firefighter", LocalProfileData.Instance.TitleKey);
 
-        cards.First(card => card.Title.Key == "title-veteran").Button("buyButton").Press();
+        var veteran = cards.First(card => card.Title.Key == "title-veteran");
+        veteran.Button("buyButton").Press();
         Screen<RewardScreen>().Button("continueButton").Press();
         Assert.Equal(1500 - 150, Persistence.Coins);
         Assert.True(ProfileTitle.Load("title-veteran").IsUnlocked());
+        Assert.False(veteran.Button("buyButton").gameObject.activeInHierarchy);
 
         Screen<ProfileEditScreen>().Button("overlayButton").Press();
         Until("MenuState");
@@ -40,6 +42,7 @@ public class ProfileJobTests
         Deals()[0].Button("buyButton").Press();
         Screen<RewardScreen>().Button("continueButton").Press();
         Assert.Equal(1500 - 100, Persistence.Coins);
+        Assert.False(Deals()[0].Button("buyButton").gameObject.activeInHierarchy);
         Assert.Equal(new[] { "avatar-pilot", "avatar-smokejumper", "avatar-captain" },
             inventory.Items.Where(item => item.gameObject.activeSelf).Select(item => ((ProfileAvatar)item.Get("avatar")).Key));
         AssertClean();
