@@ -115,6 +115,7 @@ public class LevelJobTests
         var pack = (LevelPack)Screen<LevelSelectScreen>().Get("levelPack");
         int coins = Persistence.Coins;
         Assert.True(coins < Monetization.Instance.GetLevelPackBuyoutPrice(pack));
+        Assert.False(Screen<LevelSelectScreen>().Button("constructPackButton").gameObject.activeInHierarchy);
         Screen<LevelSelectScreen>().Button("buyoutPackButton").Press();
         Assert.True(Screen<OutOfCoinsScreen>().IsShowing);
         Assert.Equal(coins, Persistence.Coins);
