@@ -79,10 +79,12 @@ public class SurvivalJobTests
         widget.Button("getButton").Press();
         IronSource.Agent.StandInAdAvailable = true;
         Frames(2);
+        Assert.False(Screen<UpgradeInfoScreen>().Button("deactivateButton").gameObject.activeInHierarchy);
         Screen<UpgradeInfoScreen>().Button("activateButton").Press();
         Frames(60);
         ContinuePending();
         Assert.True(widget.Upgrade.IsActive());
+        Assert.False(widget.Button("getButton").gameObject.activeInHierarchy);
         StartRun(false);
         Assert.Equal(2, PlaneController.Instance.WaterTank.AmmoCount);
         AssertClean();
