@@ -156,7 +156,7 @@ public static class PlayerRun
     {
         Frames(60);
         Assert.True(Screen<PendingScreen>().IsShowing);
-        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons"))[0].Press();
+        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons")).First(b => b.gameObject.activeInHierarchy).Press();
     }
 
     /// <summary>No exception or error was logged.</summary>
