@@ -19,6 +19,7 @@ public class RewardJobTests
         Frames(90);
         ContinuePending();
         Assert.Equal(80, report.CoinReward);
+        Assert.False(report.Button("adButton").gameObject.activeInHierarchy);
         report.Button("continueButton").Press();
         Until("MenuState");
         Assert.Equal(80, Persistence.Coins);
@@ -35,10 +36,11 @@ public class RewardJobTests
         var report = Screen<ReportRewardScreen>();
         report.Button("adButton").Press();
         Screen<DoubleCoinsScreen>().Button("adButton").Press();
-        Frames(90);
         var pending = Screen<PendingScreen>();
+        Assert.DoesNotContain((System.Collections.Generic.List<AnimatedButton>)pending.Get("continueButtons"), b => b.gameObject.activeInHierarchy);
+        Frames(90);
         Assert.True(((GameObject)pending.Get("failedState").Get("VisualsContainer")).activeSelf);
-        ((System.Collections.Generic.List<AnimatedButton>)pending.Get("continueButtons"))[0].Press();
+        ContinuePending();
         Assert.False(pending.gameObject.activeSelf);
         report.Button("continueButton").Press();
         Until("MenuState");
