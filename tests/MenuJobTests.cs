@@ -55,6 +55,7 @@ public class MenuJobTests
         MenuButton("lockedSurvivalButton").Press();
         Assert.Equal("Survival is locked", Text(alert, "titleText"));
         Assert.Equal("Collect 3 stars in the levels to unlock survival.", Text(alert, "infoText"));
+        Assert.DoesNotContain((List<AnimatedButton>)alert.Get("mainButtons"), b => b.gameObject.activeInHierarchy);
         Back();
         Frames(60);
         Assert.False(alert.IsShowing);
