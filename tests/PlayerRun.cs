@@ -141,9 +141,10 @@ public static class PlayerRun
 
     public static string Text(Component screen, string field) => ((TMPro.TMP_Text)screen.Get(field)).text;
 
-    /// <summary>Types the name in the register popup, submits it and continues.</summary>
+    /// <summary>Once the register popup shows its form, types the name, submits it and continues.</summary>
     public static void Register(string name)
     {
+        Frames(60);
         var register = Screen<RegisterScreen>();
         Shown((TMPro.TMP_InputField)register.Get("displayNameInputField")).text = name;
         register.Button("submitButton").Press();

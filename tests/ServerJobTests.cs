@@ -17,6 +17,7 @@ public class ServerJobTests
         var register = Screen<RegisterScreen>();
         register.Button("submitButton").Press();
         Assert.Equal("Your name needs at least 3 characters", Text(register, "displayNameWarningText"));
+        Assert.False(register.Button("continueButton").gameObject.activeInHierarchy);
         Register("Ace");
         Until("CompetitiveStartState");
         Assert.Equal("Ace", Persistence.DisplayName);
@@ -81,7 +82,6 @@ public class ServerJobTests
         {
             ToMenu("Competitor");
             Screen<MenuScreen>().Button("competitiveButton").Press();
-            Frames(60);
             Register("Ace");
             Until("CompetitiveStartState");
         });
