@@ -59,7 +59,7 @@ public class ServicesTests : GameDataTest
     }
 
     [Fact]
-    public void CloudSaveErrorsLeaveTheLocalSaveAsItWas()
+    public void ALoadFromACloudWithNoSaveLeavesTheLocalSaveAsItWas()
     {
         Authentication.Initialize();
         Engine.RunFrames(3, 0.02f);
@@ -68,14 +68,12 @@ public class ServicesTests : GameDataTest
         Persistence.Coins = 4321;
         var stamp = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
         Persistence.Timestamp = stamp;
-        bool? loaded = null, synced = null;
+        bool? loaded = null;
 
         CloudSave.LoadFromCloud(ok => loaded = ok);
-        CloudSave.Synchronise(ok => synced = ok);
         Engine.RunFrames(5, 0.02f);
 
         Assert.False(loaded);
-        Assert.False(synced);
         Assert.Equal(4321, Persistence.Coins);
         Assert.Equal(stamp, Persistence.Timestamp.ToUniversalTime());
     }
@@ -119,7 +117,7 @@ public class ServicesTests : GameDataTest
         Assert.Contains(Persistence.GenerateSaveObject().Ints, i => i.Key == "Coins" && i.Value == 500);
     }
 
-    /// <summary>A player signed in with cloud save (Facebook's stand-in never signs anyone in).</summary>
+    /// <summary>A player signed in with cloud save, with no Facebook login.</summary>
     class CloudSignedIn : IAuthenticationService
     {
         public string LocalUserId => "cloud-player";

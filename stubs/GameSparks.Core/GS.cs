@@ -1,17 +1,23 @@
 // Stand-in for the GameSparks SDK's core (GameSparks.Core: GS, GSTypedRequest, GSTypedResponse), a
 // game's server, which is not rebuilt: it serves no game data, keeps no scores and finds no
 // opponents, but answers as a reachable server with no other players. GS.Available is true once a
-// device authentication has answered. Device authentication answers one user id per device and the
-// display name last set for it (by this request or ChangeUserDetailsRequest, which answers success),
-// both kept across starts in GameSparksDevice.json beside the save (Application.persistentDataPath).
+// login (device or Facebook) has answered. Device authentication answers one user id per device
+// and the display name last set for it (by this request or ChangeUserDetailsRequest, which answers
+// success), both kept across starts in GameSparksDevice.json beside the save
+// (Application.persistentDataPath).
+// FacebookConnectRequest answers the same once the Facebook stand-in let a login through (the
+// request carries that login's access token; a device with no name takes the Facebook user's), and
+// an error with any other token. The player's last cloud save is kept in GameSparksCloud.json
+// beside the save, with the device's user id and name: SET_SAVE stores it (attribute "SAVE") and
+// answers empty script data; GET_SAVE_METADATA answers its "Metadata" as scriptData "metadata"
+// (none before the first save); GET_SAVE answers it as scriptData "save" (an error before then).
 // Log events: GET_SERVER_TIME answers this machine's time (scriptData "time", ISO 8601 UTC);
 // FIND_COMPETITIVE_RUN answers no run data (a solo match); SUBMIT_SCORE answers percentage "0" (the
 // only player tops the board); the other submissions, GET_RANK_INFO and GET_COMPETITIVE_RANK answer
 // empty script data (no rank), REDEEM_GIFTS too (no gifts). AroundMeLeaderboardRequest answers the
 // error NO_ENTRY (the player has no rank) with entryCount 0, LeaderboardDataRequest a list with no
-// entries. The save events, the Facebook connection and anything else answer an error (error
-// "timeout"), as an unreachable server would. Requests sent are kept in GS.SentRequests (as JSON)
-// and logged.
+// entries. Anything else answers an error (error "timeout"), as an unreachable server would.
+// Requests sent are kept in GS.SentRequests (as JSON) and logged.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,12 +28,13 @@ namespace GameSparks.Core
     public static class GS
     {
         const string DeviceFile = "GameSparksDevice.json";
+        const string CloudFile = "GameSparksCloud.json";
         static readonly List<string> sent = new List<string>();
 
-        /// <summary>Whether the SDK holds a connection to a server: once a device login answered.</summary>
+        /// <summary>Whether the SDK holds a connection to a server: once a login answered.</summary>
         public static bool Available { get; private set; }
 
-        /// <summary>True after a device authentication answered, until Reset.</summary>
+        /// <summary>True after a device login or Facebook connection answered, until Reset.</summary>
         public static bool Authenticated { get; private set; }
 
         /// <summary>The requests sent so far, as the JSON the SDK would send.</summary>
@@ -47,8 +54,19 @@ namespace GameSparks.Core
             string folder = UnityEngine.Application.persistentDataPath;
             string path = Path.Combine(folder, DeviceFile);
             var device = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+            string cloudPath = Path.Combine(folder, CloudFile);
+            var cloud = File.Exists(cloudPath) ? new GSData(GSData.Parse(File.ReadAllText(cloudPath))) : null;
             switch (kind == ".LogEventRequest" ? request.GetString("eventKey") : kind)
             {
+                case ".FacebookConnectRequest":
+                    // Only the access token of a login that the Facebook stand-in let through.
+                    var token = Facebook.Unity.AccessToken.CurrentAccessToken;
+                    if (token == null || request.GetString("accessToken") != token.TokenString)
+                        break;
+                    // A Facebook account always has a name: the player without one takes it.
+                    if (!device.ContainsKey("displayName"))
+                        device["displayName"] = Facebook.Unity.FB.StandInUserName;
+                    goto case ".DeviceAuthenticationRequest";
                 case ".DeviceAuthenticationRequest":
                     if (!device.ContainsKey("userId"))
                         device["userId"] = Guid.NewGuid().ToString("N").Substring(0, 24);
@@ -78,6 +96,17 @@ namespace GameSparks.Core
                 case "GET_COMPETITIVE_RANK":
                 case "REDEEM_GIFTS":
                     answer["scriptData"] = new GSData();
+                    return new GSData(answer);
+                case "SET_SAVE":
+                    var stored = new Dictionary<string, object> { ["userId"] = device.GetValueOrDefault("userId"), ["displayName"] = device.GetValueOrDefault("displayName"), ["save"] = request.GetGSData("SAVE") };
+                    File.WriteAllText(cloudPath, new GSData(stored).JSON);
+                    answer["scriptData"] = new GSData();
+                    return new GSData(answer);
+                case "GET_SAVE_METADATA":
+                    answer["scriptData"] = new GSData(cloud == null ? new Dictionary<string, object>() : new Dictionary<string, object> { ["metadata"] = cloud.GetGSData("save").GetGSData("Metadata") });
+                    return new GSData(answer);
+                case "GET_SAVE" when cloud != null:
+                    answer["scriptData"] = new GSData(new Dictionary<string, object> { ["save"] = cloud.GetGSData("save") });
                     return new GSData(answer);
                 case ".AroundMeLeaderboardRequest":
                     answer["error"] = new GSData(new Dictionary<string, object> { ["leaderboardShortCode"] = "NO_ENTRY" });
