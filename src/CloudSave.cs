@@ -71,12 +71,12 @@ public static class CloudSave
                 }
 
                 // A missing or null metadata entry is treated as no cloud save: the local one is
-                // uploaded and sync reports failure.
+                // uploaded and sync reports success, so the caller stays connected for the upload.
                 if (!response.ScriptData.ContainsKey("metadata") || response.ScriptData.GetGSData("metadata") == null)
                 {
                     Debug.LogError("CloudSave: Could not find \"metadata\" key in cloud save response, forcing a save to the cloud");
                     SaveToCloud();
-                    onDoneCallback(false);
+                    onDoneCallback(true);
                     return;
                 }
 
