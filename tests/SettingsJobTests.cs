@@ -116,7 +116,7 @@ public class SettingsJobTests
     });
 
     // The menu's settings button, then the tab with the id: its page.
-    static SettingsPage OpenSettings(string save, string tabId)
+    internal static SettingsPage OpenSettings(string save, string tabId)
     {
         ToMenu(save);
         Screen<MenuScreen>().Button("settingsButton").Press();
@@ -127,8 +127,8 @@ public class SettingsJobTests
     }
 
     // The page's toggle or button with that title key.
-    static T Widget<T>(SettingsPage page, string titleKey) where T : Component =>
+    internal static T Widget<T>(SettingsPage page, string titleKey) where T : Component =>
         page.GetComponentsInChildren<T>().Single(w => ((LocalizedTextProUI)w.Get("titleText")).LocalizedText.Keyword == titleKey);
 
-    static void Tap(Component widget) => widget.Button("animatedButton").Press();
+    internal static void Tap(Component widget) => widget.Button("animatedButton").Press();
 }
