@@ -28,17 +28,10 @@ public class CloudSaveJobTests
             Logged.Clear();
             Back();
             Until("MenuState");
-            Screen<MenuScreen>().Button("levelsButton").Press();
-            Until("LevelPackSelectState");
-            Screen<LevelPackSelectScreen>().ActivePageWidget.PackWidgets[0].Button("button").Press();
-            Until("LevelSelectState");
-            Frames(60);
+            LevelJobTests.OpenPack(0);
             Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
             Until("LevelInfoState");
-            PressStart();
-            Until("LevelGameplayState");
-            Input.SetButton("Accelerate", true);
-            Frames(30);
+            LevelJobTests.Play();
             LevelJobTests.FlushAndFinish();
             Assert.True(Persistence.Coins > 0);
             Assert.Equal(Persistence.Coins, (int)Cloud()["Metadata"]["Coins"]);
@@ -90,9 +83,7 @@ public class CloudSaveJobTests
     {
         var conflict = Screen<CloudSaveConflictScreen>();
         Assert.True(conflict.IsShowing);
-        var button = (UnityEngine.UI.Button)((Component)conflict.Get(side)).Get("button");
-        Assert.True(button.gameObject.activeInHierarchy);
-        button.onClick.Invoke();
+        Shown((UnityEngine.UI.Button)((Component)conflict.Get(side)).Get("button")).onClick.Invoke();
         ContinuePending();
         Assert.False(conflict.IsShowing);
     }

@@ -191,6 +191,12 @@ public class LevelJobTests
             Back();
         }
         Until("MenuState");
+        OpenPack(pack);
+    }
+
+    // Menu → levels → a pack.
+    internal static void OpenPack(int pack)
+    {
         Screen<MenuScreen>().Button("levelsButton").Press();
         Until("LevelPackSelectState");
         Screen<LevelPackSelectScreen>().ActivePageWidget.PackWidgets[pack].Button("button").Press();
@@ -199,7 +205,7 @@ public class LevelJobTests
     }
 
     // The run-start screen's start, then the throttle.
-    static void Play()
+    internal static void Play()
     {
         PressStart();
         Until("LevelGameplayState");
