@@ -50,6 +50,7 @@ public class CloudSaveJobTests
             Assert.True(facebook.IsOn);
             Assert.Equal(coins, Persistence.Coins);
             Assert.Equal(3, PlayerPrefs.GetInt("Level Forest-1 Score"));
+            Assert.True(Persistence.IsQuestCompleted(Quest.CompleteIntroduction));
             AssertClean();
         });
         InFreshGame(() =>
