@@ -31,7 +31,7 @@ public class SurvivalJobTests
         Physics2D.FireTriggerEnter(PlaneCollider(), area);
         Until("SurvivalCheckpointState");
         Physics2D.FireTriggerExit(PlaneCollider(), area);
-        Assert.Equal("Landing", Persistence.GetSurvivalCheckpoint().Key);
+        Assert.Equal("DeepForest", Persistence.GetSurvivalCheckpoint().Key);
         Screen<CheckpointActivatedScreen>().Button("continueButton").Press();
         Until("SurvivalGameplayState");
 
@@ -68,6 +68,16 @@ public class SurvivalJobTests
         Assert.Equal(5, Persistence.GetFlushCount());
         Assert.True(Persistence.ExperienceInLevel > 0 || Persistence.ExperienceLevel > 1);
         Assert.Contains(MissionSlot.Slots, m => m.Progress > 0);
+
+        // The next run offers the checkpoint: for an ad it starts at its stage, on a take-off strip.
+        Screen<SurvivalScoreScreen>().Button("continueButton").Press();
+        Until("SurvivalStartState");
+        PressStart();
+        Screen<CheckpointStartScreen>().Button("acceptButton").Press();
+        Until("SurvivalGameplayState");
+        Frames(60);
+        Assert.Equal("DeepForest", Object.FindObjectOfType<SurvivalLevel>().CurrentStage.Key);
+        Assert.Equal("Runway(Clone)", GroundUnderPlane().GetComponentInParent<LevelChunk>().name);
         AssertClean();
     });
 
