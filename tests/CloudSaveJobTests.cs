@@ -29,8 +29,7 @@ public class CloudSaveJobTests
             Back();
             Until("MenuState");
             LevelJobTests.OpenPack(0);
-            Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
-            Until("LevelInfoState");
+            LevelJobTests.OpenFirstLevel();
             LevelJobTests.Play();
             LevelJobTests.FlushAndFinish();
             Assert.True(Persistence.Coins > 0);

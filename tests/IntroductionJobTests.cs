@@ -33,7 +33,7 @@ public class IntroductionJobTests
         FlyUntil(() => PlaneController.Instance.CurrentFlyState == PlaneController.FlyState.Flying ? PlaneController.Instance : null);
         Contact(PlaneCollider(), GroundUnderPlane());
         Until("IntroductionCrashedState");
-        Assert.False(Screen<IntroductionCrashedScreen>().Button("quitButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(Screen<IntroductionCrashedScreen>().Button("quitButton")));
         Screen<IntroductionCrashedScreen>().Button("retryButton").Press();
         Until("SwitchControlsState");
         var controls = Screen<SwitchControlsScreen>();

@@ -42,8 +42,7 @@ public class LevelJobTests
         screen.Button("continueButton").Press();
         Until("LevelSelectState");
         Frames(60);
-        Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
-        Until("LevelInfoState");
+        OpenFirstLevel();
         Play();
         Assert.NotNull(Object.FindObjectOfType<PlaneRunGhost>());
         AssertClean();
@@ -123,7 +122,7 @@ public class LevelJobTests
         var pack = (LevelPack)Screen<LevelSelectScreen>().Get("levelPack");
         int coins = Persistence.Coins;
         Assert.True(coins < Monetization.Instance.GetLevelPackBuyoutPrice(pack));
-        Assert.False(Screen<LevelSelectScreen>().Button("constructPackButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(Screen<LevelSelectScreen>().Button("constructPackButton")));
         Screen<LevelSelectScreen>().Button("buyoutPackButton").Press();
         Assert.True(Screen<OutOfCoinsScreen>().IsShowing);
         Assert.Equal(coins, Persistence.Coins);
@@ -175,6 +174,12 @@ public class LevelJobTests
     static void ToLevelInfo(string save, int pack)
     {
         ToLevelSelect(save, pack);
+        OpenFirstLevel();
+    }
+
+    // Level select → its first level's info.
+    internal static void OpenFirstLevel()
+    {
         Screen<LevelSelectScreen>().GetLevelWidget(0).Button("button").Press();
         Until("LevelInfoState");
     }

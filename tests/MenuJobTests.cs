@@ -51,11 +51,11 @@ public class MenuJobTests
         var alert = Screen<AlertScreen>();
         // The modes' own buttons hide with their unlocked visuals: a finger finds only the locked ones.
         Assert.ThrowsAny<Xunit.Sdk.XunitException>(() => MenuButton("survivalButton").Press());
-        Assert.False(MenuButton("competitiveButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(MenuButton("competitiveButton")));
         MenuButton("lockedSurvivalButton").Press();
         Assert.Equal("Survival is locked", Text(alert, "titleText"));
         Assert.Equal("Collect 3 stars in the levels to unlock survival.", Text(alert, "infoText"));
-        Assert.DoesNotContain((List<AnimatedButton>)alert.Get("mainButtons"), b => b.gameObject.activeInHierarchy);
+        Assert.DoesNotContain((List<AnimatedButton>)alert.Get("mainButtons"), Shows);
         Back();
         Frames(60);
         Assert.False(alert.IsShowing);
@@ -80,7 +80,7 @@ public class MenuJobTests
         Assert.Equal("out-of-fuel", states.CurrentStateId);
         screen.Button("adButton").Press();
         Assert.Equal("loading", states.CurrentStateId);
-        Assert.False(screen.Button("adButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(screen.Button("adButton")));
         Frames(60);
         Assert.Equal("failed", states.CurrentStateId);
         IronSource.Agent.StandInAdAvailable = true;

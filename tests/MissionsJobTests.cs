@@ -36,7 +36,7 @@ public class MissionsJobTests
         MissionSlot.ProcessAll(run);
 
         OpenMissions();
-        Assert.False(((List<AnimatedButton>)Widgets()[0].Get("collectButtons"))[0].gameObject.activeInHierarchy);
+        Assert.False(Shows(((List<AnimatedButton>)Widgets()[0].Get("collectButtons"))[0]));
         foreach (var widget in Widgets().Where(widget => widget.Slot.IsComplete).ToList())
             ((List<AnimatedButton>)widget.Get("collectButtons"))[0].Press();
 

@@ -42,8 +42,8 @@ public class PlaneSelectJobTests
         OpenPlaneSelect("Returning");
         var screen = Screen<PlaneSelectScreen>();
         Plane hornet = TapPlane("plane-hornet");
-        Assert.False(screen.Button("buyButton").gameObject.activeInHierarchy);
-        Assert.False(screen.Button("selectButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(screen.Button("buyButton")));
+        Assert.False(Shows(screen.Button("selectButton")));
 
         Plane scooper = TapPlane("plane-scooper");
         screen.Button("buyButton").Press();

@@ -105,10 +105,13 @@ public static class PlayerRun
         Frames(1);
     }
 
-    /// <summary>A part that a finger reaches: it touches only what shows.</summary>
+    /// <summary>Whether the part shows: a finger touches only what does.</summary>
+    public static bool Shows(Component part) => part.gameObject.activeInHierarchy;
+
+    /// <summary>A part that a finger reaches.</summary>
     public static T Shown<T>(T part) where T : Component
     {
-        Assert.True(part.gameObject.activeInHierarchy, part.name + " is hidden");
+        Assert.True(Shows(part), part.name + " is hidden");
         return part;
     }
 
@@ -157,7 +160,7 @@ public static class PlayerRun
     {
         Frames(60);
         Assert.True(Screen<PendingScreen>().IsShowing);
-        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons")).First(b => b.gameObject.activeInHierarchy).Press();
+        ((List<AnimatedButton>)Screen<PendingScreen>().Get("continueButtons")).First(Shows).Press();
     }
 
     /// <summary>No exception or error was logged.</summary>

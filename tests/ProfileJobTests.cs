@@ -23,7 +23,7 @@ public class ProfileJobTests
         Screen<RewardScreen>().Button("continueButton").Press();
         Assert.Equal(1500 - 150, Persistence.Coins);
         Assert.True(ProfileTitle.Load("title-veteran").IsUnlocked());
-        Assert.False(veteran.Button("buyButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(veteran.Button("buyButton")));
 
         Screen<ProfileEditScreen>().Button("overlayButton").Press();
         Until("MenuState");
@@ -42,7 +42,7 @@ public class ProfileJobTests
         Deals()[0].Button("buyButton").Press();
         Screen<RewardScreen>().Button("continueButton").Press();
         Assert.Equal(1500 - 100, Persistence.Coins);
-        Assert.False(Deals()[0].Button("buyButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(Deals()[0].Button("buyButton")));
         Assert.Equal(new[] { "avatar-pilot", "avatar-smokejumper", "avatar-captain" },
             inventory.Items.Where(item => item.gameObject.activeSelf).Select(item => ((ProfileAvatar)item.Get("avatar")).Key));
         AssertClean();

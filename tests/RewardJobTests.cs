@@ -19,7 +19,7 @@ public class RewardJobTests
         Frames(90);
         ContinuePending();
         Assert.Equal(80, report.CoinReward);
-        Assert.False(report.Button("adButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(report.Button("adButton")));
         report.Button("continueButton").Press();
         Until("MenuState");
         Assert.Equal(80, Persistence.Coins);
@@ -37,7 +37,7 @@ public class RewardJobTests
         report.Button("adButton").Press();
         Screen<DoubleCoinsScreen>().Button("adButton").Press();
         var pending = Screen<PendingScreen>();
-        Assert.DoesNotContain((System.Collections.Generic.List<AnimatedButton>)pending.Get("continueButtons"), b => b.gameObject.activeInHierarchy);
+        Assert.DoesNotContain((System.Collections.Generic.List<AnimatedButton>)pending.Get("continueButtons"), Shows);
         Frames(90);
         Assert.True(((GameObject)pending.Get("failedState").Get("VisualsContainer")).activeSelf);
         ContinuePending();

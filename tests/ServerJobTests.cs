@@ -17,7 +17,7 @@ public class ServerJobTests
         var register = Screen<RegisterScreen>();
         register.Button("submitButton").Press();
         Assert.Equal("Your name needs at least 3 characters", Text(register, "displayNameWarningText"));
-        Assert.False(register.Button("continueButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(register.Button("continueButton")));
         Register("Ace");
         Until("CompetitiveStartState");
         Assert.Equal("Ace", Persistence.DisplayName);

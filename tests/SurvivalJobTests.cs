@@ -89,12 +89,12 @@ public class SurvivalJobTests
         widget.Button("getButton").Press();
         IronSource.Agent.StandInAdAvailable = true;
         Frames(2);
-        Assert.False(Screen<UpgradeInfoScreen>().Button("deactivateButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(Screen<UpgradeInfoScreen>().Button("deactivateButton")));
         Screen<UpgradeInfoScreen>().Button("activateButton").Press();
         Frames(60);
         ContinuePending();
         Assert.True(widget.Upgrade.IsActive());
-        Assert.False(widget.Button("getButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(widget.Button("getButton")));
         StartRun(false);
         Assert.Equal(2, PlaneController.Instance.WaterTank.AmmoCount);
         AssertClean();
@@ -107,7 +107,7 @@ public class SurvivalJobTests
         Screen<PauseButtonScreen>().Button("pauseButton").Press();
         Until("PauseState");
         Assert.Equal(0, Time.timeScale);
-        Assert.False(Screen<PauseScreen>().Button("retryButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(Screen<PauseScreen>().Button("retryButton")));
         Screen<PauseScreen>().Button("continueButton").Press();
         Until("SurvivalGameplayState");
         float x = PlaneController.Instance.transform.position.x;

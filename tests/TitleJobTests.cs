@@ -19,7 +19,7 @@ public class TitleJobTests
         Until("ShopOfferState");
         Back();
         Until("CompetitiveSeasonEndedState");
-        Assert.False(Screen<CompetitiveSeasonEndedScreen>().Button("tapToContinueButton").gameObject.activeInHierarchy);
+        Assert.False(Shows(Screen<CompetitiveSeasonEndedScreen>().Button("tapToContinueButton")));
         Frames(45);
         Screen<CompetitiveSeasonEndedScreen>().Button("tapToContinueButton").Press();
         Until("RewardState");
