@@ -55,7 +55,8 @@ namespace GameSparks.Core
             string path = Path.Combine(folder, DeviceFile);
             var device = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
             string cloudPath = Path.Combine(folder, CloudFile);
-            var cloud = File.Exists(cloudPath) ? new GSData(GSData.Parse(File.ReadAllText(cloudPath))) : null;
+            // The stored cloud save, read only by the requests that answer it.
+            GSData Cloud() => new GSData(GSData.Parse(File.ReadAllText(cloudPath))).GetGSData("save");
             switch (kind == ".LogEventRequest" ? request.GetString("eventKey") : kind)
             {
                 case ".FacebookConnectRequest":
@@ -103,10 +104,10 @@ namespace GameSparks.Core
                     answer["scriptData"] = new GSData();
                     return new GSData(answer);
                 case "GET_SAVE_METADATA":
-                    answer["scriptData"] = new GSData(cloud == null ? new Dictionary<string, object>() : new Dictionary<string, object> { ["metadata"] = cloud.GetGSData("save").GetGSData("Metadata") });
+                    answer["scriptData"] = new GSData(File.Exists(cloudPath) ? new Dictionary<string, object> { ["metadata"] = Cloud().GetGSData("Metadata") } : new Dictionary<string, object>());
                     return new GSData(answer);
-                case "GET_SAVE" when cloud != null:
-                    answer["scriptData"] = new GSData(new Dictionary<string, object> { ["save"] = cloud.GetGSData("save") });
+                case "GET_SAVE" when File.Exists(cloudPath):
+                    answer["scriptData"] = new GSData(new Dictionary<string, object> { ["save"] = Cloud() });
                     return new GSData(answer);
                 case ".AroundMeLeaderboardRequest":
                     answer["error"] = new GSData(new Dictionary<string, object> { ["leaderboardShortCode"] = "NO_ENTRY" });
