@@ -8,11 +8,12 @@
 //            component's serialized fields, with "m_Script" naming its class. A reference to a
 //            part of the prefab is written inline, as an object with its own "m_Script" and fields
 //            (a child object with that component); "m_Children" lists more parts the same way;
-//            "m_IsActive": false in a part holds it inactive, "m_LocalPosition" places it; "m_Components" lists more components
-//            of the same object, "m_Layer" names its layer, "m_Name" names its object, a reference
-//            written "." is the object itself (its component of the field's type), and one written
-//            "./a/b" is the part named b inside the part named a, written before it (the parts
-//            under "m_Children" are made before the fields are read).
+//            "m_IsActive": false in a part holds it inactive, "m_LocalPosition" places it;
+//            "m_Components" lists more components of the same object, "m_Layer" names its layer,
+//            "m_Name" names its object, a reference written "." is the object itself (its
+//            component of the field's type), and one written "./a/b" is the part named b inside
+//            the part named a, written before it (the parts under "m_Children" are made before the
+//            fields are read).
 //            A reference not written is None, as in an asset. It is in no scene and wakes only
 //            when instantiated.
 //   P.txt, P.json, P.xml, P.csv, P.bytes, ...  a TextAsset whose text is the file's contents.
