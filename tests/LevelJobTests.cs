@@ -87,6 +87,42 @@ public class LevelJobTests
         AssertClean();
     });
 
+    /// <summary>Past survival, a third crash in a row offers a plane not owned; its view opens plane
+    /// select on it (its type and metrics), and back goes on to the level's info.</summary>
+    [Fact]
+    public void ThreeCrashesOfferAPlaneWhoseViewGoesOnToTheLevel() => InFreshGame(() =>
+    {
+        ToLevelInfo("SurvivalPlayed", 0);
+        Play();
+        Crash();
+        for (int i = 0; i < 2; i++)
+        {
+            Screen<CrashedScreen>().Button("retryButton").Press();
+            Until("LevelGameplayState");
+            Frames(60);
+            Crash();
+        }
+        Frames(60);
+        var alert = Screen<AlertScreen>();
+        Assert.True(alert.IsShowing);
+        Assert.Equal("Try another plane", Text(alert, "titleText"));
+        Assert.Equal("The Scooper is fast and fills well. Fly it to get through.", Text(alert, "infoText"));
+        ((System.Collections.Generic.List<AnimatedButton>)alert.Get("mainButtons"))[0].Press();
+
+        Until("PlaneSelectState");
+        var screen = Screen<PlaneSelectScreen>();
+        Plane scooper = ((PlaneIconScroll)screen.Get("planeIconScroll")).CenteredPlane;
+        Assert.Equal("plane-scooper", scooper.Title.Keyword);
+        Assert.False(scooper.IsUnlocked());
+        Assert.Equal("All-round", Text(screen, "planeTypeText"));
+        var metrics = ((System.Collections.Generic.List<PlaneMetricWidget>)screen.Get("metricWidgets")).Select(m => Text(m, "valueText"));
+        Assert.Equal(new[] { "20", "0", "100" }, metrics);
+        Back();
+        Until("LevelInfoState");
+        Assert.Equal("Forest 1", Text(Screen<LevelInfoScreen>(), "levelTitleText"));
+        AssertClean();
+    });
+
     /// <summary>Pause continues the run, or goes back to level select; back from there goes to pack
     /// select and the menu.</summary>
     [Fact]
