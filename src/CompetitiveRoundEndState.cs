@@ -111,10 +111,10 @@ public class CompetitiveRoundEndState : AbstractStateWithData<CompetitiveRoundEn
 			removeBackListener, removeBackListener,
 			"Forfeit", () =>
 			{
+				Analytics.Service.DispatchMatchForfeit(stateData.RunData);
 				// A forfeit settles the match as ended and fills previousTotalStars before going
 				// on to promotion.
 				Competitive.ProcessMatchEnd(stateData.RunData, out previousTotalStars, true);
-				Analytics.Service.DispatchMatchForfeit(stateData.RunData);
 				ContinueToPromotion();
 			});
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -59,6 +60,14 @@ public class ServerJobTests
         Assert.Equal(coins + 10, Persistence.Coins);
         promotion.Button("tapToContinueButton").Press();
         Until("CompetitiveStartState");
+
+        // A forfeit after the next match's first round is sent with that round.
+        PressStart();
+        Round();
+        Back();
+        Screen<AlertScreen>().Button("otherButton").Press();
+        Until("CompetitivePromotionState");
+        Assert.Equal(0, DeltaDNA.DDNA.Instance.RecordedEvents.Single(e => e.Key == "matchForfeit").Value["matchRound"]);
         AssertClean();
     });
 
