@@ -131,15 +131,33 @@ public class LevelJobTests
         AssertClean();
     });
 
-    /// <summary>While time trials are locked the leaderboard is refused with an alert.</summary>
+    /// <summary>While time trials are locked the leaderboard is refused with an alert; a plane not
+    /// owned, chosen in the run-start slider, is refused with an alert whose View opens plane select
+    /// on it.</summary>
     [Fact]
-    public void TheLeaderboardIsRefusedWhileTimeTrialsAreLocked() => InFreshGame(() =>
+    public void TheLeaderboardAndAPlaneNotOwnedAreRefusedWithAlerts() => InFreshGame(() =>
     {
         ToLevelInfo("Returning", 0);
         Screen<LevelInfoScreen>().Button("leaderboardLockedButton").Press();
-        Assert.True(Screen<AlertScreen>().IsShowing);
+        var alert = Screen<AlertScreen>();
+        Assert.True(alert.IsShowing);
         Frames(30);
         Assert.Equal("LevelInfoState", State);
+        Back();
+        Frames(60);
+
+        var runStart = Screen<RunStartScreen>();
+        runStart.Button("startButton").Press();
+        var scooper = ((System.Collections.Generic.List<RunStartPlane>)runStart.Get("planes")).Single(p => p.Plane.Title.Keyword == "plane-scooper");
+        scooper.Button("planeButton").Press();
+        runStart.Button("startButton").Press();
+        Assert.Equal("Plane locked", Text(alert, "titleText"));
+        Assert.Equal("You don't have this plane yet. View it to see how to get it.", Text(alert, "infoText"));
+        Assert.Equal("View", ((System.Collections.Generic.List<TMPro.TextMeshProUGUI>)alert.Get("mainButtonTexts"))[0].text);
+        ((System.Collections.Generic.List<AnimatedButton>)alert.Get("mainButtons")).First(Shows).Press();
+        Until("PlaneSelectState");
+        Frames(60);
+        Assert.Same(scooper.Plane, ((PlaneIconScroll)Screen<PlaneSelectScreen>().Get("planeIconScroll")).CenteredPlane);
         AssertClean();
     });
 
