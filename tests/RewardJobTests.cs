@@ -61,6 +61,8 @@ public class RewardJobTests
         Assert.Equal(0f, Persistence.GetFuel(true));
         screen.Button("continueButton").Press();
         Assert.Equal("Tank refuelled", Shown());
+        Frames(1);
+        Assert.Equal("+5 fuel", ((Component)screen.Get("rewardWidget").Get("infoText")).GetComponent<TMPro.TMP_Text>().text);
         Assert.Equal(5f, Persistence.GetFuel(true));
         screen.Button("continueButton").Press();
         Assert.Equal("Competitive mode", Shown());
