@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 using static PlayerRun;
 
@@ -50,6 +51,29 @@ public class PlaneSelectJobTests
         Assert.True(Screen<OutOfCoinsScreen>().IsShowing);
         Assert.False(scooper.IsUnlocked());
         Assert.False(hornet.IsUnlocked());
+        AssertClean();
+    });
+
+    [Fact]
+    public void TheStarterPackPlanesInfoOffersTheStarterPackWhichGrantsItOnlyOncePaid() => InFreshGame(() =>
+    {
+        OpenPlaneSelect("Returning");
+        Plane pelican = TapPlane("plane-pelican");
+        Screen<PlaneSelectScreen>().Button("infoButton").Press();
+        ShopJobTests.Offered().Button("button").Press();
+        ContinuePending();
+        Assert.False(pelican.IsUnlocked());
+        Assert.Equal(0, Persistence.Coins);
+
+        StandardPurchasingModule.Instance().useFakeStoreAlways = true;
+        Screen<PlaneSelectScreen>().Button("infoButton").Press();
+        ShopJobTests.Offered().Button("button").Press();
+        ContinuePending();
+        Screen<RewardScreen>().Button("continueButton").Press();
+        Assert.True(pelican.IsUnlocked());
+        Assert.Same(pelican, Persistence.SelectedPlane);
+        Assert.Equal(Monetization.Instance.ShopStarterPackCoinReward, Persistence.Coins);
+        Assert.Equal(Monetization.Instance.InitialFuelMax + Monetization.Instance.ShopStarterPackFuelMaxReward, Persistence.GetFuel(true), 1);
         AssertClean();
     });
 

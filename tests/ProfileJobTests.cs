@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Purchasing;
 using Xunit;
 using static PlayerRun;
 
@@ -11,10 +12,7 @@ public class ProfileJobTests
     public void ChooseAndBuyATitleThenLeave() => InFreshGame(() =>
     {
         ToMenu("Savings");
-        Screen<ProfileScreen>().Button("titleButton").Press();
-        Until("ProfileEditState");
-        Frames(30);
-        var cards = (List<ProfileCustomizationWidget>)Screen<ProfileEditScreen>().Get("customizationWidgets");
+        var cards = OpenTitles();
         cards.First(card => card.Title.Key == "title-firefighter").Button("selectButton").Press();
         Assert.Equal("title-firefighter", LocalProfileData.Instance.TitleKey);
 
@@ -60,6 +58,39 @@ public class ProfileJobTests
         Assert.False(ProfileAvatar.Load("avatar-ace").IsUnlocked());
         AssertClean();
     });
+
+    [Fact]
+    public void TheSubscribersTitleUnlocksOnlyOnceTheSubscriptionIsPaid() => InFreshGame(() =>
+    {
+        ToMenu("Returning");
+        var subscriber = OpenTitles().First(card => card.Title.Key == "title-subscriber");
+        Subscribe(subscriber);
+        Assert.False(ProfileTitle.Load("title-subscriber").IsUnlocked());
+
+        StandardPurchasingModule.Instance().useFakeStoreAlways = true;
+        Subscribe(subscriber);
+        Screen<RewardScreen>().Button("continueButton").Press();
+        subscriber.Button("selectButton").Press();
+        Assert.Equal("title-subscriber", LocalProfileData.Instance.TitleKey);
+        AssertClean();
+    });
+
+    // The card's subscribe, the offer's button, the subscription's buy and the pending popup's continue.
+    static void Subscribe(ProfileCustomizationWidget card)
+    {
+        card.Button("subscribeButton").Press();
+        ShopJobTests.Offered().Button("button").Press();
+        Screen<SubscriptionInfoScreen>().Button("buyButton").Press();
+        ContinuePending();
+    }
+
+    static List<ProfileCustomizationWidget> OpenTitles()
+    {
+        Screen<ProfileScreen>().Button("titleButton").Press();
+        Until("ProfileEditState");
+        Frames(30);
+        return (List<ProfileCustomizationWidget>)Screen<ProfileEditScreen>().Get("customizationWidgets");
+    }
 
     static void OpenAvatars()
     {

@@ -60,6 +60,10 @@ public class ShopJobTests
         OpenShop();
         StandardPurchasingModule.Instance().useFakeStoreAlways = true;
         var buttons = (List<ShopButton>)Screen<ShopScreen>().Get("buttons");
+        var starterPack = buttons[0].GetComponentInChildren<StarterPackWidget>();
+        Assert.Equal(new[] { "1000 coins", "+5 fuel tank size" }, new[] { Text(starterPack, "coinsText"), Text(starterPack, "fuelText") });
+        // The store stand-in answers no price.
+        Assert.Equal(" per month", Text(buttons[4], "subscriptionPriceText"));
         Buy(1, buttons[1]);
         Buy(1, buttons[2]);
         Buy(1, buttons[3]);
@@ -70,7 +74,14 @@ public class ShopJobTests
         buttons[4].Button("button").Press();
         Screen<SubscriptionInfoScreen>().Button("buyButton").Press();
         ContinuePending();
+        Assert.Equal("Renews on" + System.DateTime.UtcNow.AddMonths(1).ToString(" MMM d, yyyy"), Text(buttons[4], "subscriptionPriceText"));
+        buttons[4].Button("button").Press();
+        Assert.False(Screen<SubscriptionInfoScreen>().IsShowing);
         Buy(0, buttons[0]);
+        Until("RewardState");
+        // The rewards: the starter pack's plane, then the subscriber's title.
+        Screen<RewardScreen>().Button("continueButton").Press();
+        Screen<RewardScreen>().Button("continueButton").Press();
         Until("MenuState");
 
         // A product is granted only once its receipt is validated (InAppPurchases.ProcessPurchase).
@@ -104,9 +115,9 @@ public class ShopJobTests
     }
 
     // The offer's button, in the popup's button container.
-    static ShopButton Offered() => ((UnityEngine.Transform)Screen<ShopOfferScreen>().Get("buttonContainer")).GetComponentInChildren<ShopButton>();
+    internal static ShopButton Offered() => ((UnityEngine.Transform)Screen<ShopOfferScreen>().Get("buttonContainer")).GetComponentInChildren<ShopButton>();
 
-    static HorizontalScrollSnap Snap() => (HorizontalScrollSnap)Screen<ShopScreen>().Get("scrollSnap");
+    internal static HorizontalScrollSnap Snap() => (HorizontalScrollSnap)Screen<ShopScreen>().Get("scrollSnap");
 
     static void Tab(int page) => ((List<ShopPageButton>)Screen<ShopScreen>().Get("pagination"))[page].Button("button").Press();
 

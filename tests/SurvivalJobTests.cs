@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 using static PlayerRun;
 
@@ -85,18 +87,38 @@ public class SurvivalJobTests
     public void AnUpgradeActivatedForAnAdAppliesInTheRun() => InFreshGame(() =>
     {
         ToSurvivalStart();
-        var widget = Object.FindObjectsOfType<UpgradeWidget>().First(w => w.Upgrade.name == "ExtraBombs");
-        widget.Button("getButton").Press();
-        IronSource.Agent.StandInAdAvailable = true;
-        Frames(2);
-        Assert.False(Shows(Screen<UpgradeInfoScreen>().Button("deactivateButton")));
-        Screen<UpgradeInfoScreen>().Button("activateButton").Press();
-        Frames(60);
-        ContinuePending();
+        var widget = ActivateForAd("ExtraBombs");
         Assert.True(widget.Upgrade.IsActive());
         Assert.False(Shows(widget.Button("getButton")));
         StartRun(false);
         Assert.Equal(2, PlaneController.Instance.WaterTank.AmmoCount);
+        AssertClean();
+    });
+
+    [Fact]
+    public void AtTheUpgradeLimitTheSubscriptionIsOfferedAndMakesUpgradesFree() => InFreshGame(() =>
+    {
+        ToSurvivalStart();
+        ActivateForAd("ExtraBombs");
+        ActivateForAd("SecondChance");
+        var coolDown = Upgrade("CoolDown");
+        coolDown.Button("getButton").Press();
+        Assert.True(Screen<UpgradesFullScreen>().IsShowing);
+        Assert.False(Screen<UpgradeInfoScreen>().IsShowing);
+
+        StandardPurchasingModule.Instance().useFakeStoreAlways = true;
+        Screen<UpgradesFullScreen>().Button("subscribeButton").Press();
+        Until("ShopState");
+        Assert.Equal(2, ShopJobTests.Snap().CurrentPage);
+        ((List<ShopButton>)Screen<ShopScreen>().Get("buttons"))[4].Button("button").Press();
+        Screen<SubscriptionInfoScreen>().Button("buyButton").Press();
+        ContinuePending();
+        Back();
+        Until("SurvivalStartState");
+        coolDown.Button("getButton").Press();
+        Screen<UpgradeInfoScreen>().Button("activateButton").Press();
+        Assert.False(Screen<PendingScreen>().IsShowing);
+        Assert.True(coolDown.Upgrade.IsActive());
         AssertClean();
     });
 
@@ -120,6 +142,22 @@ public class SurvivalJobTests
         Assert.Equal(1, Time.timeScale);
         AssertClean();
     });
+
+    static UpgradeWidget Upgrade(string name) => Object.FindObjectsOfType<UpgradeWidget>().First(w => w.Upgrade.name == name);
+
+    // A tap on the upgrade, on its activate, and the ad's pending popup's continue once it played.
+    static UpgradeWidget ActivateForAd(string name)
+    {
+        var widget = Upgrade(name);
+        widget.Button("getButton").Press();
+        IronSource.Agent.StandInAdAvailable = true;
+        Frames(2);
+        Assert.False(Shows(Screen<UpgradeInfoScreen>().Button("deactivateButton")));
+        Screen<UpgradeInfoScreen>().Button("activateButton").Press();
+        Frames(60);
+        ContinuePending();
+        return widget;
+    }
 
     // From the title to the survival start screen.
     static void ToSurvivalStart()
