@@ -116,7 +116,7 @@ public class LevelJobTests
         Assert.False(scooper.IsUnlocked());
         Assert.Equal("All-round", Text(screen, "planeTypeText"));
         var metrics = ((System.Collections.Generic.List<PlaneMetricWidget>)screen.Get("metricWidgets")).Select(m => Text(m, "valueText"));
-        Assert.Equal(new[] { "20", "0", "100" }, metrics);
+        Assert.Equal(new[] { "20", "25", "50" }, metrics);
         Back();
         Until("LevelInfoState");
         Assert.Equal("Forest 1", Text(Screen<LevelInfoScreen>(), "levelTitleText"));

@@ -34,6 +34,16 @@ public class PlaneSelectJobTests
         Assert.True(sunset.IsUnlocked());
         Assert.Equal(0, Persistence.Coins);
         Assert.Same(sunset, Persistence.SelectedPlaneSkin);
+
+        // The bought plane flies a level with its own stats.
+        Back();
+        Until("MenuState");
+        LevelJobTests.OpenPack(0);
+        LevelJobTests.OpenFirstLevel();
+        LevelJobTests.Play();
+        var controller = Object.FindObjectOfType<PlaneController>();
+        Assert.Equal("plane-scooper", controller.Plane.Title.Keyword);
+        Assert.Equal(PlaneControllerSettings.Get(null).MaxEngineSpeed + 1, controller.Settings.MaxEngineSpeed);
         AssertClean();
     });
 
