@@ -75,6 +75,43 @@ public class MissionsJobTests
         AssertClean();
     });
 
+    [Fact]
+    public void BoostsUsedInSurvivalRunsCountOnceEach()
+    {
+        // The boosts mission drawn into the first slot, as a survival player's next start finds it.
+        InFreshGame(() =>
+        {
+            ToMenu("Survivor");
+            Persistence.SetMissionType(0, MissionType.Find("ActivateUpgrades"));
+        });
+        InFreshGame(() =>
+        {
+            ToMenu(Again);
+            OpenMissions();
+            Back();
+            Until("MenuState");
+            Screen<MenuScreen>().Button("survivalButton").Press();
+            Until("SurvivalStartState");
+            IronSource.Agent.StandInAdAvailable = true;
+
+            // A run with extra bombs, then one with extra bombs (still active) and cool down.
+            foreach (var upgrade in new[] { "ExtraBombs", "CoolDown" })
+            {
+                UnityEngine.Object.FindObjectsOfType<UpgradeWidget>().First(w => w.Upgrade.name == upgrade).Button("getButton").Press();
+                Screen<UpgradeInfoScreen>().Button("activateButton").Press();
+                ContinuePending();
+                SurvivalJobTests.StartRun(false);
+                SurvivalJobTests.Contact(SurvivalJobTests.PlaneCollider(), SurvivalJobTests.GroundUnderPlane());
+                Until("SurvivalScoreState");
+                Screen<SurvivalScoreScreen>().Button("continueButton").Press();
+                Until("SurvivalStartState");
+            }
+
+            Assert.Equal(2, MissionSlot.Slots.First().Progress);
+            AssertClean();
+        });
+    }
+
     static void OpenMissions()
     {
         Screen<MenuScreen>().Button("missionsButton").Press();

@@ -130,7 +130,7 @@ public class SurvivalJobTests
     }
 
     // From the title (or the survival start screen) to a survival run with the throttle held.
-    static void StartRun(bool fromTitle = true)
+    internal static void StartRun(bool fromTitle = true)
     {
         if (fromTitle)
             ToSurvivalStart();
