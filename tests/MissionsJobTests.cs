@@ -36,6 +36,7 @@ public class MissionsJobTests
         MissionSlot.ProcessAll(run);
 
         OpenMissions();
+        Assert.Equal("Flush fires", ((UnityEngine.Component)Widgets()[0].Get("titleText")).GetComponent<TMPro.TMP_Text>().text);
         Assert.False(Shows(((List<AnimatedButton>)Widgets()[0].Get("collectButtons"))[0]));
         foreach (var widget in Widgets().Where(widget => widget.Slot.IsComplete).ToList())
             ((List<AnimatedButton>)widget.Get("collectButtons"))[0].Press();
