@@ -273,10 +273,13 @@ public class LevelJobTests
         Frames(30);
     }
 
-    // A water bomb's splash on each fire, then the plane through the finish.
+    // The empty tank filled at the level's lake, a water bomb's splash on each fire, then the plane
+    // through the finish.
     internal static void FlushAndFinish()
     {
         var level = Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
+        Assert.Equal(0, PlaneController.Instance.WaterTank.AmmoCount);
+        SurvivalJobTests.Scoop();
         foreach (var fire in level.FiresInInstance)
             Physics2D.FireTriggerEnter(fire.GetComponent<Collider2D>(), Splash());
         Frames(30);
