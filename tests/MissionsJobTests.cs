@@ -36,7 +36,7 @@ public class MissionsJobTests
         MissionSlot.ProcessAll(run);
 
         OpenMissions();
-        Assert.Equal("Flush fires", ((UnityEngine.Component)Widgets()[0].Get("titleText")).GetComponent<TMPro.TMP_Text>().text);
+        Assert.Equal("Flush fires", Text(Widgets()[0], "titleText"));
         Assert.False(Shows(((List<AnimatedButton>)Widgets()[0].Get("collectButtons"))[0]));
         foreach (var widget in Widgets().Where(widget => widget.Slot.IsComplete).ToList())
             ((List<AnimatedButton>)widget.Get("collectButtons"))[0].Press();
@@ -93,14 +93,11 @@ public class MissionsJobTests
             Until("MenuState");
             Screen<MenuScreen>().Button("survivalButton").Press();
             Until("SurvivalStartState");
-            IronSource.Agent.StandInAdAvailable = true;
 
             // A run with extra bombs, then one with extra bombs (still active) and cool down.
             foreach (var upgrade in new[] { "ExtraBombs", "CoolDown" })
             {
-                UnityEngine.Object.FindObjectsOfType<UpgradeWidget>().First(w => w.Upgrade.name == upgrade).Button("getButton").Press();
-                Screen<UpgradeInfoScreen>().Button("activateButton").Press();
-                ContinuePending();
+                SurvivalJobTests.ActivateForAd(upgrade);
                 SurvivalJobTests.StartRun(false);
                 SurvivalJobTests.Contact(SurvivalJobTests.PlaneCollider(), SurvivalJobTests.GroundUnderPlane());
                 Until("SurvivalScoreState");

@@ -142,7 +142,7 @@ public static class PlayerRun
         Screen<RunStartScreen>().Button("startButton").Press();
     }
 
-    public static string Text(Component screen, string field) => ((TMPro.TMP_Text)screen.Get(field)).text;
+    public static string Text(Component screen, string field) => ((Component)screen.Get(field)).GetComponent<TMPro.TMP_Text>().text;
 
     /// <summary>Once the register popup shows its form, types the name, submits it and continues.</summary>
     public static void Register(string name)

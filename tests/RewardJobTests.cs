@@ -62,7 +62,7 @@ public class RewardJobTests
         screen.Button("continueButton").Press();
         Assert.Equal("Tank refuelled", Shown());
         Frames(1);
-        Assert.Equal("+5 fuel", ((Component)screen.Get("rewardWidget").Get("infoText")).GetComponent<TMPro.TMP_Text>().text);
+        Assert.Equal("+5 fuel", Text((Component)screen.Get("rewardWidget"), "infoText"));
         Assert.Equal(5f, Persistence.GetFuel(true));
         screen.Button("continueButton").Press();
         Assert.Equal("Competitive mode", Shown());

@@ -146,7 +146,7 @@ public class SurvivalJobTests
     static UpgradeWidget Upgrade(string name) => Object.FindObjectsOfType<UpgradeWidget>().First(w => w.Upgrade.name == name);
 
     // A tap on the upgrade, on its activate, and the ad's pending popup's continue once it played.
-    static UpgradeWidget ActivateForAd(string name)
+    internal static UpgradeWidget ActivateForAd(string name)
     {
         var widget = Upgrade(name);
         widget.Button("getButton").Press();
