@@ -225,7 +225,7 @@ public class LevelJobTests
     });
 
     // Menu → levels → a pack → its first level → level info.
-    static void ToLevelInfo(string save, int pack)
+    internal static void ToLevelInfo(string save, int pack)
     {
         ToLevelSelect(save, pack);
         OpenFirstLevel();
@@ -280,8 +280,13 @@ public class LevelJobTests
         var level = Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
         Assert.Equal(0, PlaneController.Instance.WaterTank.AmmoCount);
         SurvivalJobTests.Scoop();
-        foreach (var fire in level.FiresInInstance)
-            Physics2D.FireTriggerEnter(fire.GetComponent<Collider2D>(), Splash());
+        foreach (var fire in level.FiresInInstance.OrderBy(f => f.transform.position.x))
+            SurvivalJobTests.Flush(fire);
+        Finish(level);
+    }
+
+    internal static void Finish(Level level)
+    {
         Frames(30);
         var finish = level.GetComponentsInChildren<Collider2D>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Finish"));
         Physics2D.FireTriggerEnter(finish, SurvivalJobTests.PlaneCollider());
@@ -295,7 +300,4 @@ public class LevelJobTests
         Until("CrashedState");
         Frames(60);
     }
-
-    // A water bomb's splash (the water bomb's explosion, with its collider).
-    static Collider2D Splash() => PooledEffect.Play(Resources.Load<WaterBomb>("Other/Components/WaterBomb").Get("explosionPrefab") as WaterBombExplosion, Vector3.zero).GetComponent<Collider2D>();
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DeltaDNA;
+using UnityEngine;
 using Xunit;
 using static PlayerRun;
 
@@ -106,6 +107,42 @@ public class MissionsJobTests
             }
 
             Assert.Equal(2, MissionSlot.Slots.First().Progress);
+            AssertClean();
+        });
+    }
+
+    [Fact]
+    public void ALoopWithABombOverALevelsFireMovesTheAcrobaticFlushMission()
+    {
+        InFreshGame(() =>
+        {
+            ToMenu("Survivor");
+            Persistence.SetMissionType(0, MissionType.Find("AcrobaticFlush"));
+        });
+        InFreshGame(() =>
+        {
+            ToMenu(Again);
+            OpenMissions();
+            Back();
+            Until("MenuState");
+            LevelJobTests.OpenPack(0);
+            LevelJobTests.OpenFirstLevel();
+            LevelJobTests.Play();
+            var level = UnityEngine.Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
+            var fire = level.FiresInInstance.Single();
+            SurvivalJobTests.Scoop();
+
+            // Nose up short of the fire: the plane loops, and drops its bomb in the loop.
+            while (PlaneController.Instance.transform.position.x < fire.transform.position.x - 15)
+                SurvivalJobTests.Fly(10);
+            Input.SetAxis("Steer", -1);
+            for (int i = 0; i < 300 && !PlaneController.Instance.IsInLooping; i++)
+                Frames(1);
+            SurvivalJobTests.Bomb(fire);
+            Input.SetAxis("Steer", 0);
+            LevelJobTests.Finish(level);
+
+            Assert.Equal(1, MissionSlot.Slots.First().Progress);
             AssertClean();
         });
     }

@@ -234,11 +234,9 @@ public class SurvivalJobTests
     }
 
     // The ground of the level chunk under the plane.
-    internal static Collider2D GroundUnderPlane()
-    {
-        float x = PlaneController.Instance.transform.position.x;
-        return Object.FindObjectsOfType<LevelChunk>().First(c => c.AnchorLeft.x <= x && x < c.AnchorRight.x).GetComponentInChildren<Surface>().GetComponent<Collider2D>();
-    }
+    internal static Collider2D GroundUnderPlane() => GroundUnder(PlaneController.Instance.transform.position.x);
+
+    static Collider2D GroundUnder(float x) => Object.FindObjectsOfType<LevelChunk>().First(c => c.AnchorLeft.x <= x && x < c.AnchorRight.x).GetComponentInChildren<Surface>().GetComponent<Collider2D>();
 
     internal static Collider2D PlaneCollider() => Object.FindObjectOfType<PlanePhysics>().GetComponentsInChildren<PolygonCollider2D>().First();
 
@@ -256,16 +254,24 @@ public class SurvivalJobTests
 
     internal static Fire FireAhead() => FlyUntil(() => Fire.ActiveInstances.FirstOrDefault(f => f.gameObject.activeInHierarchy && !f.IsFlushed && f.transform.position.x > PlaneController.Instance.transform.position.x + 20));
 
-    // Over the fire a bomb drops on the ground by it, and its splash puts the fire out.
+    // Over the fire a tap on the drop-bomb button drops a bomb on the ground by it, and its splash puts
+    // the fire out.
     internal static void Flush(Fire fire)
     {
         while (PlaneController.Instance.transform.position.x < fire.transform.position.x - 5)
             Fly(0);
-        Input.SetButton("Bomb", true);
+        Bomb(fire);
+    }
+
+    internal static void Bomb(Fire fire)
+    {
+        Assert.InRange(PlaneController.Instance.transform.position.x - fire.transform.position.x, -10, 10);
+        var bombButton = Shown(((DropBombButton)Screen<PlaneInputScreen>().Get("dropBombButton")).HoldButton).GetComponent<AnimatedButtonMediator>();
+        bombButton.OnPointerDown(null);
         Frames(1);
-        Input.SetButton("Bomb", false);
+        bombButton.OnPointerUp(null);
         var bomb = Object.FindObjectOfType<WaterBomb>();
-        Physics2D.FireTriggerEnter(bomb.GetComponent<Collider2D>(), fire.GetComponentInParent<SurvivalPart>().GetComponentInChildren<Surface>().GetComponent<Collider2D>());
+        Physics2D.FireTriggerEnter(bomb.GetComponent<Collider2D>(), GroundUnder(fire.transform.position.x));
         Frames(1);
         var splash = Object.FindObjectOfType<WaterBombExplosion>();
         Physics2D.FireTriggerEnter(fire.GetComponent<Collider2D>(), splash.GetComponent<Collider2D>());
