@@ -52,13 +52,18 @@ public class MissionsLibrary : ScriptableObject
         Persistence.MissionQueue = missionQueue;
     }
     /// <summary>
-    /// Tops up before removing so index 0 exists, then tops up again and always persists, keeping
-    /// at least SlotCount entries queued.
+    /// Tops up before removing so index 0 exists, and draws the entry that replaces it before it is
+    /// removed, while its type still stands in the queue; then always persists, keeping at least
+    /// SlotCount entries queued.
     /// </summary>
     public static MissionType DequeueMission()
     {
         FillMissionQueueIfNeeded(forcePersistenceUpdate: false);
         var mission = missionQueue[0];
+        if (missionQueue.Count == MissionSlot.SlotCount)
+        {
+            missionQueue.Add(GetRandom());
+        }
         missionQueue.RemoveAt(0);
         FillMissionQueueIfNeeded(forcePersistenceUpdate: true);
         return mission;

@@ -115,6 +115,9 @@ public class SurvivalLevel : AbstractLevel
         CurrentStage.ConstructBehaviours();
         CurrentStage.OnStageContinueRequest += OnStageContinueRequest;
         CurrentStage.NotifyPlaneInRange();
+        // The run's stage from its start, also at a checkpoint start, whose first part lies past
+        // the strip.
+        LevelRunData.Instance.NotifyFlyOverNewStage(startStage);
 
         // Take-off checkpoint is placed before the first content part, so a checkpoint stage
         // starts on a strip.

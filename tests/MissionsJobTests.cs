@@ -48,18 +48,25 @@ public class MissionsJobTests
         AssertClean();
     });
 
+    /// <summary>Each skip gives the slot the queue's next mission; the queue's refill draws no class
+    /// that a slot or the queue holds.</summary>
     [Fact]
     public void SkipByAdGivesTheSlotTheNextMission() => InFreshGame(() =>
     {
         ToMenu("MissionsDue");
         OpenMissions();
-        var next = MissionsLibrary.GetQueuedMission(0);
         IronSource.Agent.StandInAdAvailable = true;
-        Widgets()[0].Button("skipButton").Press();
-        Frames(120);
-        ContinuePending();
+        for (int skip = 0; skip < 20; skip++)
+        {
+            var next = MissionsLibrary.GetQueuedMission(0);
+            Widgets()[0].Button("skipButton").Press();
+            Frames(120);
+            ContinuePending();
 
-        Assert.Same(next, MissionSlot.Slots.First().MissionType);
+            Assert.Same(next, MissionSlot.Slots.First().MissionType);
+            var classes = MissionSlot.Slots.Select(slot => slot.MissionType).Concat(Persistence.MissionQueue).Select(type => type.GetType()).ToList();
+            Assert.Equal(classes.Count, classes.Distinct().Count());
+        }
         AssertClean();
     });
 

@@ -80,6 +80,15 @@ public class SurvivalJobTests
         Frames(60);
         Assert.Equal("DeepForest", Object.FindObjectOfType<SurvivalLevel>().CurrentStage.Key);
         Assert.Equal("Runway(Clone)", GroundUnderPlane().GetComponentInParent<LevelChunk>().name);
+
+        // A crash on the take-off strip ends the run at its stage.
+        Physics2D.FireTriggerEnter(PlaneCollider(), GroundUnderPlane());
+        Until("SurvivalScoreState");
+        Frames(300);
+        Assert.True(Screen<SurvivalScoreScreen>().IsShowing);
+        Assert.Equal("DeepForest", DeltaDNA.DDNA.Instance.RecordedEvents.Last(e => e.Key == "runEnd").Value["resultStage"]);
+        Screen<SurvivalScoreScreen>().Button("continueButton").Press();
+        Until("SurvivalStartState");
         AssertClean();
     });
 
