@@ -20,7 +20,7 @@ public class LevelJobTests
         var timerTexts = (TMPro.TextMeshProUGUI[])Screen<TimerScreen>().Get("timerWidget").Get("timerTexts");
         Assert.Equal(StringHelper.GetTimerText(LevelRunData.Instance.RunDuration), timerTexts[0].text);
         // The chunks' ground runs end to end from the spawn to the finish chunk, 500 m on.
-        var level = Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
+        var level = ActiveLevel();
         var chunks = level.MainSection.ChunkSpawners.Select(s => s.GetSpawnedLevelChunk()).ToList();
         Assert.Equal(level.GetSpawnPosition().x, chunks[0].AnchorLeft.x);
         Assert.All(chunks.Zip(chunks.Skip(1)), pair => Assert.Equal(pair.First.AnchorRight, pair.Second.AnchorLeft));
@@ -225,7 +225,7 @@ public class LevelJobTests
     });
 
     // Menu → levels → a pack → its first level → level info.
-    internal static void ToLevelInfo(string save, int pack)
+    static void ToLevelInfo(string save, int pack)
     {
         ToLevelSelect(save, pack);
         OpenFirstLevel();
@@ -273,17 +273,19 @@ public class LevelJobTests
         Frames(30);
     }
 
-    // The empty tank filled at the level's lake, a water bomb's splash on each fire, then the plane
+    // The empty tank filled at the level's lake, a bomb dropped over each fire, then the plane
     // through the finish.
     internal static void FlushAndFinish()
     {
-        var level = Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
+        var level = ActiveLevel();
         Assert.Equal(0, PlaneController.Instance.WaterTank.AmmoCount);
         SurvivalJobTests.Scoop();
         foreach (var fire in level.FiresInInstance.OrderBy(f => f.transform.position.x))
             SurvivalJobTests.Flush(fire);
         Finish(level);
     }
+
+    internal static Level ActiveLevel() => Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
 
     internal static void Finish(Level level)
     {

@@ -135,7 +135,7 @@ public class MissionsJobTests
             LevelJobTests.OpenPack(0);
             LevelJobTests.OpenFirstLevel();
             LevelJobTests.Play();
-            var level = UnityEngine.Object.FindObjectsOfType<Level>().Single(l => l.gameObject.activeInHierarchy);
+            var level = LevelJobTests.ActiveLevel();
             var fire = level.FiresInInstance.Single();
             SurvivalJobTests.Scoop();
 

@@ -275,10 +275,8 @@ public class SurvivalJobTests
     internal static void Bomb(Fire fire)
     {
         Assert.InRange(PlaneController.Instance.transform.position.x - fire.transform.position.x, -10, 10);
-        var bombButton = Shown(((DropBombButton)Screen<PlaneInputScreen>().Get("dropBombButton")).HoldButton).GetComponent<AnimatedButtonMediator>();
-        bombButton.OnPointerDown(null);
+        Shown(((DropBombButton)Screen<PlaneInputScreen>().Get("dropBombButton")).HoldButton).Tap();
         Frames(1);
-        bombButton.OnPointerUp(null);
         var bomb = Object.FindObjectOfType<WaterBomb>();
         Physics2D.FireTriggerEnter(bomb.GetComponent<Collider2D>(), GroundUnder(fire.transform.position.x));
         Frames(1);

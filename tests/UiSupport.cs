@@ -33,7 +33,7 @@ static class UiSupport
     }
 
     /// <summary>A finger pressing and lifting on the button, as the event system reports it.</summary>
-    public static void Tap(this AnimatedButton button)
+    public static void Tap(this Component button)
     {
         var mediator = button.GetComponent<AnimatedButtonMediator>();
         mediator.OnPointerDown(null);
