@@ -44,6 +44,7 @@ public class AlertScreen : AbstractPopup<AlertScreen>
    private Action onMainButtonClickedCallback;
    private Action onOtherButtonClickedCallback;
    private Action onBackCallback;
+   private readonly Dictionary<Image, Sprite> originalSprites = new Dictionary<Image, Sprite>();
 
    /// <summary>
    /// Button label and callback pairs are optional; passing null for a label hides its layout.
@@ -65,7 +66,22 @@ public class AlertScreen : AbstractPopup<AlertScreen>
          {
             Image image = icon.GameObject.GetComponent<Image>();
             if (image != null)
+            {
+               if (!Instance.originalSprites.ContainsKey(image))
+                  Instance.originalSprites[image] = image.sprite;
                image.sprite = overrideSprite;
+            }
+         }
+      }
+      else
+      {
+         AlertIcon icon = Instance.icons.Find(x => x.Key == iconKey);
+         if (icon != null)
+         {
+            Image image = icon.GameObject.GetComponent<Image>();
+            Sprite original;
+            if (image != null && Instance.originalSprites.TryGetValue(image, out original))
+               image.sprite = original;
          }
       }
 
