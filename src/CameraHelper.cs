@@ -18,6 +18,7 @@ public static class CameraHelper
 		camera.enabled = true;
 
 		// Replace camera values
+		int cullingMask = camera.cullingMask;
 		camera.cullingMask = mask;
 
 		RenderTexture renderTexture = new RenderTexture(width, height, 32);
@@ -34,6 +35,7 @@ public static class CameraHelper
 		RenderTexture.active = null;
 		GameObject.DestroyImmediate(renderTexture);
 		camera.enabled = enabled;
+		camera.cullingMask = cullingMask;
 		// Apply
 		texture.Apply();
 		return texture;
