@@ -12,9 +12,8 @@ public class CaveOpeningLighting : MonoBehaviour
 
         foreach (Renderer renderer in renderers)
         {
-            // These are shared materials, so the colour change affects every renderer that uses
-            // the same material, not just this entrance.
-            foreach (Material mat in renderer.sharedMaterials)
+            // These are per-renderer material instances, so the colour change affects only this entrance.
+            foreach (Material mat in renderer.materials)
             {
                 if (mat == null)
                 {
