@@ -59,6 +59,8 @@ public class Cinematic : MonoBehaviour
         // Done before hiding the skeleton so the coroutine can no longer reactivate it.
         StopAllCoroutines();
         cinematicSkeleton.gameObject.SetActive(false);
+        cinematicCamera.SetActive(false);
+        landscape.gameObject.SetActive(false);
 
         // With skipToGame false the game camera comes back but the plane stays off and the pilot
         // stays hidden.
