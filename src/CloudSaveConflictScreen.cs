@@ -90,6 +90,7 @@ public class CloudSaveConflictScreen : AbstractScreen<CloudSaveConflictScreen>
     private void OnUseCloudClicked()
     {
         // The screen stays open until the load finishes; its result is forwarded to the caller.
+        cloudSaveWidget.OnClicked -= OnUseCloudClicked;
         CloudSave.LoadFromCloud(OnLoadedFromCloud);
     }
 
