@@ -781,6 +781,8 @@ public class DummyCompetitiveService : ICompetitiveService
 				foreach (var round in runData.Rounds)
 				{
 					round.LocalRun.Status = CompetitiveRunData.RunStatus.None;
+					if (round.OpponentRun == null)
+						round.OpponentRun = new CompetitiveRunData.RoundRunData();
 					round.OpponentRun.Status = CompetitiveRunData.RunStatus.None;
 
 					round.OpponentRun.RunRecording = round.LocalRun.RunRecording;
