@@ -46,6 +46,9 @@ public class CompetitiveRoundEndScreen : AbstractScreen<CompetitiveRoundEndScree
 
     CompetitiveRunData runData;
 
+    CompetitiveRunData experienceRunData;
+    int experienceRoundIndex = -1;
+
     #endregion
 
     #region Methods
@@ -99,8 +102,13 @@ public class CompetitiveRoundEndScreen : AbstractScreen<CompetitiveRoundEndScree
         }
 
         // add experience
-        int addedExperience = Experience.CalculateExperience(Experience.RunType.Competitive, !LevelRunData.Instance.IsCrashed);
-        Experience.AddExperience(addedExperience);
+        if (experienceRunData != runData || experienceRoundIndex != runData.CurrentRoundIndex)
+        {
+            experienceRunData = runData;
+            experienceRoundIndex = runData.CurrentRoundIndex;
+            int addedExperience = Experience.CalculateExperience(Experience.RunType.Competitive, !LevelRunData.Instance.IsCrashed);
+            Experience.AddExperience(addedExperience);
+        }
 
         // reset best scores in the start of a new match
         if (runData.CurrentRoundIndex == 0)

@@ -13,6 +13,9 @@ public class CompetitiveRoundEndState : AbstractStateWithData<CompetitiveRoundEn
 
 	private int previousTotalStars;
 
+	private CompetitiveRunData processedRunData;
+	private int processedRoundIndex = -1;
+
 
 	protected override void OnActivate()
 	{
@@ -24,7 +27,14 @@ public class CompetitiveRoundEndState : AbstractStateWithData<CompetitiveRoundEn
 		CompetitiveRoundEndScreen.Instance.Show(Analytics.ScreenCategory.COMPETITIVE, Analytics.ScreenName.ROUND_END);
 		CompetitiveRoundEndScreen.Instance.OnContinue += OnScreenContinue;
 
-		MissionSlot.ProcessAll(LevelRunData.Instance);
+		// A return from plane select or the shop enters this state again for the same round, whose
+		// run the missions have already counted.
+		if (processedRunData != stateData.RunData || processedRoundIndex != stateData.RunData.CurrentRoundIndex)
+		{
+			processedRunData = stateData.RunData;
+			processedRoundIndex = stateData.RunData.CurrentRoundIndex;
+			MissionSlot.ProcessAll(LevelRunData.Instance);
+		}
 
 		if (stateData.RunData.IsComplete)
 		{

@@ -42,6 +42,19 @@ public class ServerJobTests
         // No opponent: the match is the solo run, three rounds.
         int coins = Persistence.Coins;
         Round();
+        // A plane not owned, viewed from the run start, goes to plane select and back to this
+        // round's end, which grants the round's experience only once.
+        int experience = Persistence.ExperienceInLevel;
+        var runStart = Screen<RunStartScreen>();
+        runStart.Button("startButton").Press();
+        ((System.Collections.Generic.List<RunStartPlane>)runStart.Get("planes")).Single(p => p.Plane.Title.Keyword == "plane-scooper").Button("planeButton").Press();
+        runStart.Button("startButton").Press();
+        ((System.Collections.Generic.List<AnimatedButton>)Screen<AlertScreen>().Get("mainButtons")).First(Shows).Press();
+        Until("PlaneSelectState");
+        Back();
+        Until("CompetitiveRoundEndState");
+        Frames(60);
+        Assert.Equal(experience, Persistence.ExperienceInLevel);
         PressStart();
         Round();
         PressStart();
