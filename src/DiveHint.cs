@@ -26,7 +26,7 @@ public class DiveHint : MonoBehaviour
     }
     // Dive angle below horizontal, clamped to 0 to 1 radian; climbing gives a negative atan and
     // clamps to 0.
-    float a = Mathf.Atan(-speed.y / speed.x);
+    float a = Mathf.Atan2(-speed.y, speed.x);
     float angle = Mathf.Clamp01(a);
 
     lineMaterial.SetFloat("_MinAngle", angle);
