@@ -53,6 +53,11 @@ public class DropBombButton : MonoBehaviour
         UpdateFillColors();
     }
 
+    private void OnDestroy()
+    {
+        Theme.OnCurrentChange -= OnThemeChanged;
+    }
+
     private void Update()
     {
         // Skips fill and wave updates while paused, so the button holds still during a pause.
