@@ -14,6 +14,8 @@ public class EnterScreen : AbstractScreen<EnterScreen>
     [SerializeField] AudioSource continueSound;
     [SerializeField] GameObject continueVisual;
 
+    bool wasTouching;
+
     #endregion
 
     #region Methods
@@ -42,14 +44,18 @@ public class EnterScreen : AbstractScreen<EnterScreen>
     }
 
     /// <summary>
-    /// Triggers on every frame in which any touch is active, so a held touch keeps raising
-    /// OnContinue and playing the sound until the screen hides.
+    /// Triggers on the frame in which a touch begins, so a held touch raises
+    /// OnContinue and plays the sound only once.
     /// </summary>
     protected override void Update()
     {
         base.Update();
 
-        if (Input.GetKeyDown(KeyCode.Space) || InputHelper.GetTouches().Count > 0 || Input.GetMouseButtonDown(0))
+        bool touching = InputHelper.GetTouches().Count > 0;
+        bool touchBegan = touching && !wasTouching;
+        wasTouching = touching;
+
+        if (Input.GetKeyDown(KeyCode.Space) || touchBegan || Input.GetMouseButtonDown(0))
         {
             Audio.PlaySound(continueSound);
             if (OnContinue != null)
