@@ -137,6 +137,7 @@ public class ExperienceWidget : MonoBehaviour, IAnimatingWidget
         CoroutineHelper.Stop(delayRoutine);
         fillerContainer.Hide(true);
         fillerTransform.DOKill();
+        AnimatedWidget.RemoveAnimating(this);
     }
 
     private void Awake()
