@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using GameSparks.Api.Responses;
 
@@ -242,10 +243,10 @@ public class GameSparksLevelLeaderboardService : ILevelLeaderboardService
                     Debug.LogWarning("[LoadLeaderboard] errors retrieved from loading leaderboard: " + response.Errors.JSON + "\n shortcode: " + leaderboardShortCode);
                     if (onFail != null) { onFail(); }
                     filteredLeaderboardRequest.Requests.Remove(onSuccess);
-                    // The slot stays in the dictionary with its cached data still empty. Later
-                    // loads for this filter then get that empty list immediately, with no retry,
-                    // until the cache is cleared.
-                    filteredLeaderboardRequest.IsLoading = false;
+                    // The slot is dropped from the dictionary, so later loads for this filter send
+                    // a new request. Other waiting callers receive an empty list.
+                    filteredLeaderboardRequest.DispatchLeaderboardEntries(new List<LeaderboardEntry>());
+                    RemoveFilterRequest(filterMode, filteredLeaderboardRequest);
                     return;
                 }
             }
@@ -337,7 +338,7 @@ public class GameSparksLevelLeaderboardService : ILevelLeaderboardService
                     }
                 }
 
-                for (int i = startIndex; i < aroundUsers.Count; ++i)
+                for (int i = Mathf.Max(0, startIndex); i < aroundUsers.Count; ++i)
                 {
                     addEntry(new GameSparksResponseEntry(aroundUsers[i], Authentication.Service.LocalUserId));
                 }
@@ -357,9 +358,11 @@ public class GameSparksLevelLeaderboardService : ILevelLeaderboardService
                         {
                             Debug.LogWarning("[LoadLeaderboard] errors retrieved from loading (top)leaderboard: " + topRequestResponse.Errors.JSON + "\n shortcode: " + leaderboardShortCode);
                             if (onFail != null) { onFail(); }
-                            // Unlike the first error path, the waiting callback is left in the
-                            // queue here.
-                            filteredLeaderboardRequest.IsLoading = false;
+                            filteredLeaderboardRequest.Requests.Remove(onSuccess);
+                            // The slot is dropped from the dictionary, so later loads for this
+                            // filter send a new request. Other waiting callers receive an empty list.
+                            filteredLeaderboardRequest.DispatchLeaderboardEntries(new List<LeaderboardEntry>());
+                            RemoveFilterRequest(filterMode, filteredLeaderboardRequest);
                             return;
                         }
 
@@ -407,7 +410,7 @@ public class GameSparksLevelLeaderboardService : ILevelLeaderboardService
                 var scriptData = submitScoreRequestResponse.ScriptData;
                 // The percentage only comes from the all-time event. The daily event's result is
                 // just logged.
-                float rankPercentage = float.Parse(scriptData.GetString("percentage"));
+                float rankPercentage = float.Parse(scriptData.GetString("percentage"), CultureInfo.InvariantCulture);
 
                 // Dispatch any success results
                 if (onSuccess != null) { onSuccess(rankPercentage); }
@@ -462,7 +465,7 @@ public class GameSparksLevelLeaderboardService : ILevelLeaderboardService
             var myRankEntry = new LeaderboardEntry()
             {
                 Rank = rank.Value,
-                RankPercentage = float.Parse(scriptData.GetString("percentage")),
+                RankPercentage = float.Parse(scriptData.GetString("percentage"), CultureInfo.InvariantCulture),
                 TimeInSeconds = GetDecimalScoreFromGameSparksValue((int)scriptData.GetInt("score").Value),
                 IsLocalUser = Authentication.Service.LocalUserId == scriptData.GetString("userId"),
                 PlaneID = scriptData.GetInt("planeId").Value,
@@ -479,6 +482,14 @@ public class GameSparksLevelLeaderboardService : ILevelLeaderboardService
     public bool IsAvailable()
     {
         return GameSparks.Core.GS.Available;
+    }
+
+    private void RemoveFilterRequest(LevelLeaderboard.FilterMode filterMode, FilterRequest request)
+    {
+        if (leaderboardRequests.TryGetValue(filterMode, out FilterRequest current) && current == request)
+        {
+            leaderboardRequests.Remove(filterMode);
+        }
     }
 
     private string GetLevelLeaderboardKey(Level level)
