@@ -311,7 +311,7 @@ public class Level : AbstractLevel, ITimeChallenge, ILevelDesigner
 			return TimeMedal.None;
 		}
 
-		if (duration < 0f)
+		if (duration <= 0f)
 		{
 			return TimeMedal.None;
 		}
