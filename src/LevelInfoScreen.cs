@@ -54,6 +54,7 @@ public class LevelInfoScreen : AbstractScreen<LevelInfoScreen>
 		// unlocked.
 		if (showLeaderboard)
 		{
+			this.levelPrefab = levelPrefab;
 			visualStateMachine.SetState("medals-locked", false);
 		}
 		else
