@@ -269,7 +269,7 @@ public class LevelWidget : MonoBehaviour, IAnimatingWidget
         medalsLockedVisuals.ForEach(x => x.SetActive(!isTimeTrialsUnlocked));
         medalsUnlockedVisuals.ForEach(x => x.SetActive(isTimeTrialsUnlocked));
 
-	    if (!isLevelUnlocked)
+	    if (!isLevelUnlocked && LevelPrefab.Pack != null)
 	    {
 		    starsRequiredText.SetLocalizedText(LevelPrefab.Pack.LevelStarsRequired(LevelPrefab).ToString());
 	    }
@@ -277,6 +277,10 @@ public class LevelWidget : MonoBehaviour, IAnimatingWidget
         if (isFirstLevelInPack)
         {
             lockContent.SetActive(false);
+        }
+        else
+        {
+            lockContent.SetActive(true);
         }
 
         // The index is zero-based, so index 0 shows "1".
