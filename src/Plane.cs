@@ -775,6 +775,7 @@ public class Plane : MonoBehaviour, IReward, IUniqueID
 		
 		// Must come after all children are spawned so that UpdateCachedMaterials picks up their
 		// renderers.
+		renderers = GetComponentsInChildren<Renderer>(true);
 		SetSkin(null);
 
 		Wiggler = gameObject.AddComponent<PlaneWiggler>();
