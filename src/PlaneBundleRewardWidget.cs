@@ -25,8 +25,8 @@ public class PlaneBundleRewardWidget : RewardWidget
         PlaneBundle bundle = reward as PlaneBundle;
         List<Plane> planes = new List<Plane>(bundle.Planes);
         // The index equals the plane count, capped at the container count; for example, 2 planes
-        // use container 2. When the count reaches the container count the index is out of range.
-        int containerIndex = Mathf.Min(planes.Count, imageContainers.Count);
+        // use container 2. When the count reaches the container count the last container is used.
+        int containerIndex = Mathf.Min(planes.Count, imageContainers.Count - 1);
 
         // Set container in use
 
