@@ -21,7 +21,7 @@ public class PlaneFlipflop : MonoBehaviour
 
     private void Awake()
     {
-        startEuler = transform.eulerAngles;
+        startEuler = transform.localEulerAngles;
     }
 
     private void Update()
