@@ -329,11 +329,15 @@ public class PlaneInputScreen : AbstractScreen<PlaneInputScreen>
         if (instant)
         {
             element.alpha = opacity;
+            if (show)
+            {
+                element.gameObject.SetActive(true);
+            }
         }
         else
         {
-            // The GameObject is toggled only after an animated fade; an instant change leaves the
-            // active state alone.
+            // The GameObject is toggled after an animated fade; an instant show activates it and
+            // an instant hide leaves the active state alone.
             element.DOFade(opacity, 1f).OnComplete(() =>
             {
                 // Update active state
@@ -346,11 +350,10 @@ public class PlaneInputScreen : AbstractScreen<PlaneInputScreen>
     {
         // Trigger down state
         var isAccelerating = IsHoldingThrottle;
-        // Fires only on the transition from not held to held, whatever the input source.
-        if (isAccelerating && !wasAccelerating)
+        // Fires only on the transition from not held to held; touch presses while time runs are
+        // raised by OnThrottleButtonDown instead.
+        if (isAccelerating && !wasAccelerating && (!throttleButton.IsDown || Time.timeScale == 0))
         {
-            // A touch press raises OnThrottleDown both here and in OnThrottleButtonDown, so one
-            // press can fire it twice.
             OnThrottleDown?.Invoke();
         }
 
@@ -369,8 +372,12 @@ public class PlaneInputScreen : AbstractScreen<PlaneInputScreen>
         // Trigger on down
         if (InputHelper.QueryAnyKeyState(extinguishKey, KeyState.Down) || Input.GetButtonDown("Bomb"))
         {
-            // Keyboard and gamepad bomb input does not check the time scale, unlike the touch
-            // path.
+            // Keyboard and gamepad bomb input is ignored while paused, like the touch path.
+            if (Time.timeScale == 0)
+            {
+                return;
+            }
+
             OnDropBomb();
         }
     }

@@ -67,6 +67,30 @@ public class LevelJobTests
         AssertClean();
     });
 
+    /// <summary>A finger on the throttle starts the waiting run; a later press while it runs raises
+    /// the throttle event once.</summary>
+    [Fact]
+    public void AFingerOnTheThrottleStartsTheRunAndEachPressCountsOnce() => InFreshGame(() =>
+    {
+        ToLevelInfo("Returning", 0);
+        PressStart();
+        Until("LevelGameplayState");
+        Frames(60);
+        Assert.Equal(0f, Time.timeScale);
+        var throttle = ((Component)Screen<PlaneInputScreen>().Get("throttleButton")).GetComponent<AnimatedButtonMediator>();
+        throttle.OnPointerDown(null);
+        Frames(30);
+        Assert.Equal(1f, Time.timeScale);
+        throttle.OnPointerUp(null);
+        Frames(2);
+        int presses = 0;
+        PlaneInputScreen.Instance.OnThrottleDown += () => presses++;
+        throttle.OnPointerDown(null);
+        Frames(2);
+        Assert.Equal(1, presses);
+        AssertClean();
+    });
+
     /// <summary>A crash goes to CrashedState: retry takes fuel again, quit goes back to level select.</summary>
     [Fact]
     public void ACrashRetriesForFuelOrQuitsToLevelSelect() => InFreshGame(() =>
