@@ -287,8 +287,8 @@ public class PlaneSelectScreen : AbstractScreen<PlaneSelectScreen>
     /// </summary>
     private void UpdateSkinsAndMetricsVisibility(PlaneSkin skin)
     {
-        // The plane is taken from the skin, so a null skin throws here.
-        Plane plane = skin.Plane;
+        // The plane is taken from the skin, or from the centered plane when there is no skin.
+        Plane plane = skin != null ? skin.Plane : planeIconScroll.CenteredPlane;
 
         bool show = plane.HasAnySkin && (RewardHelper.IsBuyable(plane) || plane.RewardRequirement.IsRewardForStarterPack() || RewardHelper.IsUnlocked(plane));
         skinsContainer.SetActive(show);
@@ -299,6 +299,8 @@ public class PlaneSelectScreen : AbstractScreen<PlaneSelectScreen>
 
     private void UpdateMetrics()
     {
+        if (displayedSkin == null) return;
+
         metricWidgets.ForEach(x => x.SetPlaneSkin(displayedSkin));
     }
 
@@ -458,9 +460,9 @@ public class PlaneSelectScreen : AbstractScreen<PlaneSelectScreen>
         {
             PlaneSkinButton.State state = PlaneSkinButton.State.Idle;
 
-            // Skins are matched by title keyword rather than by reference; displayedSkin must not
-            // be null here.
-            if (skinButton.Skin.Title.Keyword == displayedSkin.Title.Keyword)
+            // Skins are matched by title keyword rather than by reference; with no displayed skin
+            // none is marked.
+            if (displayedSkin != null && skinButton.Skin.Title.Keyword == displayedSkin.Title.Keyword)
             {
                 state = PlaneSkinButton.State.Displayed;
             }
