@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 
 using Object = System.Object;
@@ -111,7 +112,7 @@ public class PlayerPrefsPersistenceService : IPersistenceService {
 				return defaultValue;
 			}
 			DateTime parsedDateTime;
-			if (DateTime.TryParse(rawString, out parsedDateTime)) {
+			if (DateTime.TryParse(rawString, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out parsedDateTime)) {
 				value = parsedDateTime;
 			} else {
 				// An unparseable string is cached as the default, so later calls return that
