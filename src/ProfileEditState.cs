@@ -17,8 +17,12 @@ public class ProfileEditState : AbstractStateWithData<ProfileEditState.StateData
 		}
 	}
 
+	private int activationId;
+
 	protected override void OnActivate()
 	{
+		int activation = ++activationId;
+
 		AbstractScreen<BackScreen>.Instance.AddListener(OnScreenBack);
 
 		AbstractScreen<ProfileScreen>.Instance.Show();
@@ -29,9 +33,14 @@ public class ProfileEditState : AbstractStateWithData<ProfileEditState.StateData
 		AbstractScreen<ProfileScreen>.Instance.OnTitleEdit += OnScreenTitleEdit;
 
 		// The picker and its handlers appear 0.15 s after the profile screen; a back press within
-		// that window deactivates before they are subscribed.
+		// that window deactivates first, and the picker is then not shown.
 		CoroutineHelper.Delay(0.15f, () => 
 		{
+			if (activation != activationId)
+			{
+				return;
+			}
+
 			AbstractScreen<ProfileEditScreen>.Instance.Show();
 
 			if (stateData.OpenAvatars)
@@ -56,6 +65,8 @@ public class ProfileEditState : AbstractStateWithData<ProfileEditState.StateData
 
 	protected override void OnDeactivate()
 	{
+		activationId++;
+
 		AbstractScreen<ProfileEditScreen>.Instance.Hide(false);
 		AbstractScreen<ProfileEditScreen>.Instance.OnAvatarSelect -= OnAvatarSelected;
 		AbstractScreen<ProfileEditScreen>.Instance.OnTitleSelect -= OnTitleSelected;
