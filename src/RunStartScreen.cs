@@ -236,7 +236,7 @@ public class RunStartScreen : AbstractScreen<RunStartScreen> {
                 ShowLockedPlaneAlert();
             }
             else if (!runStartPlane.IsActiveSelected) {
-                ShowMetrics(runStartPlane.Plane.GetSkin(null));
+                ShowMetrics(selectedSkin);
 
                 runStartPlane.SetSelected(isSelected: true, isPassive: false, instant: false);
             }
