@@ -71,9 +71,9 @@ public class SaveObject
 
     public bool IsEmpty()
     {
-        // Compares to string.Empty, so null PlayerId or Timestamp counts as not empty; a null
+        // Null or empty PlayerId and Timestamp both count as empty; a null
         // Metadata throws.
-        return PlayerId == string.Empty && Metadata.Timestamp == string.Empty;
+        return string.IsNullOrEmpty(PlayerId) && string.IsNullOrEmpty(Metadata.Timestamp);
     }
 
     public override string ToString()
