@@ -217,9 +217,8 @@ public class SceneryLayer : MonoBehaviour
             if (altitudesTarget == null)
                 continue;
 
-            // Sample x for the new right end; note it lies a quarter segment past the layer's
-            // right edge.
-            float newX = centerX + 0.5f * (segmentCount + 0.5f) * segmentWidth;
+            // Sample x for the new right end; it lies on the layer's right edge.
+            float newX = centerX + 0.5f * segmentCount * segmentWidth;
             float altitude = altitudesTarget.GetAltitudeAtWorldX(newX);
 
             // Drops the leftmost sample and appends one on the right, keeping the count at
