@@ -107,8 +107,8 @@ public class ShakeEffect : MonoBehaviour
         InitializeIfNeeded();
         
         mustConstantShake = true;
-        // The power is stored as the remaining duration, so it counts down in Update as long as it
-        // is positive.
+        // The power is stored as the remaining duration, which Update does not count down while
+        // constant shake is set.
         shakeDurationleft = power;
     }
 
@@ -130,7 +130,7 @@ public class ShakeEffect : MonoBehaviour
                 transform.localPosition = startPosition + GetRandomShakeOffset();
             }
 
-            if (shakeDurationleft > 0)
+            if (!mustConstantShake && shakeDurationleft > 0)
             {
                 shakeDurationleft -= Time.deltaTime;
         
