@@ -16,6 +16,8 @@ public class SplashScene : MonoBehaviour {
 	[SerializeField] private string nextSceneName;
 	
 	[SerializeField] private float fadeOutDuration;
+
+	private bool fadeStarted;
 	
 	IEnumerator Start() {
 		// Once the flag is set, every launch wipes the data again, because the flag is re-set
@@ -63,9 +65,12 @@ public class SplashScene : MonoBehaviour {
 		while (videoPlayer.isPlaying) {
 			yield return null;
 		}
-		// From here the scene also loads directly, so FadeOut may still be running or its load may
-		// not happen.
+		// From here the scene loads directly only when FadeOut was not started; otherwise FadeOut
+		// loads it.
 		videoPlayer.loopPointReached -= OnVideoDone;
+		if (fadeStarted) {
+			yield break;
+		}
 
 		// load next scene
 		SceneManager.LoadScene(nextSceneName);
@@ -73,6 +78,7 @@ public class SplashScene : MonoBehaviour {
 	}
 
 	private void OnVideoDone(VideoPlayer videoPlayer) {
+		fadeStarted = true;
 		StartCoroutine(FadeOut());
 	}
 	
