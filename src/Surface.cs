@@ -146,9 +146,9 @@ public class Surface : MonoBehaviour
                 surfacePointsOfWater[0].WaterOffset = surfaceConnection.GetOffsetToAnchor(5) - surfaceConnection.GetOffsetToAnchor(1);
             }
 
-            if (levelChunk != null && !levelChunk.IsApplyingToRightConnection && levelChunk.ConnectionTypeRight != null && inputSurfaceIndex >= 0 && levelChunk.ConnectionTypeRight.SurfaceConnections.Count > inputSurfaceIndex && endsOnOuterEdge)
+            if (levelChunk != null && !levelChunk.IsApplyingToRightConnection && levelChunk.ConnectionTypeRight != null && outputSurfaceIndex >= 0 && levelChunk.ConnectionTypeRight.SurfaceConnections.Count > outputSurfaceIndex && endsOnOuterEdge)
             {
-                LevelChunkConnectionType.SurfaceConnection surfaceConnection = levelChunk.ConnectionTypeRight.SurfaceConnections[inputSurfaceIndex];
+                LevelChunkConnectionType.SurfaceConnection surfaceConnection = levelChunk.ConnectionTypeRight.SurfaceConnections[outputSurfaceIndex];
 
                 surfacePointsOfWater.GetLast().WaterOffset = surfaceConnection.GetOffsetToAnchor(5) - surfaceConnection.GetOffsetToAnchor(1);
             }
@@ -807,7 +807,7 @@ public class Surface : MonoBehaviour
                                 Points   = previousWater.Points.FindAll(x => x.x > point.Position.x)
                             };
 
-                            previousWater.Points.RemoveAll(x => x.x <= point.Position.x);
+                            previousWater.Points.RemoveAll(x => x.x > point.Position.x);
 
                             Waters.Add(newWater);
 
@@ -1273,9 +1273,9 @@ public class Surface : MonoBehaviour
         {
             LevelChunk levelChunk = GetComponentInParent<LevelChunk>();
             Debug.LogError("No mesh exists for surface '" + gameObject.name + "' in chunk '" + (levelChunk != null ? levelChunk.name:"not found") + "'.");
-            // Without a mesh the object is destroyed here, yet this method still goes on to read
-            // its renderer.
+            // Without a mesh the object is destroyed here and the method returns.
             DestroyImmediate(gameObject);
+            return;
         }
 
         Renderer     renderer        = GetComponent<Renderer>();
