@@ -317,9 +317,12 @@ public class SurvivalLevel : AbstractLevel
             Resources.UnloadUnusedAssets();
         });
 
-        // Runs at once, before the queued unload, so ClearPool in that task also clears pools
-        // built here; StartStage rebuilds the ambience pool.
-        Construct(nextStage);
+        // Queued after the unload, so ClearPool in that task does not clear pools built here;
+        // StartStage rebuilds the ambience pool.
+        TaskManager.AddTask(delegate
+        {
+            Construct(nextStage);
+        });
 
         TaskManager.AddTask(delegate
         {
