@@ -122,6 +122,7 @@ public class SurvivalPartPool
     /// <param name="theme"></param>
     public void OverwriteTheme(Theme theme)
     {
+        this.theme = theme;
         allParts.ForEach(x => x.OverwriteTheme(theme));
     }
 
@@ -168,6 +169,7 @@ public class SurvivalPartPool
         retired.Remove(randomPart);
 
         randomPart.Reset();
+        randomPart.OnRetirementRequest -= OnPartRetirementRequest;
         randomPart.OnRetirementRequest += OnPartRetirementRequest;
 
         return randomPart;
