@@ -125,7 +125,7 @@ public class SurvivalReviveOfferState : AbstractStateWithData<SurvivalReviveOffe
                 {
                     // Re-queued at the front with Before, so this offer comes back before anything
                     // else already queued.
-                    fsm.GotoState<SurvivalReviveOfferState, SurvivalReviveOfferState.StateData>(new SurvivalReviveOfferState.StateData(stateData.SurvivalLevel), false, QueueMode.Before);
+                    fsm.GotoState<SurvivalReviveOfferState, SurvivalReviveOfferState.StateData>(new SurvivalReviveOfferState.StateData(cachedSurvivalLevel), false, QueueMode.Before);
                 });
         }
     }
