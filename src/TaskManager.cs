@@ -98,7 +98,11 @@ public static class TaskManager
     public static void Pause()
     {
         if (processRoutine != null)
+        {
             CoroutineHelper.Stop(processRoutine);
+            if (IsProcessing)
+                Time.timeScale = timeScaleAtProcessStart;
+        }
         
         processRoutine = null;
         IsProcessing = false;
