@@ -89,7 +89,7 @@ public class WaterBombAmmoVisual : MonoBehaviour
     {
         if (showDelayRoutine != null)
         {
-            StopCoroutine(showDelayRoutine);
+            CoroutineHelper.Stop(showDelayRoutine);
         }
     }
 
