@@ -465,7 +465,7 @@ public class Plane : MonoBehaviour, IReward, IUniqueID
 			return result;
 		}
 
-		/* #575 Pier 30 보상 코드 버그
+		/* Pier 30 보상 코드 버그
 		 * skinKey와 일치하는 스킨이 없을 경우, 모든 상황에서 기본 스킨을 불러오는 것은 잘못됨
 		 * 전달 받은 skinKey와 일치하는 skin이 없더라도 RewardRequirement에 따라 판단해야함
 		 */

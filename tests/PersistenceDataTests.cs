@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The save, level packs, recorded runs and plane stats (issue 8), over a test's own
+/// <summary>The save, level packs, recorded runs and plane stats, over a test's own
 /// PlayerPrefs and Resources folders. Keys carry a fresh id, since Persistence caches by key.</summary>
 public class PersistenceDataTests : GameDataTest
 {
