@@ -17,7 +17,7 @@ public class CompetitiveScoreboardWidget : MonoBehaviour
     {
         // Always builds three round widgets, so Rounds needs at least as many entries as rounds
         // reached.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < Competitive.ROUND_COUNT; i++)
         {
             CompetitiveRoundWidget widget = Instantiate(roundWidgetTemplate, roundWidgetTemplate.transform.parent);
             roundWidgets.Add(widget);

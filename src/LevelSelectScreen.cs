@@ -506,7 +506,7 @@ public class LevelSelectScreen : AbstractScreen<LevelSelectScreen>, IAnimatingWi
         rewardMedalsLock.SetActive(false);
 
         // How many total stars are there in the referenced pack?
-        TextMeshProHelper.SetLocalizedText(rewardStarAmountText, (levelPack.Levels.Count * 3).ToString());
+        TextMeshProHelper.SetLocalizedText(rewardStarAmountText, levelPack.StarCountMax.ToString());
 
         // Don't show reward if airstrip hasn't been built yet
         if (!levelPack.IsAirstripConstructed())

@@ -190,7 +190,7 @@ public class LevelVisualWidget : MonoBehaviour, IAnimatingWidget
         // Not enough stars, or no medal earned - end sequence.
         bool medalsLocked = !LevelPrefab.IsTimeTrialsUnlocked(true);
         // A medal is only presented for the full three stars with time trials unlocked.
-        bool noMaxScore = score < 3;
+        bool noMaxScore = score < Level.STAR_COUNT_MAX;
         if (noMaxScore || medalsLocked || medal == TimeMedal.None)
         {
             onDone?.Invoke();
