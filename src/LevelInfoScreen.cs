@@ -47,12 +47,11 @@ public class LevelInfoScreen : AbstractScreen<LevelInfoScreen>
 		TextMeshProHelper.SetLocalizedText(levelTitleText, levelPrefab.GetTranslatedLevelTitleInPack());
 		levelInfoMetadata.SetLevel(levelPrefab);
 		bool isPacksTimeTrialsReward = RewardHelper.IsUnlocked(levelPrefab.Pack.TimeTrialsReward);
-		bool showLeaderboard = !isPacksTimeTrialsReward;
+		bool isTimeTrialsLocked = !isPacksTimeTrialsReward;
 
-		// showLeaderboard is true when the pack's time trials reward is still locked, and that
-		// branch shows the "medals-locked" state; the rank is fetched only once the reward is
-		// unlocked.
-		if (showLeaderboard)
+		// While the pack's time trials reward is still locked the "medals-locked" state shows; the
+		// rank is fetched only once the reward is unlocked.
+		if (isTimeTrialsLocked)
 		{
 			this.levelPrefab = levelPrefab;
 			visualStateMachine.SetState("medals-locked", false);
