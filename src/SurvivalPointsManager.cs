@@ -136,14 +136,13 @@ public class SurvivalPointsManager : SingletonMonoBehaviour<SurvivalPointsManage
             return;
 
         string title = isAcrobatic ? acrobaticFlush.Title.Keyword : priteTix.Title.Keyword;
-        // Despite its name, this holds the translated text, not a key.
-        string translationKey = Localization.GetTranslation(title);
+        string translatedTitle = Localization.GetTranslation(title);
         var score = AddScoreMultipliers(isAcrobatic ? acrobaticFlush.Points : priteTix.Points);
 
         Points += score;
 
         if (OnPointsScored != null)
-            OnPointsScored(translationKey, score);
+            OnPointsScored(translatedTitle, score);
     }
 
     private void OnThemeVisited(Theme theme)
