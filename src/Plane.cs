@@ -719,8 +719,6 @@ public class Plane : MonoBehaviour, IReward, IUniqueID
 		// clean them up.
 		gameObject.AddComponent<AutoDestroyMaterials>();
 
-		renderers = GetComponentsInChildren<Renderer>(true);
-		
 		propellers = GetComponentsInChildren<PlanePropeller>(true);
 		flipFlops = GetComponentsInChildren<PlaneFlipflop>(true);
 		jetExhausts = GetComponentsInChildren<PlaneJetExhaust>(true);
