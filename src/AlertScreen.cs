@@ -59,29 +59,17 @@ public class AlertScreen : AbstractPopup<AlertScreen>
       // Only the icon whose key matches is shown; an unmatched key hides every icon.
       Instance.icons.ForEach(x => x.GameObject.SetActive(x.Key == iconKey));
 
-      if (overrideSprite != null)
+      AlertIcon icon = Instance.icons.Find(x => x.Key == iconKey);
+      if (icon != null)
       {
-         AlertIcon icon = Instance.icons.Find(x => x.Key == iconKey);
-         if (icon != null)
+         Image image = icon.GameObject.GetComponent<Image>();
+         if (image != null)
          {
-            Image image = icon.GameObject.GetComponent<Image>();
-            if (image != null)
-            {
-               if (!Instance.originalSprites.ContainsKey(image))
-                  Instance.originalSprites[image] = image.sprite;
-               image.sprite = overrideSprite;
-            }
-         }
-      }
-      else
-      {
-         AlertIcon icon = Instance.icons.Find(x => x.Key == iconKey);
-         if (icon != null)
-         {
-            Image image = icon.GameObject.GetComponent<Image>();
-            Sprite original;
-            if (image != null && Instance.originalSprites.TryGetValue(image, out original))
-               image.sprite = original;
+            // The icon's own sprite is kept on first show, so a show without an override puts it
+            // back.
+            if (!Instance.originalSprites.ContainsKey(image))
+               Instance.originalSprites[image] = image.sprite;
+            image.sprite = overrideSprite != null ? overrideSprite : Instance.originalSprites[image];
          }
       }
 
