@@ -206,11 +206,7 @@ public class LevelJobTests
         Back();
         Frames(60);
 
-        var runStart = Screen<RunStartScreen>();
-        runStart.Button("startButton").Press();
-        var scooper = ((System.Collections.Generic.List<RunStartPlane>)runStart.Get("planes")).Single(p => p.Plane.Title.Keyword == "plane-scooper");
-        scooper.Button("planeButton").Press();
-        runStart.Button("startButton").Press();
+        var scooper = StartWithAPlaneNotOwned();
         Assert.Equal("Plane locked", Text(alert, "titleText"));
         Assert.Equal("You don't have this plane yet. View it to see how to get it.", Text(alert, "infoText"));
         Assert.Equal("View", ((System.Collections.Generic.List<TMPro.TextMeshProUGUI>)alert.Get("mainButtonTexts"))[0].text);
@@ -285,6 +281,18 @@ public class LevelJobTests
         Screen<LevelPackSelectScreen>().ActivePageWidget.PackWidgets[pack].Button("button").Press();
         Until("LevelSelectState");
         Frames(60);
+    }
+
+    // The run-start slider opened, the Scooper (not owned) tapped in it, then start, which the
+    // locked-plane alert refuses.
+    internal static RunStartPlane StartWithAPlaneNotOwned()
+    {
+        var runStart = Screen<RunStartScreen>();
+        runStart.Button("startButton").Press();
+        var scooper = ((System.Collections.Generic.List<RunStartPlane>)runStart.Get("planes")).Single(p => p.Plane.Title.Keyword == "plane-scooper");
+        scooper.Button("planeButton").Press();
+        runStart.Button("startButton").Press();
+        return scooper;
     }
 
     // The run-start screen's start, then the throttle.

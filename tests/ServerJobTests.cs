@@ -45,10 +45,7 @@ public class ServerJobTests
         // A plane not owned, viewed from the run start, goes to plane select and back to this
         // round's end, which grants the round's experience only once.
         int experience = Persistence.ExperienceInLevel;
-        var runStart = Screen<RunStartScreen>();
-        runStart.Button("startButton").Press();
-        ((System.Collections.Generic.List<RunStartPlane>)runStart.Get("planes")).Single(p => p.Plane.Title.Keyword == "plane-scooper").Button("planeButton").Press();
-        runStart.Button("startButton").Press();
+        LevelJobTests.StartWithAPlaneNotOwned();
         ((System.Collections.Generic.List<AnimatedButton>)Screen<AlertScreen>().Get("mainButtons")).First(Shows).Press();
         Until("PlaneSelectState");
         Back();
