@@ -32,16 +32,14 @@ public class CompetitiveLeagueContainerWidget : MonoBehaviour {
     /// so the next star overload rebuilds them.
     /// </summary>
     public void SetLeague(CompetitiveLeague league) {
+        // The same league keeps its widget.
         if (league != currentLeague) {
             DestroyLeagueWidget();
+            LeagueWidget = Instantiate(league.Widget, leagueContainer);
+            GameObjectHelper.Reset(LeagueWidget.transform);
         }
 
         currentLeague = league;
-        
-        // A new widget is instantiated even when the league is unchanged and the old one was not
-        // destroyed.
-        LeagueWidget = Instantiate(league.Widget, leagueContainer);
-        GameObjectHelper.Reset(LeagueWidget.transform);
         
         GameObjectHelper.TakeOverPosition(starsContainer, LeagueWidget.StarsLocator);
         

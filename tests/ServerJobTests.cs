@@ -35,6 +35,12 @@ public class ServerJobTests
         Assert.Equal(DateTime.Now.ToString("MMMM yyy"), Text(Screen<CompetitiveCareerScreen>(), "monthText"));
         Back();
         Until("CompetitiveStartState");
+        // Opened again, the career holds one league widget.
+        Screen<CompetitiveStartScreen>().Button("careerButton").Press();
+        Until("CompetitiveCareerState");
+        Assert.Single(Screen<CompetitiveCareerScreen>().GetComponentsInChildren<CompetitiveLeagueWidget>(true));
+        Back();
+        Until("CompetitiveStartState");
 
         PressStart();
         Until("CompetitiveSearchingState");
