@@ -124,15 +124,12 @@ public static class Localization
             return;
         }
         translations = allTranslations[language];
+        CurrentLanguage = language;
 
-        // Listeners run before CurrentLanguage is updated, so during the callback CurrentLanguage
-        // still reports the old language while GetTranslation already returns new text.
         if (OnLanguageChanged != null)
         {
             OnLanguageChanged();
         }
-
-        CurrentLanguage = language;
     }
 
     /// <summary>

@@ -31,6 +31,14 @@ public class ResourcesDataTests : GameDataTest
 
             Assert.Equal("Dutch", Localization.CurrentLanguage);
             Assert.Equal("3 van 10", Localization.GetTranslation("mission-progress", "progress", 3, "target", 10));
+
+            // A listener of the change, such as a text picking its font, reads the new language.
+            string seen = null;
+            System.Action listener = () => seen = Localization.CurrentLanguage;
+            Localization.OnLanguageChanged += listener;
+            Localization.SetLanguage("English");
+            Localization.OnLanguageChanged -= listener;
+            Assert.Equal("English", seen);
         }
         finally
         {
