@@ -35,12 +35,13 @@ public class BackScreen : AbstractScreen<BackScreen>
 #region Public Methods
 
     /// <summary>
-    /// The first listener makes the button visible and cancels any pending hide.
+    /// The first listener makes the button visible and cancels any pending hide, unless the
+    /// button is suppressed; then Unsuppress shows it.
     /// </summary>
     public void AddListener(Action onBack)
     {
         layeredCallbacks.Add(onBack);
-        if (layeredCallbacks.Count == 1)
+        if (layeredCallbacks.Count == 1 && !IsSuppressed)
         {
             // A hide under way is cut short, so Show replays the button's show instead of
             // returning early while the hide goes on to deactivate it.

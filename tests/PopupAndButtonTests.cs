@@ -79,6 +79,21 @@ public class PopupAndButtonTests : GameDataTest
     }
 
     [Fact]
+    public void AFirstListenerAddedWhileSuppressedShowsTheBackButtonOnlyWhenReleased()
+    {
+        var back = UiSupport.MakeScreen<BackScreen>("backButton");
+        back.Suppress("pending");
+        Engine.RunFrames(20, 0.02f);
+        back.AddListener(() => { });
+        Engine.RunFrames(20, 0.02f);
+        Assert.False(back.gameObject.activeSelf);
+
+        back.Unsuppress("pending");
+        Engine.RunFrames(20, 0.02f);
+        Assert.True(back.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void EscapeIsIgnoredWhileATransitionPlays()
     {
         var back = UiSupport.MakeScreen<BackScreen>("backButton");
