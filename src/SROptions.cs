@@ -112,12 +112,9 @@ public class SROptions
 	public bool DeleteSaveOnStartup
 	{
 		get { return PlayerPrefs.GetInt("DeleteAllPlayerPrefsOnStartup", 0) == 1; }
-		// Setting either value wipes the save immediately.
+		// Only the flag is stored; the splash scene wipes the save on the next start.
 		set
 		{
-			Persistence.DeleteAll();
-			// The flag is written after DeleteAll, so it is still stored even if that wipe also
-			// clears PlayerPrefs.
 			PlayerPrefs.SetInt("DeleteAllPlayerPrefsOnStartup", value ? 1 : 0);
 		}
 	}
